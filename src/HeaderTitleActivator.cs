@@ -1,0 +1,44 @@
+using UnityEngine;
+using DG.Tweening;
+using Fenlera;
+using Syreza;
+
+public class HeaderTitleActivator : MonoBehaviour {
+
+	public GameObject logo;
+
+	public GameObject levelTitle;
+
+	/// <summary>
+	/// Static, so the last instance to Awake replaces the controller for all instances.
+	/// </summary>
+	protected static ViewController viewController;
+
+	private void Awake() {
+		viewController = GetComponent<ViewController>();
+	}
+
+	private void Start() {
+		viewController.OnWillShow += OnWillShow;
+		viewController.OnWillHide += OnWillHide;
+	}
+
+	protected virtual void OnWillHide() {
+		// Outside the main campaign the logo stays hidden when this view hides.
+		if(DataHolder.Instance.ActiveCampaign.IsMain())
+		{
+			logo.CustomActivate(true, 0.25f);
+		}
+		levelTitle.CustomActivate(false);
+	}
+	
+	public virtual void OnWillShow() {
+		logo.CustomActivate(false);
+		levelTitle.CustomActivate(true, 0.25f);
+	}
+
+	public void ShowLogo(bool show)
+	{
+		logo.CustomActivate(show);
+	}
+}

@@ -1,0 +1,33 @@
+using System;
+using UnityEngine;
+using Fenlera;
+using DG.Tweening;
+
+public class LeftHeaderItemActivator : CustomActivator {
+
+	[SerializeField]
+	private float duration = 0.3f;
+
+	public override void Hide(float? delay, Action callback) {
+		RectTransform rect = transform as RectTransform;
+		// Despite the name, this is the full width; it moves the item its width plus 10 units left
+		// of the origin to put it off screen.
+		var halfWidth = rect.sizeDelta.x;
+		var tween = rect.DOLocalMoveX(-halfWidth - 10, duration);
+		tween.SetEase(Ease.InOutSine);
+		if (delay != null) tween.SetDelay((float) delay);
+		tween.OnComplete(() => {
+			if(callback != null) { callback(); }
+		});
+	}
+
+	public override void Show(float? delay, Action callback) {
+		RectTransform rect = transform as RectTransform;
+		var tween = rect.DOLocalMoveX(0, duration);
+		tween.SetEase(Ease.InOutSine);
+		if (delay != null) tween.SetDelay((float) delay);
+		tween.OnComplete(() => {
+			if(callback != null) { callback(); }
+		});
+	}
+}

@@ -1,0 +1,128 @@
+using System.Collections;
+using System.Collections.Generic;
+using DG.Tweening;
+using Fenlera;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The mirror of LevelListDownActivator: the list leaves upward and enters from below.
+/// </summary>
+public class LevelListUpActivator : CustomActivator {
+    [SerializeField] private ScrollRect scrollRect;
+    [SerializeField] private Image image;
+    
+    private RectTransform panel;
+
+    void Awake () {
+        panel = transform as RectTransform;
+    }
+
+    public override void Hide(float? delay, System.Action callback)
+    {
+        float duration = panel.sizeDelta.y;
+        if (transform.parent != null) {
+            duration = (transform.parent as RectTransform).sizeDelta.y * transform.parent.localScale.y;
+        }
+        float scaledDuration = duration * 0.00035f;
+        float fromY = 0;
+        // The panel travels up by one parent height, then is deactivated.
+        float toY = duration;
+        transform.position = new Vector2(0, fromY);
+        transform.DOMove(new Vector2(0, toY), scaledDuration).SetDelay(0.075f).SetEase(Ease.InBack).OnComplete(() =>
+            {
+                gameObject.SetActive(false);
+                if (callback != null) { callback(); }
+            }).easeOvershootOrAmplitude = 0.5f;
+
+        //Hide preview images
+        StartCoroutine(HidePreviews(0.01f));
+
+        //Hide header row
+        LevelListHeaderCell cell = GetLevelListHeaderCell();
+        // This throws if no header cell is active, because cell is used without a null check.
+        cell.AnimateOut();
+
+        image.DOFade(0, 0.2f);
+    }
+
+    public override void Show(float? delay, System.Action callback)
+    {
+        float duration = panel.sizeDelta.y;
+        if (transform.parent != null) {
+            duration = (transform.parent as RectTransform).sizeDelta.y * transform.parent.localScale.y;
+        }
+        float scaledDuration = duration * 0.00035f;
+        // The panel enters from one parent height below.
+        float fromY = -duration;
+        float toY = 0;
+        transform.position = new Vector2(0, fromY);
+        transform.DOMove(new Vector2(0, toY), scaledDuration).SetDelay(0.35f).SetEase(Ease.OutBack).OnComplete(() =>
+            {
+                isActive = true;
+                if (callback != null) { callback(); }
+            }).easeOvershootOrAmplitude = 0.5f;
+
+        //Show preview images
+        StartCoroutine(ShowPreviews(0.4f));
+
+        //Show header row
+        LevelListHeaderCell cell = GetLevelListHeaderCell();
+        cell.AnimateIn(0.5f);
+
+        image.DOFade(0.14f, 0.2f).SetDelay(0.4f);
+    }
+
+    IEnumerator ShowPreviews(float delay) {
+        // Waiting one frame lets the list cells be laid out before their previews are shrunk.
+        yield return null;
+        List<LevelCell> cells = GetActiveLevelCells();
+        foreach (LevelCell cell in cells){
+            cell.preview.gameObject.transform.localScale = Vector2.zero;
+        }
+        yield return new WaitForSeconds(delay);
+        // The cells are collected again after the wait, because the active cells may have changed.
+        cells = GetActiveLevelCells();
+        foreach (LevelCell cell in cells){
+            cell.preview.gameObject.transform.DOScale(1, 0.2f).SetEase(Ease.OutBack);
+        }
+    }
+
+    IEnumerator HidePreviews(float delay) {
+        yield return new WaitForSeconds(delay);
+        List<LevelCell> cells = GetActiveLevelCells();
+        foreach (LevelCell cell in cells){
+            cell.preview.gameObject.transform.DOScale(0, 0.2f).SetEase(Ease.InBack);
+        }
+    }
+
+    LevelListHeaderCell GetLevelListHeaderCell() {
+        foreach (Transform i in scrollRect.content)
+        {
+            if (i.GetComponent<LevelListHeaderCell>() != null && i.gameObject.activeSelf == true)
+            {
+                LevelListHeaderCell cell = i.GetComponent<LevelListHeaderCell>();
+                if (cell != null){
+                    return cell;
+                }
+            }
+        }
+        return null;
+    }
+
+    List<LevelCell> GetActiveLevelCells() {
+        List<LevelCell> cells = new List<LevelCell>();
+        foreach (Transform i in scrollRect.content)
+        {
+            // The padding rows, found by these names, are skipped.
+            if (i.name != "TopPadding" && i.name != "Bottom" && i.gameObject.activeSelf == true)
+            {
+                LevelCell cell = i.GetComponent<LevelCell>();
+                if (cell != null){
+                    cells.Add(cell);
+                }
+            }
+        }
+        return cells;
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class LightningsConfig
+{
+    public bool Enabled;
+    public Probability[] Probabilities;
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class Probability
+{
+    public string Values;
+    public int FromSize;
+}

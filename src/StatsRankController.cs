@@ -1,0 +1,24 @@
+using Syreza;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class StatsRankController : MonoBehaviour {
+
+	public Text rankText;
+
+	// Use this for initialization
+	void Start () {
+	    GetProgressManager().OnStatsUpdated += UpdateRankText;
+		UpdateRankText ();
+	}
+
+	public void UpdateRankText () {
+		// The rank name is shown in upper case.
+		rankText.text = GetProgressManager().GetNameForCurrentRank(0).ToUpper();
+	}
+
+	private ProgressManager GetProgressManager()
+    {
+        return MasterCommander.Instance.ProgressManagerMain;
+    }
+}
