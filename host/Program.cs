@@ -1,0 +1,124 @@
+// The start: registers the scenes, loads the first one and reads one command a line from standard
+// input, running the frame loop as the commands ask. See the README for the commands.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+public static class Program
+{
+    public static int Main()
+    {
+        Scenes.Start();
+        Player.Step();
+        string line;
+        while (!Player.QuitRequested && (line = Console.ReadLine()) != null)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#")) continue;
+            Console.WriteLine("> " + line);
+            try
+            {
+                if (!Run(line)) break;
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("! " + e.Message);
+            }
+        }
+        if (Player.QuitRequested) Console.WriteLine("the game quit");
+        PlayerPrefs.Save();
+        return 0;
+    }
+
+    /// <summary>Runs one command; false when it asks to quit.</summary>
+    public static bool Run(string line)
+    {
+        List<string> words = Split(line);
+        string arg = words.Count > 1 ? words[1] : null;
+        switch (words[0])
+        {
+            case "wait":
+                Player.Advance(float.Parse(arg ?? "1", CultureInfo.InvariantCulture));
+                Console.WriteLine("game time " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + " s");
+                break;
+            case "screen":
+                Console.Write(ScreenText.Print());
+                break;
+            case "tap":
+                EventSystem.Tap(Find(arg));
+                Player.Step();
+                break;
+            case "swipe":
+                List<GameObject> path = words.Skip(1).Select(Find).ToList();
+                EventSystem.Press(path[0]);
+                Player.Step();
+                foreach (GameObject go in path.Skip(1))
+                {
+                    EventSystem.DragTo(go);
+                    Player.Step();
+                }
+                EventSystem.Release();
+                Player.Step();
+                break;
+            case "call":
+                Call(Find(arg), words[2], words.Skip(3).ToArray());
+                Player.Step();
+                break;
+            case "back":
+                Input.PressKey(KeyCode.Escape);
+                Player.Step();
+                break;
+            case "gui":
+                Console.WriteLine(string.Join(Environment.NewLine, GUI.DrawnButtons.Select(b => "[" + b + "]")));
+                break;
+            case "press":
+                GUI.Press(string.Join(" ", words.Skip(1)));
+                Player.Step();
+                break;
+            case "quit":
+                return false;
+            default:
+                Console.WriteLine("commands: wait S | screen | tap NAME | swipe NAME NAME... | call NAME Component.Method [ARGS] | back | gui | press LABEL | quit");
+                break;
+        }
+        return true;
+    }
+
+    private static List<string> Split(string line)
+    {
+        var words = new List<string>();
+        bool quoted = false;
+        var current = new System.Text.StringBuilder();
+        foreach (char c in line + " ")
+        {
+            if (c == '"') quoted = !quoted;
+            else if (c == ' ' && !quoted) { if (current.Length > 0) words.Add(current.ToString()); current.Clear(); }
+            else current.Append(c);
+        }
+        return words;
+    }
+
+    /// <summary>An active object by name or by path from a root ("Root/Child/Name").</summary>
+    public static GameObject Find(string name)
+    {
+        GameObject go = GameObject.Find(name);
+        if (go == null) throw new ArgumentException("no active object named '" + name + "'");
+        return go;
+    }
+
+    private static void Call(GameObject go, string componentAndMethod, string[] args)
+    {
+        string[] parts = componentAndMethod.Split('.');
+        Component component = go.GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == parts[0])
+            ?? throw new ArgumentException(go.name + " has no " + parts[0]);
+        MethodInfo method = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
+            .FirstOrDefault(m => m.Name == parts[1] && m.GetParameters().Length == args.Length)
+            ?? throw new ArgumentException(parts[0] + " has no public " + parts[1] + " taking " + args.Length + " arguments");
+        object[] values = method.GetParameters().Select((p, i) => Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
+        method.Invoke(component, values);
+    }
+}
