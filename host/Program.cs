@@ -15,21 +15,21 @@ public static class Program
         Scenes.Start();
         Player.Step();
         string line;
-        while (!Player.QuitRequested && (line = Console.ReadLine()) != null)
+        while (!Player.QuitRequested && (line = System.Console.ReadLine()) != null)
         {
             line = line.Trim();
             if (line.Length == 0 || line.StartsWith("#")) continue;
-            Console.WriteLine("> " + line);
+            System.Console.WriteLine("> " + line);
             try
             {
                 if (!Run(line)) break;
             }
             catch (Exception e)
             {
-                Console.WriteLine("! " + e.Message);
+                System.Console.WriteLine("! " + e.Message);
             }
         }
-        if (Player.QuitRequested) Console.WriteLine("the game quit");
+        if (Player.QuitRequested) System.Console.WriteLine("the game quit");
         PlayerPrefs.Save();
         return 0;
     }
@@ -43,10 +43,10 @@ public static class Program
         {
             case "wait":
                 Player.Advance(float.Parse(arg ?? "1", CultureInfo.InvariantCulture));
-                Console.WriteLine("game time " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + " s");
+                System.Console.WriteLine("game time " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + " s");
                 break;
             case "screen":
-                Console.Write(ScreenText.Print());
+                System.Console.Write(ScreenText.Print());
                 break;
             case "tap":
                 EventSystem.Tap(Find(arg));
@@ -73,7 +73,7 @@ public static class Program
                 Player.Step();
                 break;
             case "gui":
-                Console.WriteLine(string.Join(Environment.NewLine, GUI.DrawnButtons.Select(b => "[" + b + "]")));
+                System.Console.WriteLine(string.Join(Environment.NewLine, GUI.DrawnButtons.Select(b => "[" + b + "]")));
                 break;
             case "press":
                 GUI.Press(string.Join(" ", words.Skip(1)));
@@ -82,7 +82,7 @@ public static class Program
             case "quit":
                 return false;
             default:
-                Console.WriteLine("commands: wait S | screen | tap NAME | swipe NAME NAME... | call NAME Component.Method [ARGS] | back | gui | press LABEL | quit");
+                System.Console.WriteLine("commands: wait S | screen | tap NAME | swipe NAME NAME... | call NAME Component.Method [ARGS] | back | gui | press LABEL | quit");
                 break;
         }
         return true;

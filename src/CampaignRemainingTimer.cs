@@ -1,14 +1,13 @@
 using UnityEngine;
 using Fenlera;
 using Syreza;
-using WordBrain2;
 using System;
 
 public class CampaignRemainingTimer : TimerSource {
 
 	public override string GetTimeLeft() {
 		
-		DataContainer activeSeasonalCampaign = DataHolder.Instance.GetActiveSeasonalCampaign();
+		DataContainer activeSeasonalCampaign = DataHolder.Instance.GetActiveorNextSeasonalCampaign();
 		// Null means no seasonal campaign is active, and no text is returned.
 		if (activeSeasonalCampaign == null) {
 			return null;

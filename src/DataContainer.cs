@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using Syreza;
 using Fenlera;
-using Tests;
-using UI;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

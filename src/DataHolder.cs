@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Fenlera;
-using Tests;
 using UnityEngine;
 using Object = System.Object;
 

@@ -10,7 +10,7 @@ public class DeveloperGameConsole : MonoBehaviour
 	[SerializeField] WB2GameController gameController;
 
 	void Start() {
-		if (Syreza.Environment.Instance.type != Syreza.Environment.Type.Development) {
+		if (Syreza.Environment.Instance.type != Syreza.EnvironmentType.Development) {
 			// Removes only this component, so the SOLVE button is never drawn outside development
 			// builds.
 			Destroy(this);

@@ -1,7 +1,6 @@
 using System;
 using Syreza;
 using Fenlera;
-using Tests;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -41,7 +41,7 @@ public class LevelListUpActivator : CustomActivator {
         //Hide header row
         LevelListHeaderCell cell = GetLevelListHeaderCell();
         // This throws if no header cell is active, because cell is used without a null check.
-        cell.AnimateOut();
+        cell.AnimateOut(0f);
 
         image.DOFade(0, 0.2f);
     }

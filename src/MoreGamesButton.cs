@@ -30,6 +30,6 @@ public class MoreGamesButton : UnityEngine.MonoBehaviour {
     public void TrackClick()
     { 
         // Same GUI tag as the other cross-promo buttons use, with "MoreGames" marking this one.
-        Singleton<Tracker>.Instance.TrackGuiInteraction("X-PromoButton_MoreGames", "", "");
+        Tracker.TrackGuiInteraction("X-PromoButton_MoreGames", "", "");
     }
 }

@@ -70,7 +70,7 @@ public class SolvedBy  {
 	public static float GetPercentCompletedLevelByLinearApprox(int levelNumber)
 	{
 		float p2 = GetPercentCompletedLevelByLogFormula(linearLevel);
-        float levelCount = Singleton<MasterCommanderBase>.Instance.LevelManager.LevelCount();
+        float levelCount = Singleton<MasterCommanderBase>.Instance.LevelManagerMain.LevelCount();
 		// Line from the level-500 value down to zero at the last level; if the level count equals
 		// 500 this divides by zero.
 		float slope = p2/(levelCount - linearLevel);

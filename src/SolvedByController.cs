@@ -1,5 +1,4 @@
 using UnityEngine;
-using Syreza.MiniLevels;
 using Fenlera;
 using Syreza;
 
@@ -22,10 +21,10 @@ public class SolvedByController : MonoBehaviour
         {
             // A null callback asks for a cached count; zero means none yet, so a second call
             // fetches it and fills the label when it arrives.
-            var solvedBy = Singleton<MasterCommanderBase>.Instance.LevelManager.GetSolvedBy(currentPack.Value, currentLevel.Value, null);
+            var solvedBy = Singleton<MasterCommanderBase>.Instance.LevelManagerMain.GetSolvedBy(currentPack.Value, currentLevel.Value, null);
             if (solvedBy == 0)
             {
-                Singleton<MasterCommanderBase>.Instance.LevelManager.GetSolvedBy(currentPack.Value, currentLevel.Value, (int count) =>
+                Singleton<MasterCommanderBase>.Instance.LevelManagerMain.GetSolvedBy(currentPack.Value, currentLevel.Value, (int count) =>
                 {
                     if (solvedByLabel != null)
                         solvedByLabel.text = count.ToString();

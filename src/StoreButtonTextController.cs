@@ -1,5 +1,4 @@
 using Syreza;
-using Syreza.Prefs;
 
 public class StoreButtonTextController : HintAmountController
 {

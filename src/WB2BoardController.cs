@@ -820,7 +820,7 @@ public class WB2BoardController : MonoBehaviour
 
 
 
-        if (result != WB2Board.GuessResult.NONE)
+        if (result != WB2Board.GuessResult.Wrong)
 
         {
 
@@ -921,7 +921,7 @@ public class WB2BoardController : MonoBehaviour
 
         }
 
-        else if (result != WB2Board.GuessResult.NONE)
+        else if (result != WB2Board.GuessResult.Wrong)
 
         {
 

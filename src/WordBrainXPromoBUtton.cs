@@ -47,7 +47,7 @@ public class WordBrainXPromoButton : MonoBehaviour {
 
 	private void Show () 
 	{ 
-		Singleton<Tracker>.Instance.TrackGuiShown("X-PromoButton_WB", "", "");
+		Tracker.TrackGuiShown("X-PromoButton_WB", "", "");
 		
 		crossPromoButton.SetActive(true); 		 
 		// Kill running scale tweens first so Show and Hide firing close together don't fight.
@@ -77,7 +77,7 @@ public class WordBrainXPromoButton : MonoBehaviour {
 			Application.OpenURL(WB_URL);	
 		}
 
-		Singleton<Tracker>.Instance.TrackGuiInteraction("X-PromoButton_WB", "accept", accept); 	
+		Tracker.TrackGuiInteraction("X-PromoButton_WB", "accept", accept); 	
 	}
 
 	void OnDestroy()

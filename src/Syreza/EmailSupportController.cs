@@ -10,10 +10,10 @@ namespace Syreza
         public void OpenMailSupportDialog()
         {
             string subject   = string.Empty;
-            string body      = "Please write in English." + Environment.NewLine + Environment.NewLine +
-                               Environment.NewLine +
-                               "UserId: " + UserMethods.Player.userId + Environment.NewLine +
-                               "Version: " + AppUtils.GetVersion() + Environment.NewLine +
+            string body      = "Please write in English." + System.Environment.NewLine + System.Environment.NewLine +
+                               System.Environment.NewLine +
+                               "UserId: " + UserMethods.Player.userId + System.Environment.NewLine +
+                               "Version: " + AppUtils.GetVersion() + System.Environment.NewLine +
                                "Phone: " + SystemInfo.deviceModel + " " + SystemInfo.operatingSystem;
             string recipient = BuildEnvironment.Get_SupportEmail();
 

@@ -68,7 +68,7 @@ namespace Syreza
 		protected virtual string FormatString(string localizedString)
 		{
 			// Turns a literal backslash-n from the string table into a real line break.
-			localizedString = localizedString.Replace ("\\n", Environment.NewLine);
+			localizedString = localizedString.Replace ("\\n", System.Environment.NewLine);
 			localizedString = localizedString.Replace (">", string.Empty);
 			// Greek ("el") is never upper-cased even with forceCaps set.
 			if (forceCaps && GetLocalization().language.value != "el")

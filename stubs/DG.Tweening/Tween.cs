@@ -306,7 +306,3 @@ namespace DG.Tweening
         }
     }
 }
-
-namespace DG.Tweening.Core
-{
-}

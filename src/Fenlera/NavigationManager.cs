@@ -1,0 +1,132 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Fenlera {
+    /// <summary>
+    /// The stack of screens: the root at the bottom, the shown view on top. A push hides the top
+    /// (unless the new view is modal) and shows the new one; a pop hides the top and shows the one
+    /// below again (unless a modal was popped, which left it shown).
+    /// </summary>
+    public class NavigationManager : Singleton<NavigationManager>
+    {
+        public ViewController rootViewController;
+
+        protected List<ViewController> viewControllerStack = new List<ViewController>();
+
+        public event Action<ViewController> OnModalWillShow;
+        public event Action<ViewController> OnModalWillHide;
+        public event Action<ViewController> OnModalHidden;
+
+        public virtual void Awake()
+        {
+            if (rootViewController != null)
+            {
+                InvokePushOnViewController(rootViewController);
+                viewControllerStack.Add(rootViewController);
+            }
+        }
+
+        public void Push(ViewController viewController)
+        {
+            if (IsActiveView(viewController))
+            {
+                return;
+            }
+            // The covered view is hidden while still in the stack, the new one shown before it is
+            // added: views tell a forward push from a return by whether they are in the stack.
+            if (viewControllerStack.Count > 0 && !viewController.isModal)
+            {
+                InvokePopOnViewController(viewControllerStack[viewControllerStack.Count - 1]);
+            }
+            InvokePushOnViewController(viewController);
+            viewControllerStack.Add(viewController);
+        }
+
+        /// <summary>Parameterless, as it is also called through Invoke("Pop", delay).</summary>
+        public void Pop()
+        {
+            if (viewControllerStack.Count > 1)
+            {
+                PopToViewController(viewControllerStack[viewControllerStack.Count - 2]);
+            }
+        }
+
+        public void PopToRoot()
+        {
+            if (viewControllerStack.Count > 0)
+            {
+                PopToViewController(viewControllerStack[0]);
+            }
+        }
+
+        /// <summary>
+        /// Removes every view above the given one, hiding those still shown (the top and any view
+        /// under a modal), then shows the given one again unless only modals covered it.
+        /// </summary>
+        public void PopToViewController(ViewController viewController)
+        {
+            int index = viewControllerStack.IndexOf(viewController);
+            if (index < 0)
+            {
+                return;
+            }
+            bool shown = true;
+            for (int i = viewControllerStack.Count - 1; i > index; i--)
+            {
+                ViewController top = viewControllerStack[i];
+                viewControllerStack.RemoveAt(i);
+                if (shown)
+                {
+                    InvokePopOnViewController(top);
+                }
+                shown = shown && top.isModal;
+            }
+            if (!shown)
+            {
+                InvokePushOnViewController(viewController);
+            }
+        }
+
+        public bool HasViewControllerInStack(ViewController viewController)
+        {
+            return viewControllerStack.Contains(viewController);
+        }
+
+        public bool IsActiveView(ViewController viewController)
+        {
+            return viewControllerStack.Count > 0 && viewControllerStack[viewControllerStack.Count - 1] == viewController;
+        }
+
+        protected virtual void InvokePushOnViewController(ViewController viewControllerToPush)
+        {
+            if (viewControllerToPush.isModal && OnModalWillShow != null)
+            {
+                OnModalWillShow(viewControllerToPush);
+            }
+            viewControllerToPush.Push(true);
+        }
+
+        protected virtual void InvokePopOnViewController(ViewController viewControllerToPop)
+        {
+            if (viewControllerToPop.isModal)
+            {
+                if (OnModalWillHide != null)
+                {
+                    OnModalWillHide(viewControllerToPop);
+                }
+                Action hidden = null;
+                hidden = delegate()
+                {
+                    viewControllerToPop.OnHidden -= hidden;
+                    if (OnModalHidden != null)
+                    {
+                        OnModalHidden(viewControllerToPop);
+                    }
+                };
+                viewControllerToPop.OnHidden += hidden;
+            }
+            viewControllerToPop.Pop(true);
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using UnityEngine.UI;
+
+/// <summary>Colour helpers for UI graphics (images and texts).</summary>
+public static class GraphicExtensions
+{
+    /// <summary>Sets the colour's alpha, keeping its red, green and blue.</summary>
+    public static void SetAlpha(this Graphic graphic, float alpha)
+    {
+        var color = graphic.color;
+        color.a = alpha;
+        graphic.color = color;
+    }
+}
