@@ -82,7 +82,7 @@ public class AdManager : Singleton<AdManager>
         }, typeof(TorroVel.RequestLogin));
         Spitfire.Instance.QueueExecutor.ListenToRequests((Type request, TorroVel.Response response) =>
         {
-            if (SelnoDexTool.SelnoDex.TermsOfService.HasBeenAccepted)
+            if (MagCenterTool.MagCenter.TermsOfService.HasBeenAccepted)
             {
                 IronSource.Agent.setConsent(true);
             }

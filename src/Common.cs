@@ -98,7 +98,7 @@ public class Common : Methods
                 return null;
             }
 
-            Settings settingsFile = Persistence.Get<Settings>(PersistenceClientSettings, null);
+            TorroVel.Settings settingsFile = Persistence.Get<TorroVel.Settings>(PersistenceClientSettings, null);
             if (settingsFile == null || settingsFile.properties == null)
             {
                 Debug.Log("Common - No persisted client settings");
@@ -106,7 +106,7 @@ public class Common : Methods
             }
 
             Dictionary<string, string> dictionary = new Dictionary<string, string>();
-            foreach (Settings.SettingProperty property in settingsFile.properties)
+            foreach (TorroVel.Settings.SettingProperty property in settingsFile.properties)
             {
                 if (property != null && string.IsNullOrEmpty(property.key) == false)
                 {
@@ -117,11 +117,11 @@ public class Common : Methods
         }
     }
 
-    public static List<Settings.BannerCampaign> BannerCampaigns
+    public static List<TorroVel.Settings.BannerCampaign> BannerCampaigns
     {
         get
         {
-            Settings settingsFile = Persistence.Get<Settings>(PersistenceClientSettings, null);
+            TorroVel.Settings settingsFile = Persistence.Get<TorroVel.Settings>(PersistenceClientSettings, null);
             if (settingsFile == null)
             {
                 Debug.Log("Common - No persisted client settings");
@@ -131,11 +131,11 @@ public class Common : Methods
         }
     }
 
-    public static Settings ReadClientSettings()
+    public static TorroVel.Settings ReadClientSettings()
     {
-        Settings persistedSettings = Persistence.Get<Settings>(PersistenceClientSettings, null);
+        TorroVel.Settings persistedSettings = Persistence.Get<TorroVel.Settings>(PersistenceClientSettings, null);
 
-        QueueExecutor.QueueRequest<Settings>(new RequestSettings(), delegate (Settings settings, Error error) {
+        QueueExecutor.QueueRequest<TorroVel.Settings>(new RequestSettings(), delegate (TorroVel.Settings settings, Error error) {
             if (error == null)
             {
                 Persistence.Put(PersistenceClientSettings, settings);

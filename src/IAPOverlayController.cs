@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using DG.Tweening;
 using Fenlera;
+using Syreza;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,6 @@
 using DG.Tweening;
 using Fenlera;
+using Syreza;
 using UnityEngine;
 using UnityEngine.UI;
 

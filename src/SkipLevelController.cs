@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
 using Fenlera;
-using Spitfire;
 using Syreza;
 using TorroVel;
 using System;
@@ -31,7 +30,7 @@ public class SkipLevelController : MonoBehaviour {
         
         AdjustPosition();
 
-        Singleton<SpitfireGameObject>.Instance.QueueExecutor.ListenToRequests(
+        Singleton<Spitfire>.Instance.QueueExecutor.ListenToRequests(
             delegate (System.Type request, Response response)
             {
                 UpdateState();
@@ -114,7 +113,7 @@ public class SkipLevelController : MonoBehaviour {
             // The skip time is stored as DateTime.ToBinary text, which CoolDownSecondsLeft parses
             // back.
             PlayerPrefs.SetString(skippedLevelKey, DateTime.Now.ToBinary().ToString());
-            VelronoEvents.LogEvent(Spitfire.Event.GuiInteraction, "SkipLevel", string.Empty + levelIndex);
+            VelronoEvents.LogEvent(VelronoEventType.GuiInteraction, "SkipLevel", string.Empty + levelIndex);
         }
 
         UpdateState();

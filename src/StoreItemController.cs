@@ -9,7 +9,7 @@ using DG.Tweening;
 /// <summary>
 /// One store card: price, labels, badge, hint image size and sale effects for a single product.
 /// </summary>
-public class StoreItemController : MonoBehaviour
+public class Store2ProductController : MonoBehaviour
 {
     [SerializeField]
     private Text headerText;
@@ -56,14 +56,14 @@ public class StoreItemController : MonoBehaviour
     [SerializeField]
     public Sprite hintSpriteXL;
 
-    private StoreProduct product;
-    private GeniusIABManager iABManager;
+    public StoreProduct product;
+    private WB2IAPManager iABManager;
     private Localization localisation;
 
     [SerializeField]
     private Color backgroundColorDefault;
 
-    public event System.Action<CommerceProduct, StoreItemController> OnRequestPurchase;
+    public event System.Action<CommerceProduct, Store2ProductController> OnRequestPurchase;
 
     void Start()
     {
@@ -74,12 +74,12 @@ public class StoreItemController : MonoBehaviour
     public void Init(StoreProduct product)
     {
         this.product = product;
-        iABManager = Singleton<IABManager>.Instance as GeniusIABManager;
+        iABManager = Singleton<MasterCommanderBase>.Instance.IAPManager;
         localisation = Singleton<MasterCommanderBase>.Instance.Localization;
         CommerceProduct cp = product.Product;
         // Price comes from the store under the resolved Sku, so iABManager must be set before this
         // line.
-        priceText.text = iABManager.GetStorePrice(this.Sku);
+        priceText.text = product.Config != null && product.Config.PriceLabel != null ? product.Config.PriceLabel : iABManager.GetPriceString(product.Product);
 
         if ( product.Config != null )
         {

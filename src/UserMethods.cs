@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using TorroVel;
 using MagCenterTool;
 using Syreza;
-using MagCenterTool.MagCenter;
 using Fenlera;
 
 /// <summary>

@@ -11,7 +11,7 @@ using Fabric.Answers;
 /// Game-specific purchase handling: fetches products from the game server, verifies receipts there
 /// and records revenue once a purchase is confirmed.
 /// </summary>
-public class WB2IAPManager : IAPManager
+public class WB2IAPManager : Fenlera.IAPManager
 {
     protected override void FetchCommerceProducts(Action OnRecievedCommerceProducts)
     {
@@ -20,6 +20,7 @@ public class WB2IAPManager : IAPManager
         Singleton<Spitfire>.Instance.QueueExecutor.ListenToRequests((Type request, Response response) => {
             OnRecievedCommerceProducts();
         }, typeof(RequestCommerceDetails));
+        if (Commerce.Products.Count > 0) OnRecievedCommerceProducts();
     }
 
     protected override IList<CommerceProduct> GetAllCommerceProducts()

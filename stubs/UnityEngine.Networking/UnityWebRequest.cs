@@ -21,8 +21,18 @@ namespace UnityEngine.Networking
 
         public UnityWebRequest(string url, string method)
         {
-            this.url = url;
+            this.url = Resolve(url);
             this.method = method;
+        }
+
+        // The device's name resolution: the setting GAME_SERVER_URL (e.g. http://127.0.0.1:5080)
+        // takes the place of the scheme, host and port of every address, so the game's server
+        // addresses reach the game-server stand-in on this machine.
+        private static string Resolve(string url)
+        {
+            string server = System.Environment.GetEnvironmentVariable("GAME_SERVER_URL");
+            if (string.IsNullOrEmpty(server) || !Uri.TryCreate(url, UriKind.Absolute, out Uri uri)) return url;
+            return server.TrimEnd('/') + uri.PathAndQuery;
         }
 
         public UploadHandler uploadHandler { get; set; }
