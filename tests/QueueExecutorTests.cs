@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using TorroVel;
+using Xunit;
+
+/// <summary>The client library's request queue against the game-server stand-in on 127.0.0.1.</summary>
+public class QueueExecutorTests : GameTest
+{
+    private readonly byte[] key = Encryption.StringToByteArray("00112233");
+
+    private QueueExecutor NewQueue(string url)
+    {
+        var persistence = new FilePersistence(Path.Combine(DataPath, "spitfire"), key);
+        return new QueueExecutor(url, 7, persistence, new UnityHttpExecutor(), key);
+    }
+
+    private static void Pump(QueueExecutor queue, Func<bool> done)
+    {
+        for (int i = 0; i < 50 && !done(); i++) queue.Update();
+    }
+
+    private static SessionUser Register(QueueExecutor queue)
+    {
+        SessionUser user = null;
+        queue.QueueRequest(new RequestAutoRegister { user = new SessionUser { deviceId = "device-1" }, acceptedTerms = true }, (u, e) => user = u);
+        Pump(queue, () => user != null);
+        queue.UserId = user.userId;
+        return user;
+    }
+
+    [Fact]
+    public void AnswerReachesCallbackAndListenersOnUpdate()
+    {
+        GameServer server = GameServer.Start();
+        try
+        {
+            QueueExecutor queue = NewQueue(server.Url);
+            SessionUser user = Register(queue);
+            GetMultipleBalancesResponse answer = null;
+            var heard = new List<Type>();
+            queue.ListenToRequests((type, response) => heard.Add(type), typeof(RequestGetMultipleBalances));
+            queue.QueueRequest(new RequestGetMultipleBalances { currencies = new List<int> { 7 } }, (r, e) => answer = r);
+
+            Assert.Null(answer);
+            Pump(queue, () => answer != null);
+
+            Assert.Equal(GameServer.StartHints, answer.wallet.Find(w => w.currency == 7).amount);
+            Assert.Equal(new[] { typeof(RequestGetMultipleBalances) }, heard);
+            Assert.Contains("commerce/getMultipleBalances", server.Received);
+            Assert.True(server.Users.ContainsKey(user.userId));
+        }
+        finally { server.Stop(); }
+    }
+
+    [Fact]
+    public void ErrorAnswerReachesCallbackAsError()
+    {
+        GameServer server = GameServer.Start();
+        try
+        {
+            QueueExecutor queue = NewQueue(server.Url);
+            Error error = null;
+            bool heard = false;
+            queue.ListenToRequests((type, response) => heard = true, typeof(RequestLogin));
+            queue.QueueRequest(new RequestLogin { user = new SessionUser { userId = 424242 } }, (u, e) => error = e);
+            Pump(queue, () => error != null);
+
+            Assert.Contains("unknown username", error.Message);
+            Assert.False(heard);
+        }
+        finally { server.Stop(); }
+    }
+
+    [Fact]
+    public void PersistedRequestWithoutAnswerIsSentAgainAfterRestart()
+    {
+        GameServer server = GameServer.Start();
+        try
+        {
+            QueueExecutor first = NewQueue(server.Url);
+            SessionUser user = Register(first);
+            QueueExecutor offline = NewQueue("http://127.0.0.1:9/api/");
+            offline.UserId = user.userId;
+            Error error = null;
+            offline.QueueRequest(new HintDepositRequest { hints = 5, details = "test" }, (r, e) => error = e);
+            Pump(offline, () => error != null);
+            Assert.Equal(0, error.Code);
+
+            QueueExecutor restarted = NewQueue(server.Url);
+            restarted.UserId = user.userId;
+            restarted.QueuePersistedRequests();
+            Pump(restarted, () => server.Received.Contains("game/genius/hintsDeposit"));
+            Pump(restarted, () => false);
+
+            Assert.Equal(GameServer.StartHints + 5, server.Users[user.userId].Wallet[7]);
+            restarted.QueuePersistedRequests();
+            Pump(restarted, () => false);
+            Assert.Single(server.Received.FindAll(r => r == "game/genius/hintsDeposit"));
+        }
+        finally { server.Stop(); }
+    }
+}
