@@ -12,7 +12,10 @@ public static class Program
 {
     public static int Main()
     {
+        GameServer server = StartServer();
         Scenes.Start();
+        // The first frames: the splash starts and loads "Main", whose objects then start.
+        Player.Step();
         Player.Step();
         string line;
         while (!Player.QuitRequested && (line = System.Console.ReadLine()) != null)
@@ -31,7 +34,20 @@ public static class Program
         }
         if (Player.QuitRequested) System.Console.WriteLine("the game quit");
         PlayerPrefs.Save();
+        server?.Stop();
         return 0;
+    }
+
+    /// <summary>
+    /// Starts the game-server stand-in on 127.0.0.1, its players kept beside the player's data, and
+    /// points the game at it through the setting GAME_SERVER_URL, unless that setting names a server.
+    /// </summary>
+    public static GameServer StartServer()
+    {
+        if (!string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER_URL"))) return null;
+        GameServer server = GameServer.Start(0, System.IO.Path.Combine(Application.persistentDataPath, "server-accounts.json"));
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", new Uri(server.Url).GetLeftPart(UriPartial.Authority));
+        return server;
     }
 
     /// <summary>Runs one command; false when it asks to quit.</summary>

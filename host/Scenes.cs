@@ -40,12 +40,7 @@ public static class Scenes
 
     private static void BuildMain()
     {
-        GameObject camera = Root("Main Camera");
-        camera.AddComponent<Camera>();
-        camera.SetActive(true);
-        GameObject events = Root("EventSystem");
-        events.AddComponent<EventSystem>();
-        events.SetActive(true);
+        MainScene.Build();
     }
 
     // A root is built inactive and activated once wired.

@@ -1,5 +1,6 @@
-// The device's display as text: the active objects under each root, indented, with what the
-// player sees of them (texts, buttons, toggles, images) and the IMGUI buttons drawn.
+// The device's display as text: the active objects under each root that show something, indented,
+// with what the player sees of them (texts, buttons, toggles, images not faded out) and the IMGUI
+// buttons drawn.
 using System.Linq;
 using System.Text;
 using UnityEngine;
@@ -10,24 +11,26 @@ public static class ScreenText
     public static string Print()
     {
         var text = new StringBuilder();
-        foreach (GameObject root in Player.Roots) Print(root.transform, 0, text);
+        foreach (GameObject root in Player.Roots) text.Append(Print(root.transform, 0));
         if (GUI.DrawnButtons.Count > 0) text.AppendLine("gui: " + string.Join(" ", GUI.DrawnButtons.Select(b => "[" + b + "]")));
         return text.ToString();
     }
 
-    private static void Print(Transform t, int depth, StringBuilder text)
+    // An object is printed when it or an object under it shows a text, image, button or toggle.
+    private static string Print(Transform t, int depth)
     {
         GameObject go = t.gameObject;
-        if (!go.activeInHierarchy) return;
-        text.Append(new string(' ', depth * 2)).Append(go.name);
+        if (!go.activeInHierarchy) return "";
+        var shown = new StringBuilder();
         foreach (Component c in go.GetComponents<Component>())
         {
-            if (c is Text label && label.enabled) text.Append(" \"").Append(label.text).Append('"');
-            else if (c is Button button) text.Append(button.interactable ? " [button]" : " [button, off]");
-            else if (c is Toggle toggle) text.Append(toggle.isOn ? " [toggle on]" : " [toggle off]");
-            else if (c is Image image && image.enabled) text.Append(" [image]");
+            if (c is Text label && label.enabled && label.color.a > 0f) shown.Append(" \"").Append(label.text).Append('"');
+            else if (c is Button button) shown.Append(button.interactable ? " [button]" : " [button, off]");
+            else if (c is Toggle toggle) shown.Append(toggle.isOn ? " [toggle on]" : " [toggle off]");
+            else if (c is Image image && image.enabled && image.color.a > 0f) shown.Append(" [image]");
         }
-        text.AppendLine();
-        foreach (Transform child in t) Print(child, depth + 1, text);
+        string children = string.Concat(t.Cast<Transform>().Select(child => Print(child, depth + 1)));
+        if (shown.Length == 0 && children.Length == 0) return "";
+        return new string(' ', depth * 2) + go.name + shown + System.Environment.NewLine + children;
     }
 }

@@ -18,7 +18,7 @@ public class BoardPreview : Singleton<BoardPreview>
     public Vector2[] GetUVsOfTile(string tile)
     {
         string letters = Singleton<MasterCommanderBase>.Instance.Localization.language.Chars;
-        int index = letters.IndexOf(tile, System.StringComparison.Ordinal);
+        int index = letters.IndexOf(tile.ToUpper(), System.StringComparison.Ordinal);
         if (index < 0)
         {
             return new Vector2[] { Vector2.zero, Vector2.zero, Vector2.zero, Vector2.zero };

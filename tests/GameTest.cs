@@ -11,10 +11,12 @@ public abstract class GameTest : IDisposable
 {
     protected readonly List<string> Errors = new List<string>();
     protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+    protected GameServer Server;
 
     protected GameTest()
     {
         System.Environment.SetEnvironmentVariable("GAME_DATA_PATH", DataPath);
+        System.Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
         Player.Reset();
         Application.logMessageReceivedThreaded += OnLog;
     }
@@ -24,8 +26,17 @@ public abstract class GameTest : IDisposable
         if (type == LogType.Exception || type == LogType.Error) Errors.Add(condition + "\n" + stackTrace);
     }
 
+    /// <summary>Starts the game-server stand-in and points the game at it, as the host does.</summary>
+    protected GameServer StartServer()
+    {
+        Server = GameServer.Start();
+        System.Environment.SetEnvironmentVariable("GAME_SERVER_URL", new Uri(Server.Url).GetLeftPart(UriPartial.Authority));
+        return Server;
+    }
+
     public void Dispose()
     {
+        Server?.Stop();
         Application.logMessageReceivedThreaded -= OnLog;
         Player.Reset();
     }

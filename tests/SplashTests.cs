@@ -7,6 +7,7 @@ public class SplashTests : GameTest
     [Fact]
     public void SplashShowsItsImagesThenLeavesMainWithItsRootKept()
     {
+        StartServer();
         Scenes.Start();
         Player.Step();
         GameObject splash = Splash.splash;
@@ -16,14 +17,14 @@ public class SplashTests : GameTest
 
         Player.Advance(0.5f);
         Assert.Equal(1f, view.logo1.color.a, 2);
-        Assert.Contains(Player.Roots, r => r.name == "Main Camera");
+        Assert.Contains(Player.Roots, r => r.name == "Managers");
         Assert.True(view.logo1.gameObject.activeSelf);
 
         Player.Advance(4.5f);
 
         Assert.True(splash == null, "the splash object is destroyed");
         Assert.Contains(Player.Roots, r => r.name == "Splash Canvas");
-        Assert.Contains(Player.Roots, r => r.name == "Main Camera");
+        Assert.Contains(Player.Roots, r => r.name == "Managers");
         Assert.Empty(Errors);
     }
 }

@@ -3,7 +3,9 @@
 // wallets, progress, used hints, events, solved-by counts, puzzles). The client properties and the
 // store catalogue come from properties.json and products.json beside the assembly; in their values the
 // token "{{date:N}}" is replaced when served by the local date N days from today as yyyy/MM/dd (the
-// campaign dates' format), so a seasonal campaign can always be running.
+// campaign dates' format), so a seasonal campaign can always be running. Given a state file, the
+// accounts are written to it after each answer and read back at start, as a server's database keeps
+// its players across the game's restarts.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -29,13 +31,13 @@ public sealed class GameServer
         public bool Payer;
         public int BrainSize;
         public long Stamps;
-        public readonly List<string> Inventory = new List<string>();
+        public List<string> Inventory = new List<string>();
         /// <summary>Balance by currency: 7 hints, 2 stars.</summary>
-        public readonly Dictionary<int, long> Wallet = new Dictionary<int, long> { { Hints, StartHints }, { Stars, 0 } };
+        public Dictionary<int, long> Wallet = new Dictionary<int, long> { { Hints, StartHints }, { Stars, 0 } };
         /// <summary>By language: the chapter and the level reached in each pack of it.</summary>
-        public readonly Dictionary<string, (int Chapter, List<int> Levels)> Progress = new Dictionary<string, (int, List<int>)>();
+        public Dictionary<string, (int Chapter, List<int> Levels)> Progress = new Dictionary<string, (int, List<int>)>();
         /// <summary>By "language/pack/levelInPack": the used-hints string the client sent.</summary>
-        public readonly Dictionary<string, JObject> UsedHints = new Dictionary<string, JObject>();
+        public Dictionary<string, JObject> UsedHints = new Dictionary<string, JObject>();
     }
 
     private class Fail : Exception
@@ -56,6 +58,7 @@ public sealed class GameServer
     private readonly Dictionary<string, JObject> puzzles = new Dictionary<string, JObject>();
     private readonly Random random = new Random();
     private long lastUserId = 1000;
+    private string stateFile;
 
     public string Url { get; private set; }
     public IReadOnlyDictionary<long, Account> Users { get { return users; } }
@@ -71,10 +74,22 @@ public sealed class GameServer
         productsText = File.ReadAllText(Path.Combine(folder, "products.json"));
     }
 
-    /// <summary>Starts listening on the port, or on a free one when it is 0.</summary>
-    public static GameServer Start(int port = 0)
+    /// <summary>Starts listening on the port, or on a free one when it is 0; keeps the accounts in the state file if one is given.</summary>
+    public static GameServer Start(int port = 0, string stateFile = null)
     {
-        GameServer server = new GameServer();
+        GameServer server = new GameServer { stateFile = stateFile };
+        if (stateFile != null && File.Exists(stateFile))
+        {
+            foreach (Account account in JsonConvert.DeserializeObject<List<Account>>(File.ReadAllText(stateFile), new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace }))
+            {
+                server.users[account.UserId] = account;
+                server.lastUserId = Math.Max(server.lastUserId, account.UserId);
+                if (account.DeviceId != null)
+                {
+                    server.devices[account.DeviceId] = account.UserId;
+                }
+            }
+        }
         for (int attempt = 0; ; attempt++)
         {
             int p = port != 0 ? port : FreePort();
@@ -143,6 +158,10 @@ public sealed class GameServer
             {
                 Received.Add(path.Substring(5));
                 answer = Answer(path.Substring(5), request, userId);
+                if (stateFile != null)
+                {
+                    File.WriteAllText(stateFile, JsonConvert.SerializeObject(users.Values));
+                }
             }
         }
         catch (Fail fail)
@@ -160,6 +179,7 @@ public sealed class GameServer
             status = 500;
             answer = new { message = e.Message };
         }
+        Console.Error.WriteLine("[server] " + context.Request.Url.AbsolutePath + " user " + (context.Request.Headers["X-User-Id"] ?? "-") + ": " + status + (status == 200 ? "" : " " + JObject.FromObject(answer)["message"]));
         try
         {
             byte[] bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(answer));
