@@ -118,9 +118,28 @@ public static class Program
         return words;
     }
 
-    /// <summary>An active object by name or by path from a root ("Root/Child/Name").</summary>
+    /// <summary>
+    /// An active object by name or by path from a root ("Root/Child/Name"); "NAME#N" is the N-th
+    /// active object of that name in screen order; "tile:X,Y" is the board's tile at column X, row Y
+    /// counted from the bottom left.
+    /// </summary>
     public static GameObject Find(string name)
     {
+        if (name.StartsWith("tile:"))
+        {
+            int[] xy = name.Substring(5).Split(',').Select(int.Parse).ToArray();
+            WB2TileController tile = UnityEngine.Object.FindObjectsOfType(typeof(WB2TileController)).Cast<WB2TileController>()
+                .FirstOrDefault(t => !t.tileData.isRemovedFromBoard && t.tileData.x == xy[0] && t.tileData.y == xy[1]);
+            return tile != null ? tile.gameObject : throw new ArgumentException("no tile at " + name.Substring(5));
+        }
+        int hash = name.LastIndexOf('#');
+        if (hash > 0 && int.TryParse(name.Substring(hash + 1), out int n))
+        {
+            string plain = name.Substring(0, hash);
+            GameObject nth = Player.Roots.SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject)
+                .Where(o => o.name == plain).Skip(n - 1).FirstOrDefault();
+            return nth ?? throw new ArgumentException("no active object " + name);
+        }
         GameObject go = GameObject.Find(name);
         if (go == null) throw new ArgumentException("no active object named '" + name + "'");
         return go;

@@ -44,7 +44,7 @@ public class HintsManager : MonoBehaviour
 
 	public void SaveHint(Level level, int wordIndex, int wordCount)
 	{
-		UserProperties.Instance.playerProgress.UseHintOnLevel (level.packId, level.levelId, wordIndex, wordIndex);
+		UserProperties.Instance.playerProgress.UseHintOnLevel (level.packId, level.levelId, wordIndex, wordCount);
 		
 		// Progress is saved straight after every change, so a hint is persisted even if the app
 		// closes next.
@@ -53,7 +53,7 @@ public class HintsManager : MonoBehaviour
 
     public void AddHintsForDiscoveredWord(Level level, int wordIndex, int wordLength, int wordCount)
     {
-        UserProperties.Instance.playerProgress.SetDiscoveredWordAsHinted(level.packId, level.levelId, wordIndex, wordLength, wordIndex);
+        UserProperties.Instance.playerProgress.SetDiscoveredWordAsHinted(level.packId, level.levelId, wordIndex, wordLength, wordCount);
 
         // Saved at once, the same way as SaveHint.
         UserProperties.Instance.Save();
@@ -61,7 +61,7 @@ public class HintsManager : MonoBehaviour
 	
 	public int HintBalance()
 	{
-        return 999999;
+        return UserProperties.Instance.playerProgress.hints;
 	}
 	
 	public void NotifyHintsGiven (int amount, float delay = 0)

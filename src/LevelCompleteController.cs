@@ -94,7 +94,7 @@ public class LevelCompleteController : MonoBehaviour
             StartCoroutine(AnimateInViewLevelComplete());
         }
 
-        if (levelCompleteType == ProgressManager.LevelCompleteType.None)
+        if (levelCompleteType == ProgressManager.LevelCompleteType.None || levelCompleteType == ProgressManager.LevelCompleteType.Level)
         {
             StartCoroutine(AnimateInViewLevelComplete());
         }

@@ -8,7 +8,7 @@ using PathologicalGames;
 /// Feeds TableView one RankCell per chapter plus a trailing footer row, and finds cells by their
 /// GameObject name to run progress animations.
 /// </summary>
-public class RankDataSource : MonoBehaviour, ITableViewDataSource
+public class RankDataSource : MonoBehaviour, ITableViewDataSource, IPackCompletedTarget
 {
     [SerializeField]
     private TableView tableView;
@@ -36,6 +36,7 @@ public class RankDataSource : MonoBehaviour, ITableViewDataSource
     /// until EnableTableView clears it.
     /// </summary>
     public bool reloadAfterAnimation;
+    private Pack openedPack;
 
     private void Start()
     {
@@ -152,6 +153,10 @@ public class RankDataSource : MonoBehaviour, ITableViewDataSource
 
     public void Recycle(TableViewCell cell)
     {
+        if (cell == listFooterCell)
+        {
+            return;
+        }
         RankCell rankCell = cell as RankCell;
         // Renamed so GameObject.Find no longer matches a pooled, off-screen cell.
         rankCell.name = "rankCell_Recycled";
@@ -183,6 +188,13 @@ public class RankDataSource : MonoBehaviour, ITableViewDataSource
         }
     }
 
+    /// <summary>The completed pack's icon flies to its chapter's row, as the campaign's flies to its counter.</summary>
+    public Transform GetTickTransform()
+    {
+        GameObject o = GameObject.Find("RankCell" + openedPack.chapterId);
+        return o != null ? o.transform : transform;
+    }
+
     public void AnimateChapterUnlock(int chapterIndex)
     {
         GameObject o = GameObject.Find("RankCell" + chapterIndex);
@@ -196,6 +208,8 @@ public class RankDataSource : MonoBehaviour, ITableViewDataSource
 
     public void OpenLevelList(Pack pack)
     {
+        openedPack = pack;
+        PackCompletedController.SetPackCompletedTarget(this);
         levelDataSource.Init(pack);
         var vc = levelDataSource.GetComponent<Syreza.WBViewController>();
         Singleton<NavigationManager>.Instance.Push(vc);

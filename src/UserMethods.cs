@@ -139,7 +139,10 @@ public class UserMethods : Methods
 
 	public static void UseHints(int count, int pack, int level, string language) 
 	{
-		// The callback is empty, so a failed withdrawal changes nothing locally.
+		// Debited locally straight away, as GiveHints credits; the callback is empty, so a failed
+		// withdrawal is not given back.
+		UserProperties.Instance.playerProgress.hints -= count;
+		UserProperties.Instance.Save ();
 		QueueExecutor.QueueRequest<GeniusResponse> (new HintWithdrawRequest () { hints = count, details = "hint", pack = pack, levelInPack = level, language = language }, delegate(GeniusResponse response, Error error) 
 		                                            {
 		} );

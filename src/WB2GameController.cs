@@ -73,7 +73,7 @@ public class WB2GameController : MonoBehaviour
     {
         if (data != null)
         {
-            forceInitLevel = !data.IsData( data );
+            forceInitLevel = !data.IsData( DataHolder.Instance.ActiveCampaign );
         }
 
         this.level = level;
@@ -642,7 +642,7 @@ public class WB2GameController : MonoBehaviour
 
         if (!completedAnimationRunningOrItsOver)
         {
-            viewController.Pop(true);
+            Singleton<NavigationManager>.Instance.Pop();
         }
     }
 

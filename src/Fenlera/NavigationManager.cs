@@ -43,12 +43,21 @@ namespace Fenlera {
             viewControllerStack.Add(viewController);
         }
 
-        /// <summary>Parameterless, as it is also called through Invoke("Pop", delay).</summary>
+        /// <summary>
+        /// Pops the top view; the one below is shown again unless a modal was popped, which left it
+        /// shown. Parameterless, as it is also called through Invoke("Pop", delay).
+        /// </summary>
         public void Pop()
         {
             if (viewControllerStack.Count > 1)
             {
-                PopToViewController(viewControllerStack[viewControllerStack.Count - 2]);
+                ViewController top = viewControllerStack[viewControllerStack.Count - 1];
+                viewControllerStack.RemoveAt(viewControllerStack.Count - 1);
+                InvokePopOnViewController(top);
+                if (!top.isModal)
+                {
+                    InvokePushOnViewController(viewControllerStack[viewControllerStack.Count - 1]);
+                }
             }
         }
 
@@ -61,31 +70,26 @@ namespace Fenlera {
         }
 
         /// <summary>
-        /// Removes every view above the given one, hiding those still shown (the top and any view
-        /// under a modal), then shows the given one again unless only modals covered it.
+        /// Removes the views between the given one and the modals on top, which stay until they pop
+        /// themselves (the level-complete overlay pops to the pack list under it, then pops itself);
+        /// the view that was shown is hidden and the given one shown again.
         /// </summary>
         public void PopToViewController(ViewController viewController)
         {
             int index = viewControllerStack.IndexOf(viewController);
-            if (index < 0)
+            int modals = viewControllerStack.Count;
+            while (modals - 1 > index && viewControllerStack[modals - 1].isModal)
+            {
+                modals--;
+            }
+            if (index < 0 || modals - 1 == index)
             {
                 return;
             }
-            bool shown = true;
-            for (int i = viewControllerStack.Count - 1; i > index; i--)
-            {
-                ViewController top = viewControllerStack[i];
-                viewControllerStack.RemoveAt(i);
-                if (shown)
-                {
-                    InvokePopOnViewController(top);
-                }
-                shown = shown && top.isModal;
-            }
-            if (!shown)
-            {
-                InvokePushOnViewController(viewController);
-            }
+            ViewController shown = viewControllerStack[modals - 1];
+            viewControllerStack.RemoveRange(index + 1, modals - 1 - index);
+            InvokePopOnViewController(shown);
+            InvokePushOnViewController(viewController);
         }
 
         public bool HasViewControllerInStack(ViewController viewController)

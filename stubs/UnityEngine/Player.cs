@@ -158,10 +158,12 @@ namespace UnityEngine
             if (b.enabled && !b.enabledCalled && b.gameObject.activeInHierarchy) Enable(b);
         }
 
+        // An enabled UI object is laid out, which tells it its rectangle's size.
         internal static void Enable(Behaviour b)
         {
             b.enabledCalled = true;
             SendMessage(b, "OnEnable");
+            SendMessage(b, "OnRectTransformDimensionsChange");
         }
 
         internal static void Disable(Behaviour b)
