@@ -23,7 +23,9 @@ public class SkipLevelController : MonoBehaviour {
 
     int maxWidth;
 
-    void Start()
+    // Awake, not Start: OnEnable hides the button until the settings name a cooldown, and a hidden
+    // object never starts, so the settings listener has to be registered before that.
+    void Awake()
     {
         RectTransform rectTransform = (RectTransform)this.transform;
         maxWidth = (int)rectTransform.GetRealSizeForRectTransform().x;

@@ -139,10 +139,7 @@ public class UserMethods : Methods
 
 	public static void UseHints(int count, int pack, int level, string language) 
 	{
-		// Debited locally straight away, as GiveHints credits; the callback is empty, so a failed
-		// withdrawal is not given back.
-		UserProperties.Instance.playerProgress.hints -= count;
-		UserProperties.Instance.Save ();
+		// The callback is empty, so a failed withdrawal changes nothing locally.
 		QueueExecutor.QueueRequest<GeniusResponse> (new HintWithdrawRequest () { hints = count, details = "hint", pack = pack, levelInPack = level, language = language }, delegate(GeniusResponse response, Error error) 
 		                                            {
 		} );

@@ -1,0 +1,183 @@
+using System.Linq;
+using System.Reflection;
+using Fenlera;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using State = ProgressManager.ProgressState;
+using Type = ProgressManager.LevelCompleteType;
+
+/// <summary>The main progression through the real scene: pack list, level list, levels, hints.</summary>
+public class ProgressionTests : GameTest
+{
+    private static ProgressManager Progress => DataHolder.Instance.GetMainData().GetProgressManager();
+    private static LevelManager Levels => DataHolder.Instance.GetMainData().GetLevelManager();
+    private static int Hints => UserProperties.Instance.playerProgress.hints;
+
+    private static void Do(string line, float wait = 1f)
+    {
+        Program.Run(line);
+        Player.Advance(wait);
+    }
+
+    private static bool Showing(Component view) => Singleton<NavigationManager>.Instance.IsActiveView(view.GetComponent<ViewController>());
+
+    private static float Alpha(int chapter) => GameObject.Find("RankCell" + chapter).GetComponent<CanvasGroup>().alpha;
+
+    private static bool Solved(int packCell) => Program.Find("Pack Cell(Clone)#" + packCell).GetComponentsInChildren<Image>().Single(i => i.name == "Solved Icon").enabled;
+
+    private static WB2TileController[] Tiles => Object.FindObjectsOfType(typeof(WB2TileController)).Cast<WB2TileController>().Where(t => !t.tileData.isRemovedFromBoard).ToArray();
+
+    private static string Swiped => GameObject.Find("Swiped Word").GetComponent<Text>().text;
+
+    private void Start()
+    {
+        if (Server == null) StartServer();
+        Scenes.Start();
+        Player.Advance(5f);
+    }
+
+    /// <summary>From the main menu into the pack list, a pack and one of its levels.</summary>
+    private static void OpenLevel(int packCell, int level)
+    {
+        Do("tap \"Play Button\"");
+        Do("tap \"Pack Cell(Clone)#" + packCell + "\"");
+        Do("tap LevelCell" + level, 2f);
+    }
+
+    /// <summary>Swipes the level's words as its solution does, the last swipe first.</summary>
+    private static void Solve(Level level)
+    {
+        for (int i = level.swipes.Length - 1; i >= 0; i--)
+        {
+            Do("swipe " + string.Join(" ", level.swipes[i].Split('-').Select(p => "tile:" + p)));
+        }
+    }
+
+    /// <summary>A new program on the same data: the saved properties are read again from disk.</summary>
+    private void Restart()
+    {
+        PlayerPrefs.Save();
+        Player.Reset();
+        typeof(UserPropertiesBase<UserProperties>).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        Start();
+    }
+
+    [Fact]
+    public void PlayerFinishesTheFirstPackAndKeepsProgressAndHintsAfterRestart()
+    {
+        Start();
+        Do("tap \"Play Button\"");
+        Assert.True(Showing(MainScene.PackList));
+        Assert.Equal(1f, Alpha(0));
+        Assert.True(Alpha(1) < 1f && Alpha(2) < 1f);
+        Assert.False(Solved(1));
+
+        Do("tap \"Pack Cell(Clone)#1\"");
+        Assert.True(Showing(MainScene.LevelList));
+        Do("tap LevelCell0", 2f);
+        Assert.True(Showing(MainScene.Game));
+        Assert.Equal("bear", MainScene.Game.GetCurrentLevel().words[0]);
+
+        Do("swipe tile:0,1 tile:1,1 tile:0,0 tile:1,0");
+        Assert.True(Showing(MainScene.LevelComplete));
+        Player.Advance(6f);
+        Assert.True(Showing(MainScene.Game));
+        Assert.Equal(1, MainScene.Game.GetCurrentLevel().levelId);
+
+        Do("tap \"Hint Button\"");
+        Assert.Equal(GameServer.StartHints - 1, Hints);
+        Solve(MainScene.Game.GetCurrentLevel());
+        Player.Advance(6f);
+        Assert.Equal(2, MainScene.Game.GetCurrentLevel().levelId);
+        Solve(MainScene.Game.GetCurrentLevel());
+        Player.Advance(10f);
+        Assert.True(Showing(MainScene.PackList));
+        Assert.True(Solved(1));
+        Assert.False(Solved(2));
+        Assert.Empty(Errors);
+
+        Restart();
+        Assert.Equal(State.Completed, Progress.GetStateForPack(Levels.GetPack(0)));
+        Assert.Equal(0, Progress.CurrentLevelInPack(Levels.GetPack(1)));
+        Assert.Equal(GameServer.StartHints - 1, Hints);
+        Do("tap \"Play Button\"");
+        Assert.True(Solved(1));
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void BoardTakesOnlyNeighboursClearsAWrongWordAndDropsTilesAfterARightOne()
+    {
+        Start();
+        Progress.CurrentRank = 1;
+        OpenLevel(3, 0);
+        Level level = MainScene.Game.GetCurrentLevel();
+        Assert.Equal(new[] { "rain", "cloud" }, level.words);
+
+        // l at 0,0; u at 2,2 is not next to it and is skipped; o at 1,0 is.
+        Program.Run("swipe tile:0,0 tile:2,2 tile:1,0");
+        Assert.Equal("LO", Swiped);
+        Player.Advance(1f);
+        Assert.Equal(9, Tiles.Length);
+        Assert.DoesNotContain(Tiles, t => t.Selected);
+
+        Do("swipe tile:2,1 tile:2,0 tile:1,1 tile:0,1");
+        string At(int x, int y) => Tiles.Single(t => t.tileData.x == x && t.tileData.y == y).tileData.letter;
+        Assert.Equal(5, Tiles.Length);
+        Assert.Equal(new[] { "c", "l", "d", "o", "u" }, new[] { At(0, 1), At(0, 0), At(1, 1), At(1, 0), At(2, 0) });
+        Assert.DoesNotContain(Tiles, t => t.tileData.y == 2);
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void CompletingLevelsReportsLevelNonePackAndChapterAndUnlocksTheNextChapter()
+    {
+        Start();
+        Type Complete(int pack, int level) => Progress.DidCompleteLevel(Levels.GetLevelInPack(pack, level), 0, 1);
+
+        Assert.Equal(Type.Level, Complete(0, 0));
+        Assert.Equal(Type.None, Complete(0, 0));
+        Assert.Equal(Type.Level, Complete(0, 1));
+        Assert.Equal(Type.Pack, Complete(0, 2));
+        Assert.Equal(State.Completed, Progress.GetStateForPack(Levels.GetPack(0)));
+        Assert.Equal(Type.Level, Complete(1, 0));
+        Assert.Equal(Type.Level, Complete(1, 1));
+        Assert.Equal(State.Locked, Progress.GetStateForPack(Levels.GetPack(2)));
+        Assert.Equal(Type.Chapter, Complete(1, 2));
+
+        Assert.Equal(1, Progress.CurrentRank);
+        Assert.Equal(State.Completed, Progress.GetStateForPack(Levels.GetPack(1)));
+        Assert.Equal(State.Unlocked, Progress.GetStateForPack(Levels.GetPack(2)));
+        Assert.Equal(State.Locked, Progress.GetStateForPack(Levels.GetPack(4)));
+        Do("tap \"Play Button\"");
+        Assert.Equal(1f, Alpha(1));
+        Assert.True(Alpha(2) < 1f);
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void HintRevealsALetterSpendsOneSavesAndReportsItAndOpensTheStoreWhenNoneAreLeft()
+    {
+        Start();
+        OpenLevel(1, 0);
+        Server.Received.Clear();
+        int shown() => MainScene.Game.GetComponentsInChildren<WB2AnswerTileController>().Count(t => t.text.gameObject.activeSelf);
+        Assert.Equal(0, shown());
+
+        Do("tap \"Hint Button\"");
+        Assert.Equal(1, shown());
+        Assert.Equal(GameServer.StartHints - 1, Hints);
+        var saved = new TorroVel.FilePersistence(Application.persistentDataPath + "/userproperties/", System.Text.Encoding.UTF8.GetBytes(Application.bundleIdentifier));
+        Assert.Equal(GameServer.StartHints - 1, saved.Get<PlayerProgress>("PlayerProgress", null).hints);
+        Assert.Contains("game/genius/hintsWithdraw", Server.Received);
+
+        UserProperties.Instance.playerProgress.hints = 0;
+        Server.Received.Clear();
+        Do("tap \"Hint Button\"");
+        Assert.True(Showing(MainScene.StoreListView));
+        Assert.Equal(1, shown());
+        Assert.DoesNotContain("game/genius/hintsWithdraw", Server.Received);
+        Assert.Empty(Errors);
+    }
+}
