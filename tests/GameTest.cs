@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -32,6 +33,26 @@ public abstract class GameTest : IDisposable
         Server = GameServer.Start();
         System.Environment.SetEnvironmentVariable("GAME_SERVER_URL", new Uri(Server.Url).GetLeftPart(UriPartial.Authority));
         return Server;
+    }
+
+    /// <summary>
+    /// Starts the program as the host does, and runs its first five seconds; the saved properties
+    /// are read from this test's data folder, as by a new program.
+    /// </summary>
+    protected void StartGame()
+    {
+        typeof(Fenlera.UserPropertiesBase<UserProperties>).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        if (Server == null) StartServer();
+        Scenes.Start();
+        Player.Advance(5f);
+    }
+
+    /// <summary>Quits and starts the program again on the same data and server.</summary>
+    protected void RestartGame()
+    {
+        PlayerPrefs.Save();
+        Player.Reset();
+        StartGame();
     }
 
     public void Dispose()

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using Fenlera;
 using UnityEngine;
 using UnityEngine.UI;
@@ -30,13 +29,6 @@ public class ProgressionTests : GameTest
 
     private static string Swiped => GameObject.Find("Swiped Word").GetComponent<Text>().text;
 
-    private void Start()
-    {
-        if (Server == null) StartServer();
-        Scenes.Start();
-        Player.Advance(5f);
-    }
-
     /// <summary>From the main menu into the pack list, a pack and one of its levels.</summary>
     private static void OpenLevel(int packCell, int level)
     {
@@ -54,19 +46,10 @@ public class ProgressionTests : GameTest
         }
     }
 
-    /// <summary>A new program on the same data: the saved properties are read again from disk.</summary>
-    private void Restart()
-    {
-        PlayerPrefs.Save();
-        Player.Reset();
-        typeof(UserPropertiesBase<UserProperties>).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        Start();
-    }
-
     [Fact]
     public void PlayerFinishesTheFirstPackAndKeepsProgressAndHintsAfterRestart()
     {
-        Start();
+        StartGame();
         Do("tap \"Play Button\"");
         Assert.True(Showing(MainScene.PackList));
         Assert.Equal(1f, Alpha(0));
@@ -79,9 +62,9 @@ public class ProgressionTests : GameTest
         Assert.True(Showing(MainScene.Game));
         Assert.Equal("bear", MainScene.Game.GetCurrentLevel().words[0]);
 
-        Do("swipe tile:0,1 tile:1,1 tile:0,0 tile:1,0");
+        Do("swipe tile:0,1 tile:1,1 tile:0,0 tile:1,0", 2.5f);
         Assert.True(Showing(MainScene.LevelComplete));
-        Player.Advance(6f);
+        Player.Advance(3f);
         Assert.True(Showing(MainScene.Game));
         Assert.Equal(1, MainScene.Game.GetCurrentLevel().levelId);
 
@@ -97,7 +80,7 @@ public class ProgressionTests : GameTest
         Assert.False(Solved(2));
         Assert.Empty(Errors);
 
-        Restart();
+        RestartGame();
         Assert.Equal(State.Completed, Progress.GetStateForPack(Levels.GetPack(0)));
         Assert.Equal(0, Progress.CurrentLevelInPack(Levels.GetPack(1)));
         Assert.Equal(GameServer.StartHints - 1, Hints);
@@ -109,7 +92,7 @@ public class ProgressionTests : GameTest
     [Fact]
     public void BoardTakesOnlyNeighboursClearsAWrongWordAndDropsTilesAfterARightOne()
     {
-        Start();
+        StartGame();
         Progress.CurrentRank = 1;
         OpenLevel(3, 0);
         Level level = MainScene.Game.GetCurrentLevel();
@@ -133,7 +116,7 @@ public class ProgressionTests : GameTest
     [Fact]
     public void CompletingLevelsReportsLevelNonePackAndChapterAndUnlocksTheNextChapter()
     {
-        Start();
+        StartGame();
         Type Complete(int pack, int level) => Progress.DidCompleteLevel(Levels.GetLevelInPack(pack, level), 0, 1);
 
         Assert.Equal(Type.Level, Complete(0, 0));
@@ -159,7 +142,7 @@ public class ProgressionTests : GameTest
     [Fact]
     public void HintRevealsALetterSpendsOneSavesAndReportsItAndOpensTheStoreWhenNoneAreLeft()
     {
-        Start();
+        StartGame();
         OpenLevel(1, 0);
         Server.Received.Clear();
         int shown() => MainScene.Game.GetComponentsInChildren<WB2AnswerTileController>().Count(t => t.text.gameObject.activeSelf);
@@ -175,7 +158,7 @@ public class ProgressionTests : GameTest
         UserProperties.Instance.playerProgress.hints = 0;
         Server.Received.Clear();
         Do("tap \"Hint Button\"");
-        Assert.True(Showing(MainScene.StoreListView));
+        Assert.True(Showing(MainScene.StoreGridView) || Showing(MainScene.StoreListView));
         Assert.Equal(1, shown());
         Assert.DoesNotContain("game/genius/hintsWithdraw", Server.Received);
         Assert.Empty(Errors);

@@ -10,8 +10,7 @@ public class StartupTests : GameTest
     public void NewPlayerReachesMainMenuSignedInAndIsSignedInAgainAfterRestart()
     {
         GameServer server = StartServer();
-        Scenes.Start();
-        Player.Advance(5f);
+        StartGame();
 
         Assert.True(Singleton<NavigationManager>.Instance.IsActiveView(MainScene.MainMenu.GetComponent<ViewController>()));
         Assert.True(MainScene.MainMenu.gameObject.activeInHierarchy);
@@ -22,11 +21,8 @@ public class StartupTests : GameTest
         }
         Assert.Empty(Errors);
 
-        PlayerPrefs.Save();
-        Player.Reset();
         server.Received.Clear();
-        Scenes.Start();
-        Player.Advance(5f);
+        RestartGame();
 
         Assert.Equal(userId, Assert.Single(server.Users.Keys));
         Assert.Contains("user/login", server.Received);
