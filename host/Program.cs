@@ -121,10 +121,16 @@ public static class Program
     /// <summary>
     /// An active object by name or by path from a root ("Root/Child/Name"); "NAME#N" is the N-th
     /// active object of that name in screen order; "tile:X,Y" is the board's tile at column X, row Y
-    /// counted from the bottom left.
+    /// counted from the bottom left; "@X,Y" is the object under the screen point X,Y (pixels from
+    /// the bottom left).
     /// </summary>
     public static GameObject Find(string name)
     {
+        if (name.StartsWith("@"))
+        {
+            float[] point = name.Substring(1).Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+            return EventSystem.ObjectAt(new Vector2(point[0], point[1])) ?? throw new ArgumentException("nothing at " + name.Substring(1));
+        }
         if (name.StartsWith("tile:"))
         {
             int[] xy = name.Substring(5).Split(',').Select(int.Parse).ToArray();

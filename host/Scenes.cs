@@ -2,7 +2,6 @@
 // the scene holds and wires the references its inspector would hold, then activates the root so
 // that Awake and OnEnable run on a wired scene, as a scene load does.
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static class Scenes
@@ -22,39 +21,24 @@ public static class Scenes
 
     private static void BuildSplash()
     {
-        GameObject canvas = Root("Splash Canvas");
+        GameObject canvas = SceneKit.Root("Splash Canvas");
         canvas.AddComponent<Canvas>();
-        GameObject splashObject = Child(canvas, "Splash");
+        GameObject splashObject = SceneKit.Child(canvas, "Splash");
         Splash splash = splashObject.AddComponent<Splash>();
-        splash.bg = Child(splashObject, "Background").AddComponent<Image>();
-        splash.logo1 = Child(splashObject, "Logo").AddComponent<Image>();
+        splash.bg = SceneKit.Child(splashObject, "Background").AddComponent<Image>();
+        splash.logo1 = SceneKit.Child(splashObject, "Logo").AddComponent<Image>();
         splash.logo1.color = new Color(1f, 1f, 1f, 0f);
-        splash.peachBG = Child(splashObject, "Peach Background").AddComponent<Image>();
+        splash.peachBG = SceneKit.Child(splashObject, "Peach Background").AddComponent<Image>();
         splash.peachBG.transform.localScale = Vector3.zero;
-        splash.logo2 = Child(splashObject, "Game Logo").AddComponent<Image>();
+        splash.logo2 = SceneKit.Child(splashObject, "Game Logo").AddComponent<Image>();
         splash.logo2.transform.localScale = Vector3.zero;
         splash.logo2.transform.eulerAngles = new Vector3(0f, 0f, 90f);
-        Child(splashObject, "Loader").AddComponent<Loader>();
+        SceneKit.Child(splashObject, "Loader").AddComponent<Loader>();
         canvas.SetActive(true);
     }
 
     private static void BuildMain()
     {
         MainScene.Build();
-    }
-
-    // A root is built inactive and activated once wired.
-    internal static GameObject Root(string name)
-    {
-        var go = new GameObject(name);
-        go.SetActive(false);
-        return go;
-    }
-
-    internal static GameObject Child(GameObject parent, string name)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        return go;
     }
 }

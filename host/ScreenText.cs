@@ -1,6 +1,6 @@
 // The device's display as text: the active objects under each root that show something, indented,
 // with what the player sees of them (texts, buttons, toggles, images not faded out, a board tile's
-// place counted from the bottom left) and the IMGUI buttons drawn.
+// place counted from the bottom left) and the IMGUI labels and buttons drawn.
 using System.Linq;
 using System.Text;
 using UnityEngine;
@@ -12,7 +12,10 @@ public static class ScreenText
     {
         var text = new StringBuilder();
         foreach (GameObject root in Player.Roots) text.Append(Print(root.transform, 0));
-        if (GUI.DrawnButtons.Count > 0) text.AppendLine("gui: " + string.Join(" ", GUI.DrawnButtons.Select(b => "[" + b + "]")));
+        if (GUI.DrawnButtons.Count + GUI.DrawnLabels.Count > 0)
+        {
+            text.AppendLine("gui: " + string.Join(" ", GUI.DrawnLabels.Select(l => "\"" + l + "\"").Concat(GUI.DrawnButtons.Select(b => "[" + b + "]"))));
+        }
         return text.ToString();
     }
 

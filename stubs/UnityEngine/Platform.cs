@@ -234,7 +234,7 @@ namespace UnityEngine
     /// <summary>The device's touch screen and keys; the host presses them.</summary>
     public static class Input
     {
-        private static bool mouseHeld, mouseDown, mouseUp;
+        private static bool mouseHeld, mouseUp;
         private static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 
         public static Vector3 mousePosition { get; private set; }
@@ -244,8 +244,6 @@ namespace UnityEngine
         public static int touchCount { get { return mouseHeld ? 1 : 0; } }
 
         public static bool GetMouseButton(int button) { return button == 0 && mouseHeld; }
-
-        public static bool GetMouseButtonDown(int button) { return button == 0 && mouseDown; }
 
         public static bool GetMouseButtonUp(int button) { return button == 0 && mouseUp; }
 
@@ -257,14 +255,13 @@ namespace UnityEngine
         public static void SetMouse(Vector3 position, bool held)
         {
             mousePosition = position;
-            if (held && !mouseHeld) mouseDown = true;
             if (!held && mouseHeld) mouseUp = true;
             mouseHeld = held;
         }
 
         public static void PressKey(KeyCode key) { keysDown.Add(key); }
 
-        internal static void EndFrame() { mouseDown = mouseUp = false; keysDown.Clear(); }
+        internal static void EndFrame() { mouseUp = false; keysDown.Clear(); }
 
         internal static void Reset() { EndFrame(); mouseHeld = false; mousePosition = Vector3.zero; }
     }
