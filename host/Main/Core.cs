@@ -66,7 +66,8 @@ public static partial class MainScene
         }
         mainMenuStore.oldStore = StoreListView;
         mainMenuStore.newStore = StoreGridView;
-        Inspector.Set(Notifier, "storeViewController", StoreListView);
+        // The starter offers open the store that has cards for them (free and discounted pack prefabs).
+        Inspector.Set(Notifier, "storeViewController", StoreGridView);
         Inspector.Set(Ads, "gameController", Game);
         Inspector.Set(Ads, "spinnerViewController", SpinnerView);
         Inspector.Set(Ads, "removeAdsInterstitialViewController", RemoveAdsView);
@@ -232,6 +233,9 @@ public static partial class MainScene
         Inspector.Set(campaignPlayButton, "subtitle", campaignSubtitle);
         Inspector.Set(campaignPlayButton, "titleTopTransform", top.transform);
         Inspector.Set(campaignPlayButton, "titleCenterTransform", center.transform);
+        // The button's look follows the campaign it is set to (SetCampaign forces it on these).
+        Inspector.Set(playCampaign.AddComponent<CampaignImageModifier>(), "uiKey", "main_menu_campaign_button");
+        Inspector.Set(campaignTitle.gameObject.AddComponent<CampaignTextModifier>(), "uiKey", "main_menu_campaign_button");
         campaign.SetActive(false);
 
         GameObject buttons = SceneKit.Child(menu, "Buttons");

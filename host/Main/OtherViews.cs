@@ -242,12 +242,13 @@ public static partial class MainScene
         otherViewObjects.Add(view);
         WBViewController controller = view.AddComponent<WBViewController>();
         controller.showBackButton = true;
+        // The one activator serves both directions: a view pushed over it scales its sections out
+        // and fades the collectable, and the pop back scales and fades them in again.
         CampaignPushActivator pushActivator = view.AddComponent<CampaignPushActivator>();
-        view.AddComponent<Fenlera.CustomActivator>();
         Campaign = view.AddComponent<CampaignView>();
 
         GameObject title = SceneKit.Child(view, "Campaign Title");
-        SceneKit.Child(title, "Campaign Name").AddComponent<WBText>();
+        OtherViewsKit.Set(SceneKit.Child(title, "Campaign Name").AddComponent<WBText>().gameObject.AddComponent<CampaignTextModifier>(), "uiKey", "campaign_title");
         title.SetActive(false);
         OtherViewsKit.Set(Campaign, "campaignTitle", title);
 
@@ -300,6 +301,8 @@ public static partial class MainScene
         particle.AddComponent<CampaignParticle>();
         OtherViewsKit.Set(particle.AddComponent<CampaignImageModifier>(), "uiKey", "campaign_particle");
         OtherViewsKit.Set(particles.AddComponent<CampaignParticles>(), "particlePrefab", particle);
+        // Shown only for a campaign whose data enables its particles.
+        OtherViewsKit.Set(particles.AddComponent<CampaignComponentEnabledModifier>(), "uiKey", "campaign_particles");
 
         OtherViewsKit.Set(pushActivator, "transforms", new Transform[] { header.transform, grid.transform, play.transform });
         OtherViewsKit.Set(pushActivator, "imagesToFade", new Image[] { collectable });

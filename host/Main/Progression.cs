@@ -229,8 +229,7 @@ public static partial class MainScene
             Set(packCompleted, "header", Txt<WBText>(packDone, "Pack Solved Text"));
             Set(packCompleted, "tickSprite", new Sprite { name = "Tick" });
             Set(packCompleted, "packBackgroundSprite", new Sprite { name = "Pack Background" });
-            Set(packCompleted, "campaignCollectableHelper", packDone.AddComponent<CampaignCollectableHelper>());
-            Set(packCompleted, "campaignCollectableParticleSystem", SceneKit.Child(packDone, "Collectable Particles").AddComponent<ParticleSystem>());
+            // campaignCollectableHelper and its particles are the campaign view's (OtherViews.cs), whose counter they update.
 
             LevelComplete.levelCompleteText = cheer;
             LevelComplete.brainTextController = brainText;

@@ -3,9 +3,11 @@
 // wallets, progress, used hints, events, solved-by counts, puzzles). The client properties and the
 // store catalogue come from properties.json and products.json beside the assembly; in their values the
 // token "{{date:N}}" is replaced when served by the local date N days from today as yyyy/MM/dd (the
-// campaign dates' format), so a seasonal campaign can always be running. Given a state file, the
-// accounts are written to it after each answer and read back at start, as a server's database keeps
-// its players across the game's restarts.
+// campaign dates' format), so a seasonal campaign can always be running; the setting
+// GAME_SERVER_PROPERTIES names another properties file to serve instead (e.g. other campaign dates).
+// Given a state file, the accounts are written to it after each answer and read back at start, as a
+// server's database keeps its players across the game's restarts. The setting GAME_SERVER_START_STARS
+// gives each new account that many stars, as if that many installs had come from its share link.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -58,6 +60,7 @@ public sealed class GameServer
     private readonly Dictionary<string, JObject> puzzles = new Dictionary<string, JObject>();
     private readonly Random random = new Random();
     private long lastUserId = 1000;
+    private readonly long startStars = long.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_START_STARS"), out long stars) ? stars : 0;
     private string stateFile;
 
     public string Url { get; private set; }
@@ -70,7 +73,8 @@ public sealed class GameServer
     private GameServer()
     {
         string folder = Path.GetDirectoryName(typeof(GameServer).Assembly.Location);
-        propertiesText = File.ReadAllText(Path.Combine(folder, "properties.json"));
+        string properties = Environment.GetEnvironmentVariable("GAME_SERVER_PROPERTIES");
+        propertiesText = File.ReadAllText(string.IsNullOrEmpty(properties) ? Path.Combine(folder, "properties.json") : properties);
         productsText = File.ReadAllText(Path.Combine(folder, "products.json"));
     }
 
@@ -207,6 +211,7 @@ public sealed class GameServer
                 return SessionUser(users[known]);
             case "user/autoRegister":
                 Account account = new Account { UserId = ++lastUserId, DeviceId = (string)request["user"]?["deviceId"] };
+                account.Wallet[Stars] = startStars;
                 users[account.UserId] = account;
                 if (account.DeviceId != null)
                 {
@@ -356,13 +361,21 @@ public sealed class GameServer
         switch (int.Parse((string)request["currency"] ?? "0", CultureInfo.InvariantCulture))
         {
             case Money:
+                // The client sends the store's signed data and signature, Base64-wrapped; they are checked as the store's receipt.
+                JObject signed = JObject.Parse(Encoding.UTF8.GetString(Convert.FromBase64String((string)request["receipt"] ?? "")));
+                JObject payload = new JObject { ["json"] = signed["SKPaymentTransactionReceiptSignedData"], ["signature"] = signed["SKPaymentTransactionReceiptSignature"] };
+                IPurchaseReceipt[] receipts;
                 try
                 {
-                    new CrossPlatformValidator(GooglePlayTangle.Data(), AppleTangle.Data(), null).Validate((string)request["receipt"]);
+                    receipts = new CrossPlatformValidator(GooglePlayTangle.Data(), AppleTangle.Data(), null).Validate(new JObject { ["Payload"] = payload.ToString(Formatting.None) }.ToString());
                 }
                 catch (IAPSecurityException e)
                 {
                     throw new Fail(402, "receipt not valid: " + e.Message);
+                }
+                if (!receipts.Any(r => r.productID == (string)product["foreignId"] || r.productID == (string)product["name"]))
+                {
+                    throw new Fail(402, "receipt not valid: it is for another product");
                 }
                 Pay(user, walletCurrency, -amount, null);
                 user.Payer = true;

@@ -1,9 +1,13 @@
 // Stand-in for the engine's in-app billing (UnityEngine.Purchasing): a store that answers unpaid.
 // Purchases fail unless a test itself turns paying on with StandardPurchasingModule.PayForTests.
+// The store knows the products of its own price catalogue, prices.json beside it (by store product id).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using StubServices;
@@ -50,7 +54,7 @@ namespace UnityEngine.Purchasing
     public class StandardPurchasingModule
     {
         private static readonly StandardPurchasingModule instance = new StandardPurchasingModule();
-        internal static bool paying;
+        internal static bool paying, signing;
 
         /// <summary>Store prices by product id (e.g. 0.99m); only tests fill it, cleared by Player.Reset.</summary>
         public static readonly Dictionary<string, decimal> PricesForTests = new Dictionary<string, decimal>();
@@ -62,8 +66,8 @@ namespace UnityEngine.Purchasing
 
         public static StandardPurchasingModule Instance() { return instance; }
 
-        /// <summary>Only tests call this: while on, purchases succeed with a receipt nobody signed. Player.Reset turns it off.</summary>
-        public static void PayForTests(bool pay) { paying = pay; }
+        /// <summary>Only tests call this: while on, purchases succeed, with a receipt the store signs unless signReceipts is false. Player.Reset turns it off.</summary>
+        public static void PayForTests(bool pay, bool signReceipts = true) { paying = pay; signing = signReceipts; }
     }
 
     public class ConfigurationBuilder
@@ -105,7 +109,8 @@ namespace UnityEngine.Purchasing
     {
         public ProductDefinition definition { get; }
         public ProductMetadata metadata { get; }
-        public bool availableToPurchase { get { return true; } }
+        /// <summary>Only what the store sells (a product it has a price for) can be bought.</summary>
+        public bool availableToPurchase { get { return metadata.localizedPrice > 0m; } }
         public string receipt { get; }
         public string transactionID { get; }
 
@@ -139,7 +144,7 @@ namespace UnityEngine.Purchasing
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             var products = builder.products.Select(p => new Product(new ProductDefinition(p.id),
-                new ProductMetadata(StandardPurchasingModule.PricesForTests.TryGetValue(p.id, out decimal price) ? price : (decimal?)null))).ToList();
+                new ProductMetadata(StandardPurchasingModule.PricesForTests.TryGetValue(p.id, out decimal price) || Store.catalogue.TryGetValue(p.id, out price) ? price : (decimal?)null))).ToList();
             Deferred.Run(2, () =>
             {
                 if (products.Count == 0)
@@ -161,6 +166,11 @@ namespace UnityEngine.Purchasing
     internal class Store : IStoreController, IExtensionProvider, IAppleExtensions
     {
         internal static readonly List<Product> pending = new List<Product>();
+        /// <summary>The store's prices by store product id, from prices.json.</summary>
+        internal static readonly Dictionary<string, decimal> catalogue = JObject.Parse(File.ReadAllText(Path.Combine(
+            Path.GetDirectoryName(typeof(Store).Assembly.Location), "UnityEngine.Purchasing", "prices.json"))).Properties().ToDictionary(p => p.Name, p => (decimal)p.Value);
+        /// <summary>The key the store signs receipts with; the receipt check (Security.cs) knows it.</summary>
+        private static readonly byte[] signingKey = RandomNumberGenerator.GetBytes(32);
         private readonly IStoreListener listener;
         private bool purchasing;
 
@@ -181,7 +191,7 @@ namespace UnityEngine.Purchasing
                 return;
             }
             purchasing = true;
-            bool pay = StandardPurchasingModule.paying;
+            bool pay = StandardPurchasingModule.paying, sign = StandardPurchasingModule.signing;
             Deferred.Run(1, () =>
             {
                 purchasing = false;
@@ -193,12 +203,18 @@ namespace UnityEngine.Purchasing
                 }
                 string id = "test." + Guid.NewGuid().ToString("N");
                 var inner = new JObject { ["productId"] = known.definition.id, ["transactionId"] = id, ["purchaseTime"] = DateTime.UtcNow.ToString("o") };
-                var payload = new JObject { ["json"] = inner.ToString(Formatting.None), ["signature"] = "" };
+                string json = inner.ToString(Formatting.None);
+                var payload = new JObject { ["json"] = json, ["signature"] = sign ? Sign(json) : "" };
                 var receipt = new JObject { ["Store"] = "TestStore", ["TransactionID"] = id, ["Payload"] = payload.ToString(Formatting.None) };
                 var paid = new Product(known.definition, known.metadata, receipt.ToString(Formatting.None), id);
                 Debug.Log("Billing: test purchase of " + known.definition.id + ", transaction " + id);
                 if (listener.ProcessPurchase(new PurchaseEventArgs(paid)) == PurchaseProcessingResult.Pending) pending.Add(paid);
             });
+        }
+
+        internal static string Sign(string json)
+        {
+            return Convert.ToBase64String(HMACSHA256.HashData(signingKey, Encoding.UTF8.GetBytes(json)));
         }
 
         public void ConfirmPendingPurchase(Product product)

@@ -1,6 +1,8 @@
-// Stand-in for the billing receipt checks (UnityEngine.Purchasing.Security): no store keys exist here,
-// so every receipt is refused.
+// Stand-in for the billing receipt checks (UnityEngine.Purchasing.Security): a receipt passes when the
+// stand-in store (Purchasing.cs) signed it, as a test's paid purchase is; every other receipt is refused.
 using System;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace UnityEngine.Purchasing.Security
 {
@@ -43,6 +45,13 @@ namespace UnityEngine.Purchasing.Security
         public string transactionID { get; }
         public int purchaseState { get; }
         public string purchaseToken { get; }
+
+        internal GooglePlayReceipt(string productID, DateTime purchaseDate, string transactionID)
+        {
+            this.productID = productID;
+            this.purchaseDate = purchaseDate;
+            this.transactionID = purchaseToken = transactionID;
+        }
     }
 
     public class CrossPlatformValidator
@@ -51,7 +60,22 @@ namespace UnityEngine.Purchasing.Security
 
         public IPurchaseReceipt[] Validate(string receipt)
         {
-            throw new IAPSecurityException("Receipt refused: no store signing keys here to validate it");
+            JObject payload;
+            try
+            {
+                payload = JObject.Parse((string)JObject.Parse(receipt)["Payload"]);
+            }
+            catch (Exception e) when (e is JsonException || e is ArgumentException || e is InvalidCastException)
+            {
+                throw new IAPSecurityException("Receipt refused: not a store receipt");
+            }
+            string json = (string)payload["json"];
+            if (json == null || (string)payload["signature"] != Store.Sign(json))
+            {
+                throw new IAPSecurityException("Receipt refused: the store did not sign it");
+            }
+            JObject data = JObject.Parse(json);
+            return new IPurchaseReceipt[] { new GooglePlayReceipt((string)data["productId"], (DateTime)data["purchaseTime"], (string)data["transactionId"]) };
         }
     }
 }
