@@ -81,9 +81,14 @@ public static class Program
                 Player.Step();
                 break;
             case "call":
-                Call(Find(arg), words[2], words.Skip(3).ToArray());
+            {
+                Type type = StaticType(arg);
+                object result = type != null ? Call(type, null, arg.Substring(arg.LastIndexOf('.') + 1), words.Skip(2).ToArray())
+                    : Call(Find(arg), words[2], words.Skip(3).ToArray());
+                if (result != null) System.Console.WriteLine("= " + Newtonsoft.Json.JsonConvert.SerializeObject(result));
                 Player.Step();
                 break;
+            }
             case "back":
                 Input.PressKey(KeyCode.Escape);
                 Player.Step();
@@ -96,9 +101,11 @@ public static class Program
                 Player.Step();
                 break;
             case "quit":
+                // The app leaves the screen first, as a device pauses an app that is closed.
+                Player.Pause(true);
                 return false;
             default:
-                System.Console.WriteLine("commands: wait S | screen | tap NAME | swipe NAME NAME... | call NAME Component.Method [ARGS] | back | gui | press LABEL | quit");
+                System.Console.WriteLine("commands: wait S | screen | tap NAME | swipe NAME NAME... | call NAME Component.Method [ARGS] | call Class.Method [ARGS] | back | gui | press LABEL | quit");
                 break;
         }
         return true;
@@ -151,15 +158,55 @@ public static class Program
         return go;
     }
 
-    private static void Call(GameObject go, string componentAndMethod, string[] args)
+    /// <summary>
+    /// Calls a public method of a component, "Component.Method", or of what the component's public
+    /// properties lead to, "Component.Property.Method"; left-out optional arguments take their
+    /// defaults. Returns what the method returns.
+    /// </summary>
+    private static object Call(GameObject go, string componentAndMethod, string[] args)
     {
         string[] parts = componentAndMethod.Split('.');
-        Component component = go.GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == parts[0])
+        object target = go.GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == parts[0])
             ?? throw new ArgumentException(go.name + " has no " + parts[0]);
-        MethodInfo method = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
-            .FirstOrDefault(m => m.Name == parts[1] && m.GetParameters().Length == args.Length)
-            ?? throw new ArgumentException(parts[0] + " has no public " + parts[1] + " taking " + args.Length + " arguments");
-        object[] values = method.GetParameters().Select((p, i) => Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
-        method.Invoke(component, values);
+        foreach (string property in parts.Skip(1).Take(parts.Length - 2))
+        {
+            target = target.GetType().GetProperty(property, BindingFlags.Instance | BindingFlags.Public)?.GetValue(target)
+                ?? throw new ArgumentException(target.GetType().Name + " has no public " + property);
+        }
+        return Call(target.GetType(), target, parts[parts.Length - 1], args);
+    }
+
+    /// <summary>The class named by "Class.Method", for a static method; null when there is none.</summary>
+    private static Type StaticType(string name)
+    {
+        int dot = name.LastIndexOf('.');
+        if (dot <= 0) return null;
+        string typeName = name.Substring(0, dot);
+        return AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null);
+    }
+
+    /// <summary>
+    /// Calls the public method on the target (null: a static method); an array or list argument is
+    /// written with commas between its values ("CAT,DOG").
+    /// </summary>
+    private static object Call(Type type, object target, string name, string[] args)
+    {
+        MethodInfo method = type.GetMethods((target == null ? BindingFlags.Static : BindingFlags.Instance) | BindingFlags.Public)
+            .FirstOrDefault(m => m.Name == name && m.GetParameters().Length >= args.Length && m.GetParameters().Count(p => !p.IsOptional) <= args.Length)
+            ?? throw new ArgumentException(type.Name + " has no public " + name + " taking " + args.Length + " arguments");
+        object[] values = method.GetParameters().Select((p, i) => i < args.Length ? Value(args[i], p.ParameterType) : p.DefaultValue).ToArray();
+        return method.Invoke(target, values);
+    }
+
+    private static object Value(string text, Type type)
+    {
+        Type element = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
+        if (element == null) return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+        var list = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
+        foreach (string item in text.Split(',')) list.Add(Convert.ChangeType(item, element, CultureInfo.InvariantCulture));
+        if (!type.IsArray) return list;
+        Array array = Array.CreateInstance(element, list.Count);
+        list.CopyTo(array, 0);
+        return array;
     }
 }

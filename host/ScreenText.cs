@@ -1,6 +1,6 @@
 // The device's display as text: the active objects under each root that show something, indented,
 // with what the player sees of them (texts, buttons, toggles, images not faded out, a board tile's
-// place counted from the bottom left) and the IMGUI labels and buttons drawn.
+// place counted from the bottom left, the hint meter's steps left) and the IMGUI labels and buttons drawn.
 using System.Linq;
 using System.Text;
 using UnityEngine;
@@ -32,6 +32,7 @@ public static class ScreenText
             else if (c is Toggle toggle) shown.Append(toggle.isOn ? " [toggle on]" : " [toggle off]");
             else if (c is Image image && image.enabled && image.color.a > 0f) shown.Append(" [image]");
             else if (c is CanvasGroup group && group.alpha < 1f) shown.Append(" [faded]");
+            else if (c is HintometerController meter) shown.Append(" [" + meter.AmountLeftToReward() + " to a hint]");
             else if (c is WB2TileController tile) shown.Append(tile.onBoard ? " at " + tile.tileData.x + "," + tile.tileData.y : " [found]");
         }
         string children = string.Concat(t.Cast<Transform>().Select(child => Print(child, depth + 1)));

@@ -167,12 +167,12 @@ public class AdManager : Singleton<AdManager>
             Debug.Log($"AdManager: Will not attempt interstitial load. IsEnabled {isEnabled} .. Disabled because is payer: {disabledIfPayer}");
             return;
         }
-        this.isLoadingInterstitial = true;
         if (IronSource.Agent.isInterstitialReady())
         {
             Debug.LogWarning("AdManager: Tried to load interstitial, but there is already one loaded! Will not attempt to load interstitial.");
             return;
         }
+        this.isLoadingInterstitial = true;
         Debug.Log("AdManager:  LoadInsterstital");
         StartCoroutine(LoadInterstitialDelayed(delay));
     }
@@ -283,7 +283,7 @@ public class AdManager : Singleton<AdManager>
     public void RewardedVideoAdClosedEvent()
     {
         Debug.Log("IronSource: (RewardedVideoAdClosedEvent) RewardedVideo ad view is about to be closed.");
-        OnCompleteCallBack(AdResult.Finished);
+        OnCompleteCallBack(AdResult.Skipped);
     }
 
     public void RewardedVideoAvailabilityChangedEvent(bool available)
@@ -305,6 +305,7 @@ public class AdManager : Singleton<AdManager>
     public void RewardedVideoAdRewardedEvent(IronSourcePlacement placement)
     {
         Debug.Log("IronSource: (RewardedVideoAdRewardedEvent) the user completed the video and should be rewarded.");
+        OnCompleteCallBack(AdResult.Finished);
     }
 
     public void RewardedVideoShowFailEvent(IronSourceError error)
@@ -382,7 +383,7 @@ public class AdManager : Singleton<AdManager>
 
     public bool CanShowAd()
     {
-        return false;
+        return isRewardedVideoAvailable && (VideoAdCap < 0 || GetAdsWatchedToday() < VideoAdCap);
     }
 
     public void ShowAd(Action<AdResult> OnComplete)
@@ -403,7 +404,10 @@ public class AdManager : Singleton<AdManager>
     {
         if (OnComplete != null)
         {
-            OnComplete(result);
+            // One result per ad: the close that follows a reward reports nothing more.
+            Action<AdResult> callback = OnComplete;
+            OnComplete = null;
+            callback(result);
         }
     }
 
@@ -453,11 +457,15 @@ public class AdManager : Singleton<AdManager>
 
     void ShowRemoveAdsInterstitial()
     {
+        PlayerPrefs.SetInt(KEY_INTERSTITAL_WATCHED_COUNT, 0);
+        WBNavigationManager.Instance.Push(removeAdsInterstitialViewController);
     }
 
+    // After AdsBetweenRemoveAdsInterstitial interstitials have been watched (0 = never).
     bool ShouldShowRemoveAdsInterstitial()
     {
-        return false;
+        int between = interstitialsConfig.AdsBetweenRemoveAdsInterstitial;
+        return between > 0 && PlayerPrefs.GetInt(KEY_INTERSTITAL_WATCHED_COUNT, 0) >= between;
     }
 
     public void RegisterAdWatched()

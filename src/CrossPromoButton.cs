@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The main menu's button for another game: pressing it marks that game as pressed (so it is not
+/// The main menu's button for another game, with its title: pressing it marks that game as pressed (so it is not
 /// offered again), opens the game or its store page, and offers the next game.
 /// </summary>
 public class CrossPromoButton : MonoBehaviour
@@ -13,6 +13,8 @@ public class CrossPromoButton : MonoBehaviour
     public void Init(CrossPromoItem item)
     {
         this.item = item;
+        Text title = GetComponentInChildren<Text>();
+        if (title != null) title.text = item.GetTitle();
         Button button = GetComponent<Button>();
         button.onClick.RemoveAllListeners();
         button.onClick.AddListener(OnPressed);

@@ -42,6 +42,10 @@ public class MessageChoiceAlertView : WBTAlertView
                     content.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, 660);
                 }
             }
+
+            if (messageChoiceData.isDismissable.HasValue) {
+                isDismissable = messageChoiceData.isDismissable.Value;
+            }
         }
     }
 

@@ -215,7 +215,7 @@ public class Spinner : MonoBehaviour
 			} 
 			else
 			{
-				StartSpin (mouseOffset.y < 0, mouseOffset.x);
+				StartSpin (mouseOffset.y < 0, mouseOffset.y);
 			}
 		}
 	}
@@ -389,7 +389,7 @@ public class Spinner : MonoBehaviour
 
 	private void CreateSlice(int position, SpinnerItem[] spinnerItems)
 	{
-		GameObject slicePrefab;
+		GameObject slicePrefab = slicePrefab8x;
 		switch (spinnerItems.Length)
 		{
 			case 5:
@@ -406,7 +406,7 @@ public class Spinner : MonoBehaviour
 				break;
 		}
 
-		var go = Instantiate(slicePrefab8x, Vector3.zero, Quaternion.identity);
+		var go = Instantiate(slicePrefab, Vector3.zero, Quaternion.identity);
 		var sliceController = go.GetComponent<SliceController>();
 		sliceController.Init(position, spinnerItems.Length, spinnerItems[position].text, spinnerItems[position].type);
 

@@ -576,7 +576,7 @@ public class WB2GameController : MonoBehaviour
         Dictionary<string, object> eventParams = new Dictionary<string, object>();
         eventParams.Add("Duration", duration);
         eventParams.Add("hints_used", hintsUsed);
-        SherlockTracking.TrackLevelEnd(level, true, null);
+        SherlockTracking.TrackLevelEnd(level, completeType == ProgressManager.LevelCompleteType.Pack || completeType == ProgressManager.LevelCompleteType.Chapter, eventParams);
 
         float delay = foundReward ? 0.3f : 1.75f;
         StartCoroutine(DisplayLevelCompletedView(completeType, delay));

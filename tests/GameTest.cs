@@ -19,6 +19,7 @@ public abstract class GameTest : IDisposable
         System.Environment.SetEnvironmentVariable("GAME_DATA_PATH", DataPath);
         System.Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
         Player.Reset();
+        ForgetUserProperties();
         Application.logMessageReceivedThreaded += OnLog;
     }
 
@@ -41,10 +42,16 @@ public abstract class GameTest : IDisposable
     /// </summary>
     protected void StartGame()
     {
-        typeof(Fenlera.UserPropertiesBase<UserProperties>).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        ForgetUserProperties();
         if (Server == null) StartServer();
         Scenes.Start();
         Player.Advance(5f);
+    }
+
+    // The saved properties are kept in a static, as in one run of the program; a new program reads them again.
+    private static void ForgetUserProperties()
+    {
+        typeof(Fenlera.UserPropertiesBase<UserProperties>).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 
     /// <summary>Quits and starts the program again on the same data and server.</summary>

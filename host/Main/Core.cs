@@ -60,6 +60,7 @@ public static partial class MainScene
         Navigation.packList = PackList;
         Navigation.levelList = LevelList;
         Inspector.Set(MainMenu, "rankDataSource", PackList);
+        BuildCorePlayerStats(PackList.gameObject);
         if (Campaign != null)
         {
             campaignPlayButton.campaignViewController = Campaign.GetComponent<WBViewController>();
@@ -161,6 +162,23 @@ public static partial class MainScene
         gradient.gameObject.SetActive(false);
         Inspector.Set(background, "mainMenuCampaignGradientBackground", gradient);
         return background;
+    }
+
+    /// <summary>
+    /// The pack list's stats over the chapters: brain size and total progress, refreshed after each
+    /// state the server sends, and the ribbon of the rank last completed (its AnimateIn is a
+    /// scene-bound call).
+    /// </summary>
+    private static void BuildCorePlayerStats(GameObject packList)
+    {
+        GameObject stats = SceneKit.Child(packList, "Player Stats");
+        SceneKit.Child(stats, "Brain").AddComponent<Text>().gameObject.AddComponent<BrainSizeController>();
+        SceneKit.Wire(SceneKit.Child(stats, "Progress Pie").AddComponent<ProgressPieChart>());
+        RibbonController ribbon = SceneKit.Child(stats, "Rank Ribbon").AddComponent<RibbonController>();
+        ribbon.rankText = SceneKit.Child(ribbon.gameObject, "Rank Text").AddComponent<Text>();
+        ribbon.completedText = SceneKit.Label(ribbon.gameObject, "Completed Text", "rank_completed");
+        ribbon.target = (RectTransform)SceneKit.Child(stats, "Ribbon Target").transform;
+        ribbon.target.localPosition = new Vector3(0f, -120f, 0f);
     }
 
     /// <summary>The header: back button, logo or level title, settings button (shown per view by the navigation).</summary>

@@ -65,6 +65,7 @@ public static partial class MainScene
         LinkCore();
         LinkProgression();
         LinkOtherViews();
+        BuildDeveloperTools();
         Canvas.AddComponent<HideViewsAfterStart>().views = views;
         Managers.SetActive(true);
         Canvas.SetActive(true);
@@ -84,6 +85,7 @@ public static partial class MainScene
     static partial void LinkCore();
     static partial void LinkProgression();
     static partial void LinkOtherViews();
+    static partial void BuildDeveloperTools();
 }
 
 /// <summary>

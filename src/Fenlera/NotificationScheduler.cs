@@ -17,7 +17,9 @@ namespace Fenlera {
             public const int Soft = 0;
             public const int Hint = 1;
             public const int DailySpin = 2;
-            public const int HintReward = 3;
+            // The hint notification invites the player to collect a free hint: its day is the one
+            // on which Notifier's hint reward is given, and it is scheduled with the hint texts.
+            public const int HintReward = Hint;
         }
 
         public bool HasEnabledNotifications

@@ -40,6 +40,13 @@ namespace Syreza
 			openURLs[os] = url;
 		}
 
+		/// <summary>The title in English, the language every item has.</summary>
+		public string GetTitle()
+		{
+			string title;
+			return titles.TryGetValue("en", out title) ? title : null;
+		}
+
 		public global::CrossPromoManager.Game GetGameIdentifier()
 		{
 			return game;

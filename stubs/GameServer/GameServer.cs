@@ -8,6 +8,8 @@
 // Given a state file, the accounts are written to it after each answer and read back at start, as a
 // server's database keeps its players across the game's restarts. The setting GAME_SERVER_START_STARS
 // gives each new account that many stars, as if that many installs had come from its share link.
+// Each event line received is written to the log.
+// ClockAhead sets the server's clock ahead of the machine's, as when days pass between sessions.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -69,6 +71,8 @@ public sealed class GameServer
     public List<string> Received { get; } = new List<string>();
     /// <summary>The event lines received ("ts,eventId,screen,element,value"), in order.</summary>
     public List<string> Events { get; } = new List<string>();
+    /// <summary>How far the server's clock (the serverTime it answers) runs ahead of this machine's.</summary>
+    public TimeSpan ClockAhead;
 
     private GameServer()
     {
@@ -242,7 +246,11 @@ public sealed class GameServer
                 JToken events = request["events"];
                 if (events != null && events.Type != JTokenType.Null)
                 {
-                    Events.AddRange((events as JArray ?? new JArray(events)).Select(e => (string)e));
+                    foreach (string line in (events as JArray ?? new JArray(events)).Select(e => (string)e))
+                    {
+                        Events.Add(line);
+                        Console.Error.WriteLine("[server] event " + line);
+                    }
                 }
                 return Genius();
             case "game/genius/levelSolvedBy":
@@ -430,13 +438,13 @@ public sealed class GameServer
         return new { userId = account.UserId, session = account.Session, deviceId = account.DeviceId, inventory = account.Inventory.Select(n => new { name = n }), payer = account.Payer, applications = new int[0] };
     }
 
-    private static JObject Genius(params JProperty[] extra)
+    private JObject Genius(params JProperty[] extra)
     {
         return new JObject(new JProperty("status", "ok"), new JProperty("serverTime", Now()), extra);
     }
 
-    private static long Now()
+    private long Now()
     {
-        return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+        return DateTimeOffset.UtcNow.Add(ClockAhead).ToUnixTimeMilliseconds();
     }
 }

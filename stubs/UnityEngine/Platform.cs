@@ -167,7 +167,9 @@ namespace UnityEngine
     /// <summary>
     /// Loads assets from the Resources folder beside the program: a ScriptableObject from JSON (its type
     /// in "m_Script", its public and [SerializeField] fields, nested assets inline), a TextAsset from
-    /// .xml/.txt/.bytes. A sprite that has no file is a blank placeholder.
+    /// .xml/.txt/.bytes. A sprite that has no file is a blank placeholder. The setting GAME_ENVIRONMENT
+    /// (e.g. Development) stands for a build made for that environment: an asset NAME.Development is
+    /// loaded in place of NAME where it exists (the Environment asset).
     /// </summary>
     public static class Resources
     {
@@ -180,7 +182,9 @@ namespace UnityEngine
         public static Object Load(string path, Type type)
         {
             string folder = Path.Combine(AppContext.BaseDirectory, "Resources");
-            string file = extensions.Select(e => Path.Combine(folder, path + e)).FirstOrDefault(File.Exists);
+            string variant = System.Environment.GetEnvironmentVariable("GAME_ENVIRONMENT");
+            string file = (string.IsNullOrEmpty(variant) ? new string[0] : extensions.Select(e => Path.Combine(folder, path + "." + variant + e)))
+                .Concat(extensions.Select(e => Path.Combine(folder, path + e))).FirstOrDefault(File.Exists);
             if (file == null) return type == typeof(Sprite) ? new Sprite { name = Path.GetFileName(path) } : null;
             if (file.EndsWith(".json") && !typeof(TextAsset).IsAssignableFrom(type))
             {

@@ -1,5 +1,5 @@
 // Stand-in for the engine player's loop (UnityEngine): the scene's objects, their messages (Awake,
-// OnEnable, Start, Update, LateUpdate, OnGUI, OnDisable, OnDestroy), coroutines, Invoke, destroy at
+// OnEnable, Start, Update, LateUpdate, OnGUI, OnDisable, OnDestroy, OnApplicationPause), coroutines, Invoke, destroy at
 // the end of the frame, Instantiate and scene loading. The host and the tests drive it.
 using System;
 using System.Collections;
@@ -95,6 +95,12 @@ namespace UnityEngine
             foreach (Object o in destroyQueue.ToArray()) DestroyNow(o);
             destroyQueue.Clear();
             LoadPendingScene();
+        }
+
+        /// <summary>The app goes to the background (true) or comes back (false): OnApplicationPause to the active objects.</summary>
+        public static void Pause(bool paused)
+        {
+            foreach (Behaviour b in ActiveBehaviours()) if (b.awoken && !b.destroyed) SendMessage(b, "OnApplicationPause", paused);
         }
 
         private static bool Live(Behaviour b) { return b.enabled && b.started && !b.destroyed && b.gameObject.activeInHierarchy; }

@@ -1,0 +1,23 @@
+// Scene "Main", the developer tools: the console overlay (ConsoleWB2, which adds its log window),
+// the development-only SOLVE button (DeveloperGameConsole, which removes itself unless the
+// Environment asset says Development), the staging marker and the attribution SDK's object it reads.
+using com.adjust.sdk;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class MainScene
+{
+    static partial void BuildDeveloperTools()
+    {
+        SceneKit.Child(Managers, "Adjust").AddComponent<Adjust>();
+        GameObject tools = SceneKit.Child(Managers, "Developer Console");
+        tools.AddComponent<ConsoleWB2>();
+        DeveloperGameConsole solve = tools.AddComponent<DeveloperGameConsole>();
+        typeof(DeveloperGameConsole).GetField("gameController", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(solve, Game);
+
+        StagingIndicatorController staging = SceneKit.Child(Canvas, "Staging Indicator").AddComponent<StagingIndicatorController>();
+        Image marker = SceneKit.Child(staging.gameObject, "Staging Marker").AddComponent<Image>();
+        marker.enabled = false;
+        typeof(StagingIndicatorController).GetField("indicatorImage", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(staging, marker);
+    }
+}
