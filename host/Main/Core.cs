@@ -54,12 +54,12 @@ public static partial class MainScene
         }
         HeaderTitle.logo = HeaderTitle.logo ?? headerLogo;
         HeaderTitle.levelTitle = HeaderTitle.levelTitle ?? headerLevelTitle;
-        Inspector.Set(MainMenu, "headerTitleActivator", HeaderTitle);
+        SceneKit.Set(MainMenu, "headerTitleActivator", HeaderTitle);
 
         Navigation.gameController = Game;
         Navigation.packList = PackList;
         Navigation.levelList = LevelList;
-        Inspector.Set(MainMenu, "rankDataSource", PackList);
+        SceneKit.Set(MainMenu, "rankDataSource", PackList);
         BuildCorePlayerStats(PackList.gameObject);
         if (Campaign != null)
         {
@@ -68,12 +68,12 @@ public static partial class MainScene
         mainMenuStore.oldStore = StoreListView;
         mainMenuStore.newStore = StoreGridView;
         // The starter offers open the store that has cards for them (free and discounted pack prefabs).
-        Inspector.Set(Notifier, "storeViewController", StoreGridView);
-        Inspector.Set(Ads, "gameController", Game);
-        Inspector.Set(Ads, "spinnerViewController", SpinnerView);
-        Inspector.Set(Ads, "removeAdsInterstitialViewController", RemoveAdsView);
-        Inspector.Set(Rewards, "spinnerViewController", SpinnerView);
-        Inspector.Set(Rewards, "spinnerButtonController", SpinnerButton);
+        SceneKit.Set(Notifier, "storeViewController", StoreGridView);
+        SceneKit.Set(Ads, "gameController", Game);
+        SceneKit.Set(Ads, "spinnerViewController", SpinnerView);
+        SceneKit.Set(Ads, "removeAdsInterstitialViewController", RemoveAdsView);
+        SceneKit.Set(Rewards, "spinnerViewController", SpinnerView);
+        SceneKit.Set(Rewards, "spinnerButtonController", SpinnerButton);
     }
 
     private static void BuildCoreManagers()
@@ -99,8 +99,8 @@ public static partial class MainScene
                 container.mainMenuHillGradient = container.mainMenuHillGradient ?? new Sprite { name = "Hill Gradient" };
             }
         }
-        Inspector.Set(Data, "mainData", main);
-        Inspector.Set(Data, "campaigns", christmas != null ? new[] { christmas } : new DataContainer[0]);
+        SceneKit.Set(Data, "mainData", main);
+        SceneKit.Set(Data, "campaigns", christmas != null ? new[] { christmas } : new DataContainer[0]);
 
         // The sounds are all AudioSources on the manager's own object.
         AudioManager audio = SceneKit.Child(Managers, "AudioManager").AddComponent<AudioManager>();
@@ -119,7 +119,7 @@ public static partial class MainScene
         {
             icons.Add(new CategoryIcon { category = category, sprite = new Sprite { name = category + " icon" }, color = Color.white });
         }
-        Inspector.Set(SceneKit.Child(Managers, "IconsManager").AddComponent<IconsManager>(), "categoryIconsV1", icons.ToArray());
+        SceneKit.Set(SceneKit.Child(Managers, "IconsManager").AddComponent<IconsManager>(), "categoryIconsV1", icons.ToArray());
 
         SceneKit.Child(Managers, "AlertViewManagerNew").AddComponent<AlertViewManagerNew>();
         Notifier = BuildCoreNotifier(SceneKit.Child(Managers, "Notifier"));
@@ -135,14 +135,14 @@ public static partial class MainScene
         GameObject freeSpin = SceneKit.Prefab("Free Spin");
         freeSpin.AddComponent<Image>();
         freeSpin.AddComponent<FreeSpinReward>();
-        Inspector.Set(HiddenRewards, "lightningPrefab", lightning);
-        Inspector.Set(HiddenRewards, "freeSpinPrefab", freeSpin);
+        SceneKit.Set(HiddenRewards, "lightningPrefab", lightning);
+        SceneKit.Set(HiddenRewards, "freeSpinPrefab", freeSpin);
 
         IAPWaitingindicator waiting = SceneKit.Child(Managers, "IAPWaitingindicator").AddComponent<IAPWaitingindicator>();
         Image bar = SceneKit.Child(waiting.gameObject, "Waiting Bar").AddComponent<Image>();
         bar.transform.localPosition = new Vector3(0f, -15f, 0f);
-        Inspector.Set(waiting, "bar", bar);
-        Inspector.Set(waiting, "text", SceneKit.Child(bar.gameObject, "Waiting Text").AddComponent<Text>());
+        SceneKit.Set(waiting, "bar", bar);
+        SceneKit.Set(waiting, "text", SceneKit.Child(bar.gameObject, "Waiting Text").AddComponent<Text>());
         SceneKit.Child(Managers, "EventSystem").AddComponent<EventSystem>();
         GameObject camera = SceneKit.Child(Managers, "Main Camera");
         camera.tag = "MainCamera";
@@ -154,13 +154,13 @@ public static partial class MainScene
         BackgroundLayerController background = SceneKit.Child(Canvas, "Background").AddComponent<BackgroundLayerController>();
         background.mainMenuFadeDuration = 0.3f;
         background.campaignFadeDuration = 0.3f;
-        Inspector.Set(background, "mainMenuBackground", SceneKit.Child(background.gameObject, "Main Menu Background").AddComponent<Image>());
+        SceneKit.Set(background, "mainMenuBackground", SceneKit.Child(background.gameObject, "Main Menu Background").AddComponent<Image>());
         Image campaign = SceneKit.Child(background.gameObject, "Campaign Background").AddComponent<Image>();
         campaign.gameObject.SetActive(false);
-        Inspector.Set(background, "campaignBackground", campaign);
+        SceneKit.Set(background, "campaignBackground", campaign);
         Image gradient = SceneKit.Child(background.gameObject, "Campaign Gradient").AddComponent<Image>();
         gradient.gameObject.SetActive(false);
-        Inspector.Set(background, "mainMenuCampaignGradientBackground", gradient);
+        SceneKit.Set(background, "mainMenuCampaignGradientBackground", gradient);
         return background;
     }
 
@@ -209,8 +209,8 @@ public static partial class MainScene
         GameObject go = SceneKit.Child(Canvas, "Modal Background");
         Image blur = SceneKit.Child(go, "Blur").AddComponent<Image>();
         blur.gameObject.SetActive(false);
-        Inspector.Set(go.AddComponent<FullScreenBlur>(), "blurImage", blur);
-        Inspector.Set(go.AddComponent<FullScreenAnimatedBlur>(), "blurImage", blur);
+        SceneKit.Set(go.AddComponent<FullScreenBlur>(), "blurImage", blur);
+        SceneKit.Set(go.AddComponent<FullScreenAnimatedBlur>(), "blurImage", blur);
         return go.AddComponent<ModalBackgroundController>();
     }
 
@@ -220,16 +220,16 @@ public static partial class MainScene
         view.showSettingsButton = true;
         menu.AddComponent<LeftToRightActivator>();
         MainMenuViewController controller = menu.AddComponent<MainMenuViewController>();
-        Inspector.Set(controller, "backgroundLayerController", Background);
+        SceneKit.Set(controller, "backgroundLayerController", Background);
 
         GameObject hints = SceneKit.Child(menu, "Hints");
-        Inspector.Set(controller, "iapHintTargetTransform", SceneKit.Child(hints, "Hint Icon").AddComponent<Image>().transform);
+        SceneKit.Set(controller, "iapHintTargetTransform", SceneKit.Child(hints, "Hint Icon").AddComponent<Image>().transform);
         HintAmountController amount = hints.AddComponent<HintAmountController>();
         WBText amountText = SceneKit.Child(hints, "Hint Amount").AddComponent<WBText>();
         amountText.key = "";
-        Inspector.Set(amount, "hintText", amountText);
-        Inspector.Set(controller, "hintAmountController", amount);
-        Inspector.Set(controller, "hintButtonPs", SceneKit.Child(hints, "Hint Particles").AddComponent<ParticleSystem>());
+        SceneKit.Set(amount, "hintText", amountText);
+        SceneKit.Set(controller, "hintAmountController", amount);
+        SceneKit.Set(controller, "hintButtonPs", SceneKit.Child(hints, "Hint Particles").AddComponent<ParticleSystem>());
 
         GameObject stats = SceneKit.Child(menu, "Stats");
         SceneKit.Wire(SceneKit.Child(stats, "Rank").AddComponent<StatsRankController>());
@@ -237,8 +237,8 @@ public static partial class MainScene
         SceneKit.Wire(SceneKit.Child(stats, "Progress").AddComponent<StatsProgressionController>());
 
         GameObject campaign = SceneKit.Child(menu, "Campaign");
-        Inspector.Set(controller, "campaignLayout", campaign);
-        Inspector.Set(controller, "campaignForegroundHill", SceneKit.Child(campaign, "Foreground Hill").AddComponent<Image>());
+        SceneKit.Set(controller, "campaignLayout", campaign);
+        SceneKit.Set(controller, "campaignForegroundHill", SceneKit.Child(campaign, "Foreground Hill").AddComponent<Image>());
         GameObject playCampaign = SceneKit.Child(campaign, "Campaign Play Button");
         playCampaign.AddComponent<Image>();
         campaignPlayButton = playCampaign.AddComponent<CampaignPlayButton>();
@@ -247,19 +247,19 @@ public static partial class MainScene
         GameObject center = SceneKit.Child(playCampaign, "Title Center");
         WBText campaignTitle = SceneKit.Label(center, "Title", "campaign");
         WBText campaignSubtitle = SceneKit.Label(playCampaign, "Subtitle", "");
-        Inspector.Set(campaignPlayButton, "title", campaignTitle);
-        Inspector.Set(campaignPlayButton, "subtitle", campaignSubtitle);
-        Inspector.Set(campaignPlayButton, "titleTopTransform", top.transform);
-        Inspector.Set(campaignPlayButton, "titleCenterTransform", center.transform);
+        SceneKit.Set(campaignPlayButton, "title", campaignTitle);
+        SceneKit.Set(campaignPlayButton, "subtitle", campaignSubtitle);
+        SceneKit.Set(campaignPlayButton, "titleTopTransform", top.transform);
+        SceneKit.Set(campaignPlayButton, "titleCenterTransform", center.transform);
         // The button's look follows the campaign it is set to (SetCampaign forces it on these).
-        Inspector.Set(playCampaign.AddComponent<CampaignImageModifier>(), "uiKey", "main_menu_campaign_button");
-        Inspector.Set(campaignTitle.gameObject.AddComponent<CampaignTextModifier>(), "uiKey", "main_menu_campaign_button");
+        SceneKit.Set(playCampaign.AddComponent<CampaignImageModifier>(), "uiKey", "main_menu_campaign_button");
+        SceneKit.Set(campaignTitle.gameObject.AddComponent<CampaignTextModifier>(), "uiKey", "main_menu_campaign_button");
         campaign.SetActive(false);
 
         GameObject buttons = SceneKit.Child(menu, "Buttons");
         VerticalLayoutGroup layout = buttons.AddComponent<VerticalLayoutGroup>();
         layout.spacing = 15f;
-        Inspector.Set(controller, "buttonLayout", layout);
+        SceneKit.Set(controller, "buttonLayout", layout);
         SceneKit.Label(SceneKit.Button(buttons, "Play Button", controller.OpenMainProgression).gameObject, "Label", "play");
         Button store = SceneKit.Button(buttons, "Store Button", () => mainMenuStore.OpenStore());
         mainMenuStore = store.gameObject.AddComponent<StoreABTest>();
@@ -273,7 +273,7 @@ public static partial class MainScene
         crossPromo.gameObject.AddComponent<CrossPromoButton>();
         SceneKit.Child(crossPromo.gameObject, "Label").AddComponent<Text>();
         crossPromo.gameObject.SetActive(false);
-        Inspector.Set(controller, "crossPromoButton", crossPromo.gameObject);
+        SceneKit.Set(controller, "crossPromoButton", crossPromo.gameObject);
 
         GameObject wordBrain = SceneKit.Child(buttons, "Sister Game Promo");
         WordBrainXPromoButton sisterPromo = wordBrain.AddComponent<WordBrainXPromoButton>();
@@ -324,46 +324,46 @@ public static partial class MainScene
     private static Notifier BuildCoreNotifier(GameObject go)
     {
         Notifier notifier = go.AddComponent<Notifier>();
-        Inspector.Set(notifier, "rebrandInfoPrefab", CoreAlert("Rebrand Alert", "rebrand_title", "rebrand_body", "ok", null));
-        Inspector.Set(notifier, "rateUsAlertPrefab", CoreRateUsAlert());
-        Inspector.Set(notifier, "enableNotificationsAlertPrefab", CoreAlert("Enable Notifications Alert", "notifications",
+        SceneKit.Set(notifier, "rebrandInfoPrefab", CoreAlert("Rebrand Alert", "rebrand_title", "rebrand_body", "ok", null));
+        SceneKit.Set(notifier, "rateUsAlertPrefab", CoreRateUsAlert());
+        SceneKit.Set(notifier, "enableNotificationsAlertPrefab", CoreAlert("Enable Notifications Alert", "notifications",
             "enable_notifications_body", "daily_spinner_notifications_yes_button", "daily_spinner_notifications_later_button"));
         WBTAlertView forceUpgrade = CoreAlert("Force Upgrade Alert", "force_upgrade_title", "force_upgrade_message_android", "force_upgrade_button", null);
         forceUpgrade.isDismissable = false;
         forceUpgrade.gameObject.AddComponent<ForceUpgradeController>().text = System.Array.Find(forceUpgrade.GetComponentsInChildren<WBText>(true), t => t.name == "Body");
-        Inspector.Set(notifier, "forceUpdateAlertPrefab", forceUpgrade);
-        Inspector.Set(notifier, "adButtonInfoPrefab", CoreAlert("Ad Button Alert", "free_hints", "ad_button_info_body", "ok", null));
-        Inspector.Set(notifier, "dailySpinnerInfoPrefab", CoreAlert("Daily Spinner Alert", "daily_spinner_intro_title", "daily_spinner_intro_body", "ok", null));
-        Inspector.Set(notifier, "freePackIntroPrefab", CoreAlert("Free Pack Alert", "free_hints", "free_pack_intro_body", "store", "daily_spinner_notifications_later_button"));
-        Inspector.Set(notifier, "discountedPackIntroPrefab", CoreAlert("Discounted Pack Alert", "discounted_pack_intro_title", "discounted_pack_intro_body", "store", "daily_spinner_notifications_later_button"));
+        SceneKit.Set(notifier, "forceUpdateAlertPrefab", forceUpgrade);
+        SceneKit.Set(notifier, "adButtonInfoPrefab", CoreAlert("Ad Button Alert", "free_hints", "ad_button_info_body", "ok", null));
+        SceneKit.Set(notifier, "dailySpinnerInfoPrefab", CoreAlert("Daily Spinner Alert", "daily_spinner_intro_title", "daily_spinner_intro_body", "ok", null));
+        SceneKit.Set(notifier, "freePackIntroPrefab", CoreAlert("Free Pack Alert", "free_hints", "free_pack_intro_body", "store", "daily_spinner_notifications_later_button"));
+        SceneKit.Set(notifier, "discountedPackIntroPrefab", CoreAlert("Discounted Pack Alert", "discounted_pack_intro_title", "discounted_pack_intro_body", "store", "daily_spinner_notifications_later_button"));
 
         // The campaign alerts get their title and body (and some their button text) from the alert data.
-        Inspector.Set(notifier, "campaignIntroPrefab", CoreDataAlert("Campaign Intro Alert", "ok"));
-        Inspector.Set(notifier, "campaignCountdownPrefab", CoreDataAlert("Campaign Countdown Alert", null));
+        SceneKit.Set(notifier, "campaignIntroPrefab", CoreDataAlert("Campaign Intro Alert", "ok"));
+        SceneKit.Set(notifier, "campaignCountdownPrefab", CoreDataAlert("Campaign Countdown Alert", null));
         // campaignRewardInfoPrefab (the reward tiers table) is made with the campaign view (OtherViews.cs).
-        Inspector.Set(notifier, "campaignRewardUserPrefab", CoreDataAlert("Campaign Reward Alert", null));
-        Inspector.Set(notifier, "campaignFollowUsPrefab", CoreAlert("Campaign Follow Us Alert", "campaign_follow_us_title",
+        SceneKit.Set(notifier, "campaignRewardUserPrefab", CoreDataAlert("Campaign Reward Alert", null));
+        SceneKit.Set(notifier, "campaignFollowUsPrefab", CoreAlert("Campaign Follow Us Alert", "campaign_follow_us_title",
             "campaign_follow_us_body", "campaign_follow_us_button", "daily_spinner_notifications_later_button"));
 
         // The generic alert: every text comes from the data; no cancel text makes it a one-button alert.
         GameObject generic = SceneKit.Prefab("Message Alert");
         MessageChoiceAlertView alert = generic.AddComponent<MessageChoiceAlertView>();
         GameObject content = SceneKit.Child(generic, "Content");
-        Inspector.Set(alert, "content", content.transform);
-        Inspector.Set(alert, "titleText", SceneKit.Child(content, "Title").AddComponent<Text>());
-        Inspector.Set(alert, "bodyText", SceneKit.Child(content, "Body").AddComponent<Text>());
+        SceneKit.Set(alert, "content", content.transform);
+        SceneKit.Set(alert, "titleText", SceneKit.Child(content, "Title").AddComponent<Text>());
+        SceneKit.Set(alert, "bodyText", SceneKit.Child(content, "Body").AddComponent<Text>());
         Button confirm = SceneKit.PrefabButton(content, "Confirm Button", alert, "Confirm");
-        Inspector.Set(alert, "confirmButtonText", SceneKit.Child(confirm.gameObject, "Label").AddComponent<Text>());
+        SceneKit.Set(alert, "confirmButtonText", SceneKit.Child(confirm.gameObject, "Label").AddComponent<Text>());
         Button cancel = SceneKit.PrefabButton(content, "Cancel Button", alert, "Cancel");
-        Inspector.Set(alert, "cancelButtonText", SceneKit.Child(cancel.gameObject, "Label").AddComponent<Text>());
-        Inspector.Set(alert, "cancelButton", cancel.gameObject);
-        Inspector.Set(notifier, "genericAlert", alert);
+        SceneKit.Set(alert, "cancelButtonText", SceneKit.Child(cancel.gameObject, "Label").AddComponent<Text>());
+        SceneKit.Set(alert, "cancelButton", cancel.gameObject);
+        SceneKit.Set(notifier, "genericAlert", alert);
 
         GameObject toast = SceneKit.Prefab("Toast");
         toast.AddComponent<Image>();
-        Inspector.Set(toast.AddComponent<ToastController>(), "messageText", SceneKit.Child(toast, "Message").AddComponent<Text>());
-        Inspector.Set(notifier, "toastPrefab", toast);
-        Inspector.Set(notifier, "toastTarget", SceneKit.Child(go, "Toast Target").transform);
+        SceneKit.Set(toast.AddComponent<ToastController>(), "messageText", SceneKit.Child(toast, "Message").AddComponent<Text>());
+        SceneKit.Set(notifier, "toastPrefab", toast);
+        SceneKit.Set(notifier, "toastTarget", SceneKit.Child(go, "Toast Target").transform);
         return notifier;
     }
 
@@ -388,11 +388,11 @@ public static partial class MainScene
         GameObject go = SceneKit.Prefab(name);
         go.AddComponent<Image>();
         Syreza.MessageChoiceAlertView alert = go.AddComponent<Syreza.MessageChoiceAlertView>();
-        Inspector.Set(alert, "titleText", SceneKit.Child(go, "Title").AddComponent<Text>());
-        Inspector.Set(alert, "bodyText", SceneKit.Child(go, "Body").AddComponent<Text>());
+        SceneKit.Set(alert, "titleText", SceneKit.Child(go, "Title").AddComponent<Text>());
+        SceneKit.Set(alert, "bodyText", SceneKit.Child(go, "Body").AddComponent<Text>());
         Button confirm = SceneKit.PrefabButton(go, "Confirm Button", alert, "Confirm");
         if (confirmKey != null) SceneKit.Label(confirm.gameObject, "Label", confirmKey);
-        else Inspector.Set(alert, "confirmButtonText", SceneKit.Child(confirm.gameObject, "Label").AddComponent<Text>());
+        else SceneKit.Set(alert, "confirmButtonText", SceneKit.Child(confirm.gameObject, "Label").AddComponent<Text>());
         go.AddComponent<ForceCampaignDataInChildren>();
         return alert;
     }
@@ -440,22 +440,8 @@ file static class ButtonKit
     }
 }
 
-/// <summary>Sets the private serialized fields a scene's inspector would set.</summary>
+/// <summary>The binding flags of a scene's inspector fields.</summary>
 file static class Inspector
 {
     public const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
-    public static void Set(object target, string field, object value)
-    {
-        for (System.Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(field, Flags | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                f.SetValue(target, value);
-                return;
-            }
-        }
-        throw new System.ArgumentException(target.GetType().Name + " has no field " + field);
-    }
 }

@@ -13,11 +13,11 @@ public static partial class MainScene
         GameObject tools = SceneKit.Child(Managers, "Developer Console");
         tools.AddComponent<ConsoleWB2>();
         DeveloperGameConsole solve = tools.AddComponent<DeveloperGameConsole>();
-        typeof(DeveloperGameConsole).GetField("gameController", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(solve, Game);
+        SceneKit.Set(solve, "gameController", Game);
 
         StagingIndicatorController staging = SceneKit.Child(Canvas, "Staging Indicator").AddComponent<StagingIndicatorController>();
         Image marker = SceneKit.Child(staging.gameObject, "Staging Marker").AddComponent<Image>();
         marker.enabled = false;
-        typeof(StagingIndicatorController).GetField("indicatorImage", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(staging, marker);
+        SceneKit.Set(staging, "indicatorImage", marker);
     }
 }

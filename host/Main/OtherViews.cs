@@ -45,7 +45,7 @@ public static partial class MainScene
         if (Game != null)
         {
             WBViewController gameView = Game.GetComponent<WBViewController>();
-            OtherViewsKit.Set(Campaign, "gameViewController", gameView);
+            SceneKit.Set(Campaign, "gameViewController", gameView);
             StoreABTest storeTest = Game.GetComponent<StoreABTest>();
             if (storeTest != null)
             {
@@ -60,11 +60,11 @@ public static partial class MainScene
         }
         if (HeaderTitle != null)
         {
-            OtherViewsKit.Set(Campaign, "headerTitleActivator", HeaderTitle);
+            SceneKit.Set(Campaign, "headerTitleActivator", HeaderTitle);
         }
         if (MainMenu != null)
         {
-            OtherViewsKit.Set(Campaign.GetComponentInChildren<CampaignCollectableCounter>(true), "mainMenuWC", MainMenu.GetComponent<WBViewController>());
+            SceneKit.Set(Campaign.GetComponentInChildren<CampaignCollectableCounter>(true), "mainMenuWC", MainMenu.GetComponent<WBViewController>());
             // The more-games button opens the cross-promotion modal.
             MoreGamesButton moreGames = MainMenu.GetComponentInChildren<MoreGamesButton>(true);
             Button moreGamesButton = moreGames != null ? moreGames.GetComponent<Button>() : null;
@@ -78,7 +78,7 @@ public static partial class MainScene
         {
             // The spinner button sits beside the hint meter; a won hint flies to the hint button.
             SpinnerButton.transform.SetParent(Hintometer.transform.parent, false);
-            Image hintButtonIcon = OtherViewsKit.Get(Hintometer, "hintButtonIcon") as Image;
+            Image hintButtonIcon = SceneKit.Get(Hintometer, "hintButtonIcon") as Image;
             if (hintButtonIcon != null)
             {
                 spinnerController.hintButtonIconTransform = hintButtonIcon.transform;
@@ -87,15 +87,15 @@ public static partial class MainScene
         if (LevelComplete != null)
         {
             PackCompletedController packCompleted = LevelComplete.GetComponentInChildren<PackCompletedController>(true);
-            if (packCompleted != null && OtherViewsKit.Get(packCompleted, "campaignCollectableHelper") == null)
+            if (packCompleted != null && SceneKit.Get(packCompleted, "campaignCollectableHelper") == null)
             {
-                OtherViewsKit.Set(packCompleted, "campaignCollectableHelper", campaignCollectables);
-                OtherViewsKit.Set(packCompleted, "campaignCollectableParticleSystem", campaignCollectableParticles);
+                SceneKit.Set(packCompleted, "campaignCollectableHelper", campaignCollectables);
+                SceneKit.Set(packCompleted, "campaignCollectableParticleSystem", campaignCollectableParticles);
             }
         }
-        if (Notifier != null && OtherViewsKit.Get(Notifier, "campaignRewardInfoPrefab") == null)
+        if (Notifier != null && SceneKit.Get(Notifier, "campaignRewardInfoPrefab") == null)
         {
-            OtherViewsKit.Set(Notifier, "campaignRewardInfoPrefab", campaignRewardInfoAlert);
+            SceneKit.Set(Notifier, "campaignRewardInfoPrefab", campaignRewardInfoAlert);
         }
     }
 
@@ -158,15 +158,15 @@ public static partial class MainScene
         SceneKit.Wire(rowController);
 
         HintStoreController store = view.AddComponent<HintStoreController>();
-        OtherViewsKit.Set(store, "contentView", content.transform);
-        OtherViewsKit.Set(store, "productsParent", products.transform);
-        OtherViewsKit.Set(store, "productRowPrefab", rowController);
-        OtherViewsKit.Set(store, "touchDisabler", touchDisabler);
-        OtherViewsKit.Set(store, "buyText", buy);
-        OtherViewsKit.Set(store, "buyingText", buying);
-        OtherViewsKit.Set(store, "loader", loader);
+        SceneKit.Set(store, "contentView", content.transform);
+        SceneKit.Set(store, "productsParent", products.transform);
+        SceneKit.Set(store, "productRowPrefab", rowController);
+        SceneKit.Set(store, "touchDisabler", touchDisabler);
+        SceneKit.Set(store, "buyText", buy);
+        SceneKit.Set(store, "buyingText", buying);
+        SceneKit.Set(store, "loader", loader);
         SceneKit.Wire(store);
-        ((GameObject)OtherViewsKit.Get(store, "mainMenuSaleBadge")).SetActive(false);
+        ((GameObject)SceneKit.Get(store, "mainMenuSaleBadge")).SetActive(false);
     }
 
     private static void BuildStoreGrid()
@@ -179,18 +179,18 @@ public static partial class MainScene
         store.adsInfo.SetActive(false);
         GameObject items = SceneKit.Child(view, "Items");
         store.itemsParent = (RectTransform)items.transform;
-        OtherViewsKit.Set(store, "grid", items.AddComponent<GridLayoutGroup>());
+        SceneKit.Set(store, "grid", items.AddComponent<GridLayoutGroup>());
         GameObject loader = SceneKit.Child(view, "Loader");
         loader.AddComponent<Image>();
         loader.AddComponent<Loader>();
-        OtherViewsKit.Set(store, "loader", loader);
+        SceneKit.Set(store, "loader", loader);
         GameObject touchDisabler = SceneKit.Child(view, "Touch Disabler");
         touchDisabler.AddComponent<Image>();
         touchDisabler.SetActive(false);
-        OtherViewsKit.Set(store, "touchDisabler", touchDisabler);
+        SceneKit.Set(store, "touchDisabler", touchDisabler);
         GameObject sales = SceneKit.Child(view, "Sale Time Left");
         sales.AddComponent<SalesTextAnimateInController>();
-        OtherViewsKit.Set(store, "SalesText", SceneKit.Wire(sales.AddComponent<SalesTextController>()));
+        SceneKit.Set(store, "SalesText", SceneKit.Wire(sales.AddComponent<SalesTextController>()));
         sales.SetActive(false);
         OtherCloseButton(view);
 
@@ -209,19 +209,19 @@ public static partial class MainScene
         Image background = card.AddComponent<Image>();
         Store2ProductController controller = card.AddComponent<Store2ProductController>();
         OtherViewsKit.PrefabButton(card, controller, "MakePurchase");
-        OtherViewsKit.Set(controller, "backgroundImage", background);
+        SceneKit.Set(controller, "backgroundImage", background);
         Text header = SceneKit.Child(card, "Hints").AddComponent<Text>();
-        OtherViewsKit.Set(controller, "headerText", header);
-        OtherViewsKit.Set(controller, "headerTextOutLine", header.gameObject.AddComponent<Outline>());
-        OtherViewsKit.Set(controller, "headerText2", SceneKit.Child(card, "Hints Label").AddComponent<Text>());
-        OtherViewsKit.Set(controller, "priceText", SceneKit.Child(card, "Price").AddComponent<Text>());
+        SceneKit.Set(controller, "headerText", header);
+        SceneKit.Set(controller, "headerTextOutLine", header.gameObject.AddComponent<Outline>());
+        SceneKit.Set(controller, "headerText2", SceneKit.Child(card, "Hints Label").AddComponent<Text>());
+        SceneKit.Set(controller, "priceText", SceneKit.Child(card, "Price").AddComponent<Text>());
         WBText buying = SceneKit.Label(card, "Buying", "store_buying");
         buying.gameObject.SetActive(false);
-        OtherViewsKit.Set(controller, "buyingText", buying.gameObject);
-        OtherViewsKit.Set(controller, "flare", SceneKit.Child(card, "Flare").AddComponent<Image>());
-        OtherViewsKit.Set(controller, "hintsImage", SceneKit.Child(card, "Hints Icon").AddComponent<Image>());
-        OtherViewsKit.Set(controller, "salesBadgePrefab", StoreBadge(name + " Sale Badge"));
-        OtherViewsKit.Set(controller, "normalBadgePrefab", StoreBadge(name + " Badge"));
+        SceneKit.Set(controller, "buyingText", buying.gameObject);
+        SceneKit.Set(controller, "flare", SceneKit.Child(card, "Flare").AddComponent<Image>());
+        SceneKit.Set(controller, "hintsImage", SceneKit.Child(card, "Hints Icon").AddComponent<Image>());
+        SceneKit.Set(controller, "salesBadgePrefab", StoreBadge(name + " Sale Badge"));
+        SceneKit.Set(controller, "normalBadgePrefab", StoreBadge(name + " Badge"));
         GameObject particles = OtherPrefab(name + " Sale Particles");
         particles.AddComponent<ParticleSystem>();
         controller.particlesGO = particles;
@@ -231,7 +231,7 @@ public static partial class MainScene
     private static GameObject StoreBadge(string name)
     {
         GameObject badge = OtherPrefab(name);
-        OtherViewsKit.Set(badge.AddComponent<BadgeController>(), "backgroundImage", badge.AddComponent<Image>());
+        SceneKit.Set(badge.AddComponent<BadgeController>(), "backgroundImage", badge.AddComponent<Image>());
         SceneKit.Wire(badge.GetComponent<BadgeController>());
         return badge;
     }
@@ -248,64 +248,64 @@ public static partial class MainScene
         Campaign = view.AddComponent<CampaignView>();
 
         GameObject title = SceneKit.Child(view, "Campaign Title");
-        OtherViewsKit.Set(SceneKit.Child(title, "Campaign Name").AddComponent<WBText>().gameObject.AddComponent<CampaignTextModifier>(), "uiKey", "campaign_title");
+        SceneKit.Set(SceneKit.Child(title, "Campaign Name").AddComponent<WBText>().gameObject.AddComponent<CampaignTextModifier>(), "uiKey", "campaign_title");
         title.SetActive(false);
-        OtherViewsKit.Set(Campaign, "campaignTitle", title);
+        SceneKit.Set(Campaign, "campaignTitle", title);
 
         GameObject header = SceneKit.Child(view, "Collectables");
         campaignCollectables = header.AddComponent<CampaignCollectableHelper>();
         Image collectable = SceneKit.Child(header, "Collectable Icon").AddComponent<Image>();
-        OtherViewsKit.Set(Campaign, "campaignCollectableImage", collectable);
-        OtherViewsKit.Set(Campaign, "levelCompleteRewardTarget", collectable.transform);
+        SceneKit.Set(Campaign, "campaignCollectableImage", collectable);
+        SceneKit.Set(Campaign, "levelCompleteRewardTarget", collectable.transform);
         SceneKit.Child(header, "Collectable Count").AddComponent<WBText>().gameObject.AddComponent<CampaignCollectableCounter>();
         campaignCollectableParticles = SceneKit.Child(header, "Collectable Particles").AddComponent<ParticleSystem>();
         Button info = SceneKit.Button(header, "Rewards Info Button", () => Singleton<Notifier>.Instance.ShowCampaignRewardInfo());
         SceneKit.Child(info.gameObject, "Info Icon").AddComponent<Image>();
         WBText timeLeft = SceneKit.Child(header, "Time Left").AddComponent<WBText>();
         timeLeft.gameObject.AddComponent<CampaignRemainingTimer>();
-        OtherViewsKit.Set(Campaign, "descriptionText", SceneKit.Child(view, "Description").AddComponent<WBText>());
+        SceneKit.Set(Campaign, "descriptionText", SceneKit.Child(view, "Description").AddComponent<WBText>());
 
         GameObject grid = SceneKit.Child(view, "Level Grid");
         CampaignLevelGrid levelGrid = grid.AddComponent<CampaignLevelGrid>();
         GameObject cells = SceneKit.Child(grid, "Level Cells");
         ((RectTransform)cells.transform).sizeDelta = new Vector2(600f, 700f);
         cells.AddComponent<GridLayoutGroup>();
-        OtherViewsKit.Set(levelGrid, "levelCellContainer", cells.transform);
-        OtherViewsKit.Set(levelGrid, "levelCellPrefab", CampaignCell());
-        OtherViewsKit.Set(Campaign, "levelGrid", levelGrid);
+        SceneKit.Set(levelGrid, "levelCellContainer", cells.transform);
+        SceneKit.Set(levelGrid, "levelCellPrefab", CampaignCell());
+        SceneKit.Set(Campaign, "levelGrid", levelGrid);
 
         GameObject colours = SceneKit.Child(view, "Day Colours");
         Color completed = new Color(0.42f, 0.75f, 0.33f, 1f), missed = new Color(0.85f, 0.33f, 0.33f, 1f), today = new Color(0.98f, 0.76f, 0.25f, 1f), future = new Color(0.6f, 0.7f, 0.85f, 1f);
-        OtherViewsKit.Set(Campaign, "levelCompletedImageColor", CampaignColour(colours, "Completed", completed));
-        OtherViewsKit.Set(Campaign, "levelMissedImageColor", CampaignColour(colours, "Missed", missed));
-        OtherViewsKit.Set(Campaign, "levelTodayImageColor", CampaignColour(colours, "Today", today));
-        OtherViewsKit.Set(Campaign, "levelFutureImageColor", CampaignColour(colours, "Future", future));
+        SceneKit.Set(Campaign, "levelCompletedImageColor", CampaignColour(colours, "Completed", completed));
+        SceneKit.Set(Campaign, "levelMissedImageColor", CampaignColour(colours, "Missed", missed));
+        SceneKit.Set(Campaign, "levelTodayImageColor", CampaignColour(colours, "Today", today));
+        SceneKit.Set(Campaign, "levelFutureImageColor", CampaignColour(colours, "Future", future));
         colours.SetActive(false);
 
         GameObject play = SceneKit.Child(view, "Play Button");
         play.AddComponent<Image>();
         CampaignImageModifier playLook = play.AddComponent<CampaignImageModifier>();
-        OtherViewsKit.Set(playLook, "uiKey", "campaign_play_button");
+        SceneKit.Set(playLook, "uiKey", "campaign_play_button");
         CampaignViewPlayButton playButton = play.AddComponent<CampaignViewPlayButton>();
         play.AddComponent<Button>().onClick.AddListener(playButton.OnTap);
-        OtherViewsKit.Set(playButton, "campaignView", Campaign);
-        OtherViewsKit.Set(playButton, "text", SceneKit.Label(play, "Label", "campaign_levellist_play_button"));
-        OtherViewsKit.Set(playButton, "modifier", playLook);
-        OtherViewsKit.Set(playButton, "disabledColor", new Color(0.6f, 0.6f, 0.6f, 1f));
-        OtherViewsKit.Set(playButton, "topTransform", play.transform);
-        OtherViewsKit.Set(Campaign, "campaignViewPlayButton", playButton);
+        SceneKit.Set(playButton, "campaignView", Campaign);
+        SceneKit.Set(playButton, "text", SceneKit.Label(play, "Label", "campaign_levellist_play_button"));
+        SceneKit.Set(playButton, "modifier", playLook);
+        SceneKit.Set(playButton, "disabledColor", new Color(0.6f, 0.6f, 0.6f, 1f));
+        SceneKit.Set(playButton, "topTransform", play.transform);
+        SceneKit.Set(Campaign, "campaignViewPlayButton", playButton);
 
         GameObject particles = SceneKit.Child(view, "Campaign Particles");
         GameObject particle = OtherPrefab("Campaign Particle");
         particle.AddComponent<Image>();
         particle.AddComponent<CampaignParticle>();
-        OtherViewsKit.Set(particle.AddComponent<CampaignImageModifier>(), "uiKey", "campaign_particle");
-        OtherViewsKit.Set(particles.AddComponent<CampaignParticles>(), "particlePrefab", particle);
+        SceneKit.Set(particle.AddComponent<CampaignImageModifier>(), "uiKey", "campaign_particle");
+        SceneKit.Set(particles.AddComponent<CampaignParticles>(), "particlePrefab", particle);
         // Shown only for a campaign whose data enables its particles.
-        OtherViewsKit.Set(particles.AddComponent<CampaignComponentEnabledModifier>(), "uiKey", "campaign_particles");
+        SceneKit.Set(particles.AddComponent<CampaignComponentEnabledModifier>(), "uiKey", "campaign_particles");
 
-        OtherViewsKit.Set(pushActivator, "transforms", new Transform[] { header.transform, grid.transform, play.transform });
-        OtherViewsKit.Set(pushActivator, "imagesToFade", new Image[] { collectable });
+        SceneKit.Set(pushActivator, "transforms", new Transform[] { header.transform, grid.transform, play.transform });
+        SceneKit.Set(pushActivator, "imagesToFade", new Image[] { collectable });
         campaignRewardInfoAlert = CampaignRewardInfoAlert();
     }
 
@@ -340,22 +340,22 @@ public static partial class MainScene
         WBTAlertView view = alert.AddComponent<WBTAlertView>();
         CampaignRewardInfoController info = alert.AddComponent<CampaignRewardInfoController>();
         GameObject popup = SceneKit.Child(alert, "Popup");
-        OtherViewsKit.Set(info, "popupTransform", popup.transform);
-        OtherViewsKit.Set(info, "backgroundImage", popup.AddComponent<Image>());
+        SceneKit.Set(info, "popupTransform", popup.transform);
+        SceneKit.Set(info, "backgroundImage", popup.AddComponent<Image>());
         ScrollRect scroll = SceneKit.Child(popup, "Scroll").AddComponent<ScrollRect>();
-        OtherViewsKit.Set(info, "scrollRect", scroll);
+        SceneKit.Set(info, "scrollRect", scroll);
         GameObject tiers = SceneKit.Child(scroll.gameObject, "Tiers");
         tiers.AddComponent<GridLayoutGroup>().cellSize = new Vector2(500f, 80f);
-        OtherViewsKit.Set(info, "tierContainer", tiers);
+        SceneKit.Set(info, "tierContainer", tiers);
         GameObject row = OtherPrefab("Campaign Reward Row");
         CampaignRewardRowController rowController = row.AddComponent<CampaignRewardRowController>();
-        OtherViewsKit.Set(rowController, "rowBackground", row.AddComponent<Image>());
-        OtherViewsKit.Set(rowController, "collectableImage", SceneKit.Child(row, "Collectable Icon").AddComponent<Image>());
-        OtherViewsKit.Set(rowController, "collectableText", SceneKit.Child(row, "Collectables").AddComponent<WBText>());
-        OtherViewsKit.Set(rowController, "equalsText", SceneKit.Child(row, "Equals").AddComponent<WBText>());
-        OtherViewsKit.Set(rowController, "hintImage", SceneKit.Child(row, "Hint Icon").AddComponent<Image>());
-        OtherViewsKit.Set(rowController, "hintText", SceneKit.Child(row, "Hints").AddComponent<WBText>());
-        OtherViewsKit.Set(info, "rewardRowPrefab", row);
+        SceneKit.Set(rowController, "rowBackground", row.AddComponent<Image>());
+        SceneKit.Set(rowController, "collectableImage", SceneKit.Child(row, "Collectable Icon").AddComponent<Image>());
+        SceneKit.Set(rowController, "collectableText", SceneKit.Child(row, "Collectables").AddComponent<WBText>());
+        SceneKit.Set(rowController, "equalsText", SceneKit.Child(row, "Equals").AddComponent<WBText>());
+        SceneKit.Set(rowController, "hintImage", SceneKit.Child(row, "Hint Icon").AddComponent<Image>());
+        SceneKit.Set(rowController, "hintText", SceneKit.Child(row, "Hints").AddComponent<WBText>());
+        SceneKit.Set(info, "rewardRowPrefab", row);
         SceneKit.Label(SceneKit.PrefabButton(popup, "Close Button", view, "Cancel").gameObject, "Label", "back");
         return view;
     }
@@ -377,23 +377,23 @@ public static partial class MainScene
         Image wheelImage = wheel.AddComponent<Image>();
         Spinner spinner = wheel.AddComponent<Spinner>();
         spinner.soundManager = sounds;
-        OtherViewsKit.Set(spinner, "spinnerBackground", wheelImage);
+        SceneKit.Set(spinner, "spinnerBackground", wheelImage);
         EventTrigger trigger = wheel.AddComponent<EventTrigger>();
         OtherViewsKit.Trigger(trigger, EventTriggerType.PointerDown, spinner.OnClick);
         OtherViewsKit.Trigger(trigger, EventTriggerType.PointerUp, spinner.OnRelease);
         SpinnerTickerController ticker = SceneKit.Child(container, "Ticker").AddComponent<SpinnerTickerController>();
         ticker.gameObject.AddComponent<Image>();
         ticker.soundManager = sounds;
-        OtherViewsKit.Set(spinner, "tickerController", ticker);
-        OtherViewsKit.Set(spinner, "slicePrefab5x", SpinnerSlice("Spinner Slice 5x"));
-        OtherViewsKit.Set(spinner, "slicePrefab6x", SpinnerSlice("Spinner Slice 6x"));
-        OtherViewsKit.Set(spinner, "slicePrefab8x", SpinnerSlice("Spinner Slice 8x"));
+        SceneKit.Set(spinner, "tickerController", ticker);
+        SceneKit.Set(spinner, "slicePrefab5x", SpinnerSlice("Spinner Slice 5x"));
+        SceneKit.Set(spinner, "slicePrefab6x", SpinnerSlice("Spinner Slice 6x"));
+        SceneKit.Set(spinner, "slicePrefab8x", SpinnerSlice("Spinner Slice 8x"));
         spinnerController.spinner = spinner;
 
         // Stand-ins until LinkOtherViews finds the game's hint button.
         spinnerController.hintButtonIconTransform = SceneKit.Child(view, "Hint Target").transform;
         GameObject hintBurst = SceneKit.Child(view, "Hint Burst");
-        OtherViewsKit.Set(hintBurst.AddComponent<HintButtonParticleController>(), "particles", hintBurst.AddComponent<ParticleSystem>());
+        SceneKit.Set(hintBurst.AddComponent<HintButtonParticleController>(), "particles", hintBurst.AddComponent<ParticleSystem>());
         spinnerController.hintButtonParticleController = hintBurst.GetComponent<HintButtonParticleController>();
         spinnerController.hintParticles = SceneKit.Child(view, "Hint Particles").AddComponent<ParticleSystem>();
 
@@ -411,12 +411,12 @@ public static partial class MainScene
         adIcon.SetActive(false);
         Text amount = SceneKit.Child(button.gameObject, "Free Spins").AddComponent<Text>();
         amount.gameObject.SetActive(false);
-        OtherViewsKit.Set(SpinnerButton, "spinnerViewController", SpinnerView);
-        OtherViewsKit.Set(SpinnerButton, "spinnerButton", button.gameObject);
-        OtherViewsKit.Set(SpinnerButton, "flare", flare);
-        OtherViewsKit.Set(SpinnerButton, "adIcon", adIcon);
-        OtherViewsKit.Set(SpinnerButton, "amountText", amount);
-        OtherViewsKit.Set(SpinnerButton, "addedFreeSpinPs", SceneKit.Child(buttonArea, "Free Spin Particles").AddComponent<ParticleSystem>());
+        SceneKit.Set(SpinnerButton, "spinnerViewController", SpinnerView);
+        SceneKit.Set(SpinnerButton, "spinnerButton", button.gameObject);
+        SceneKit.Set(SpinnerButton, "flare", flare);
+        SceneKit.Set(SpinnerButton, "adIcon", adIcon);
+        SceneKit.Set(SpinnerButton, "amountText", amount);
+        SceneKit.Set(SpinnerButton, "addedFreeSpinPs", SceneKit.Child(buttonArea, "Free Spin Particles").AddComponent<ParticleSystem>());
         SceneKit.Wire(SpinnerButton);
         button.gameObject.SetActive(false);
     }
@@ -426,17 +426,17 @@ public static partial class MainScene
     {
         GameObject slice = OtherPrefab(name);
         SliceController controller = slice.AddComponent<SliceController>();
-        OtherViewsKit.Set(controller, "background", SceneKit.Child(slice, "Background").AddComponent<Image>());
-        OtherViewsKit.Set(controller, "text", SceneKit.Child(slice, "Amount").AddComponent<Text>());
+        SceneKit.Set(controller, "background", SceneKit.Child(slice, "Background").AddComponent<Image>());
+        SceneKit.Set(controller, "text", SceneKit.Child(slice, "Amount").AddComponent<Text>());
         controller.icon = SceneKit.Child(slice, "Icon").AddComponent<Image>();
         GameObject knob = SceneKit.Child(slice, "Knob");
         knob.AddComponent<Image>();
         knob.tag = "SpinnerKnob";
         controller.knob = knob.transform;
-        OtherViewsKit.Set(controller, "darkBlue", new Color(0.16f, 0.27f, 0.52f, 1f));
-        OtherViewsKit.Set(controller, "lightBlue", new Color(0.27f, 0.43f, 0.75f, 1f));
-        OtherViewsKit.Set(controller, "hintBackground", new Color(0.98f, 0.76f, 0.25f, 1f));
-        OtherViewsKit.Set(controller, "yellowTextColor", new Color(1f, 0.83f, 0.37f, 1f));
+        SceneKit.Set(controller, "darkBlue", new Color(0.16f, 0.27f, 0.52f, 1f));
+        SceneKit.Set(controller, "lightBlue", new Color(0.27f, 0.43f, 0.75f, 1f));
+        SceneKit.Set(controller, "hintBackground", new Color(0.98f, 0.76f, 0.25f, 1f));
+        SceneKit.Set(controller, "yellowTextColor", new Color(1f, 0.83f, 0.37f, 1f));
         SceneKit.Wire(controller);
         return slice;
     }
@@ -447,9 +447,9 @@ public static partial class MainScene
         ShareView = ModalView(view);
         SceneKit.Label(view, "Title", "Share_button_text");
         ClaimHintsForDownloads claim = view.AddComponent<ClaimHintsForDownloads>();
-        OtherViewsKit.Set(claim, "bodyText", SceneKit.Child(view, "Body").AddComponent<Text>());
+        SceneKit.Set(claim, "bodyText", SceneKit.Child(view, "Body").AddComponent<Text>());
         Button claimButton = SceneKit.Button(view, "Claim Button", claim.GetHintsFromDownload);
-        OtherViewsKit.Set(claim, "buttonText", SceneKit.Child(claimButton.gameObject, "Label").AddComponent<Text>());
+        SceneKit.Set(claim, "buttonText", SceneKit.Child(claimButton.gameObject, "Label").AddComponent<Text>());
         OtherCloseButton(view);
     }
 
@@ -464,10 +464,10 @@ public static partial class MainScene
         view.AddComponent<Animator>();
         GiftOverlay = view.AddComponent<IAPOverlayController>();
         SceneKit.Button(view, "Gift Box", GiftOverlay.OnGiftClicked);
-        OtherViewsKit.Set(GiftOverlay, "hintsIcon", SceneKit.Child(view, "Hints Icon").AddComponent<Image>());
-        OtherViewsKit.Set(GiftOverlay, "ps", SceneKit.Child(view, "Gift Particles").AddComponent<ParticleSystem>());
-        OtherViewsKit.Set(GiftOverlay, "amountText", SceneKit.Child(view, "Amount").AddComponent<Text>());
-        OtherViewsKit.Set(GiftOverlay, "openText", SceneKit.Label(view, "Open Text", "gift_tap_to_open"));
+        SceneKit.Set(GiftOverlay, "hintsIcon", SceneKit.Child(view, "Hints Icon").AddComponent<Image>());
+        SceneKit.Set(GiftOverlay, "ps", SceneKit.Child(view, "Gift Particles").AddComponent<ParticleSystem>());
+        SceneKit.Set(GiftOverlay, "amountText", SceneKit.Child(view, "Amount").AddComponent<Text>());
+        SceneKit.Set(GiftOverlay, "openText", SceneKit.Label(view, "Open Text", "gift_tap_to_open"));
     }
 
     private static void BuildRemoveAds()
@@ -477,7 +477,7 @@ public static partial class MainScene
         SceneKit.Label(view, "Title", "remove_ads_title");
         SceneKit.Label(view, "Body", "remove_ads_body");
         RemoveAdsInterstitial interstitial = view.AddComponent<RemoveAdsInterstitial>();
-        OtherViewsKit.Set(interstitial, "storeViewController", StoreListView);
+        SceneKit.Set(interstitial, "storeViewController", StoreListView);
         SceneKit.Label(SceneKit.Button(view, "Store Button", interstitial.OpenStore).gameObject, "Label", "store");
         SceneKit.Label(SceneKit.Button(view, "Close Button", interstitial.Close).gameObject, "Label", "back");
     }
@@ -506,34 +506,14 @@ public static partial class MainScene
         IAPWaitingindicator indicator = bar.AddComponent<IAPWaitingindicator>();
         Image image = SceneKit.Child(bar, "Bar").AddComponent<Image>();
         image.transform.localPosition = new Vector3(0f, -15f, 0f);
-        OtherViewsKit.Set(indicator, "bar", image);
-        OtherViewsKit.Set(indicator, "text", SceneKit.Label(image.gameObject, "Label", "store_buying"));
+        SceneKit.Set(indicator, "bar", image);
+        SceneKit.Set(indicator, "text", SceneKit.Label(image.gameObject, "Label", "store_buying"));
     }
 }
 
-/// <summary>Inspector settings of this part: private serialized fields, prefab button calls, event triggers.</summary>
+/// <summary>Inspector settings of this part: prefab button calls, event triggers.</summary>
 file static class OtherViewsKit
 {
-    public static void Set(object target, string field, object value)
-    {
-        Find(target, field).SetValue(target, value);
-    }
-
-    public static object Get(object target, string field)
-    {
-        return Find(target, field).GetValue(target);
-    }
-
-    private static FieldInfo Find(object target, string field)
-    {
-        for (Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) return f;
-        }
-        throw new MissingFieldException(target.GetType().Name, field);
-    }
-
     /// <summary>A prefab's root as its button, calling a method of a component of it in each copy.</summary>
     public static void PrefabButton(GameObject go, Component target, string method)
     {

@@ -29,12 +29,12 @@ public static partial class MainScene
     {
         if (StoreListView != null) Game.GetComponent<StoreABTest>().oldStore = StoreListView;
         if (StoreGridView != null) Game.GetComponent<StoreABTest>().newStore = StoreGridView;
-        if (ShareView != null) Progression.Set(Game, "shareViewController", ShareView);
-        if (Campaign != null) Progression.Set(LevelComplete, "campaignViewController", Campaign.GetComponent<WBViewController>());
+        if (ShareView != null) SceneKit.Set(Game, "shareViewController", ShareView);
+        if (Campaign != null) SceneKit.Set(LevelComplete, "campaignViewController", Campaign.GetComponent<WBViewController>());
         // The meter makes room for itself in the header; until the header exists it sizes its own strip.
         Transform header = hintometerLayout.transform;
         if (HeaderTitle != null) header = HeaderTitle.logo != null ? HeaderTitle.logo.transform.parent : HeaderTitle.transform;
-        Progression.Set(hintometerLayout, "headerRectTransform", (RectTransform)header);
+        SceneKit.Set(hintometerLayout, "headerRectTransform", (RectTransform)header);
     }
 
     private static class Progression
@@ -52,13 +52,13 @@ public static partial class MainScene
             var down = view.AddComponent<PackListDownActivator>();
             PackList = view.AddComponent<RankDataSource>();
             TableView table = Table(view, "Rank Table");
-            Set(up, "scrollRect", table.GetComponent<ScrollRect>());
-            Set(down, "scrollRect", table.GetComponent<ScrollRect>());
-            Set(PackList, "tableView", table);
-            Set(PackList, "rankCellPrefab", RankCellPrefab());
-            Set(PackList, "packCellPrefab", PackCellPrefab());
-            Set(PackList, "footerCellPrefab", CellPrefab("Pack List Footer", 200f));
-            Set(PackList, "levelDataSource", LevelList);
+            SceneKit.Set(up, "scrollRect", table.GetComponent<ScrollRect>());
+            SceneKit.Set(down, "scrollRect", table.GetComponent<ScrollRect>());
+            SceneKit.Set(PackList, "tableView", table);
+            SceneKit.Set(PackList, "rankCellPrefab", RankCellPrefab());
+            SceneKit.Set(PackList, "packCellPrefab", PackCellPrefab());
+            SceneKit.Set(PackList, "footerCellPrefab", CellPrefab("Pack List Footer", 200f));
+            SceneKit.Set(PackList, "levelDataSource", LevelList);
         }
 
         public static void BuildLevelList(GameObject view)
@@ -74,15 +74,15 @@ public static partial class MainScene
             TableView table = Table(view, "Level Table");
             foreach (Component activator in new Component[] { up, down })
             {
-                Set(activator, "scrollRect", table.GetComponent<ScrollRect>());
-                Set(activator, "image", backdrop);
+                SceneKit.Set(activator, "scrollRect", table.GetComponent<ScrollRect>());
+                SceneKit.Set(activator, "image", backdrop);
             }
-            Set(LevelList, "tableView", table);
-            Set(LevelList, "levelCellPrefab", LevelCellPrefab());
-            Set(LevelList, "headerCellPrefab", LevelHeaderPrefab());
-            Set(LevelList, "footerCellPrefab", CellPrefab("Level List Footer", 150f));
-            Set(LevelList, "categoryTitle", Txt(view, "Category Title"));
-            Set(LevelList, "gameController", Game);
+            SceneKit.Set(LevelList, "tableView", table);
+            SceneKit.Set(LevelList, "levelCellPrefab", LevelCellPrefab());
+            SceneKit.Set(LevelList, "headerCellPrefab", LevelHeaderPrefab());
+            SceneKit.Set(LevelList, "footerCellPrefab", CellPrefab("Level List Footer", 150f));
+            SceneKit.Set(LevelList, "categoryTitle", Txt(view, "Category Title"));
+            SceneKit.Set(LevelList, "gameController", Game);
         }
 
         public static void BuildGame(GameObject view)
@@ -95,8 +95,8 @@ public static partial class MainScene
 
             GameObject title = SceneKit.Child(view, "Game Title");
             GameTitleController titleController = title.AddComponent<GameTitleController>();
-            Set(titleController, "titleText", Txt(title, "Pack Title"));
-            Set(titleController, "levelText", Txt(title, "Level Number"));
+            SceneKit.Set(titleController, "titleText", Txt(title, "Pack Title"));
+            SceneKit.Set(titleController, "levelText", Txt(title, "Level Number"));
 
             swipedWord = Txt(view, "Swiped Word");
             WB2BoardController board = Board(view);
@@ -119,7 +119,7 @@ public static partial class MainScene
 
             Button share = SceneKit.Button(view, "Share Button", () => Game.OpenSharePopup(ShareView));
             ShareButtonController shareController = share.gameObject.AddComponent<ShareButtonController>();
-            Set(shareController, "flare", Img(share.gameObject, "Flare", Color.white).gameObject);
+            SceneKit.Set(shareController, "flare", Img(share.gameObject, "Flare", Color.white).gameObject);
 
             SkipLevelController skip = SceneKit.Child(view, "Skip Level Button").AddComponent<SkipLevelController>();
             skip.bgImage = skip.gameObject.AddComponent<Image>();
@@ -128,19 +128,19 @@ public static partial class MainScene
             skip.timerText = Txt(skip.gameObject, "Skip Timer");
             skip.gameController = Game;
 
-            Set(Game, "hintsTextController", hints);
-            Set(Game, "titleController", titleController);
-            Set(Game, "boardStuckNote", stuckNote);
-            Set(Game, "boardStuckNoteText", stuckText);
-            Set(Game, "restartIcon", restartIcon.transform);
-            Set(Game, "hintButtonTransformController", hintAnimation);
-            Set(Game, "replayButtonTransformController", restartAnimation);
-            Set(Game, "hintButtonRectTransform", (RectTransform)hints.transform);
-            Set(Game, "shareButton", shareController);
-            Set(Game, "hintButtonAnimateTransformController", hintAnimation);
-            Set(Game, "iapHintIconRectTransform", (RectTransform)hintIcon.transform);
-            Set(Game, "hintAmountController", hints);
-            Set(Game, "hintButtonPs", hintParticles.GetComponentInChildren<ParticleSystem>(true));
+            SceneKit.Set(Game, "hintsTextController", hints);
+            SceneKit.Set(Game, "titleController", titleController);
+            SceneKit.Set(Game, "boardStuckNote", stuckNote);
+            SceneKit.Set(Game, "boardStuckNoteText", stuckText);
+            SceneKit.Set(Game, "restartIcon", restartIcon.transform);
+            SceneKit.Set(Game, "hintButtonTransformController", hintAnimation);
+            SceneKit.Set(Game, "replayButtonTransformController", restartAnimation);
+            SceneKit.Set(Game, "hintButtonRectTransform", (RectTransform)hints.transform);
+            SceneKit.Set(Game, "shareButton", shareController);
+            SceneKit.Set(Game, "hintButtonAnimateTransformController", hintAnimation);
+            SceneKit.Set(Game, "iapHintIconRectTransform", (RectTransform)hintIcon.transform);
+            SceneKit.Set(Game, "hintAmountController", hints);
+            SceneKit.Set(Game, "hintButtonPs", hintParticles.GetComponentInChildren<ParticleSystem>(true));
         }
 
         /// <summary>The board: tiles are made under it; the tutorial hand moves over them.</summary>
@@ -150,19 +150,19 @@ public static partial class MainScene
             Size(go, 900f, 900f);
             WB2BoardController board = go.AddComponent<WB2BoardController>();
             board.levelTimer = go.AddComponent<LevelTimer>();
-            Set(board, "tilePrefab", TilePrefab());
-            Set(board, "swipedWord", swipedWord);
+            SceneKit.Set(board, "tilePrefab", TilePrefab());
+            SceneKit.Set(board, "swipedWord", swipedWord);
             GameObject hand = SceneKit.Child(go, "Tutorial Hand");
             Image handImage = hand.AddComponent<Image>();
             Image splash = Img(hand, "Tutorial Splash", new Color(1f, 1f, 1f, 0f));
             handImage.raycastTarget = splash.raycastTarget = false;
             hand.SetActive(false);
-            Set(board, "tutorialHand", hand);
-            Set(board, "tutorialHandImage", handImage);
-            Set(board, "tutorialSplashImage", splash);
-            Set(board, "tutorialHandUp", new Sprite { name = "Hand Up" });
-            Set(board, "tutorialHandDown", new Sprite { name = "Hand Down" });
-            Set(board, "tutorialText", Txt(view, "Tutorial Text"));
+            SceneKit.Set(board, "tutorialHand", hand);
+            SceneKit.Set(board, "tutorialHandImage", handImage);
+            SceneKit.Set(board, "tutorialSplashImage", splash);
+            SceneKit.Set(board, "tutorialHandUp", new Sprite { name = "Hand Up" });
+            SceneKit.Set(board, "tutorialHandDown", new Sprite { name = "Hand Down" });
+            SceneKit.Set(board, "tutorialText", Txt(view, "Tutorial Text"));
             return board;
         }
 
@@ -174,25 +174,25 @@ public static partial class MainScene
             Size(go, 300f, 120f);
             Image image = go.GetComponent<Image>();
             image.color = new Color(0.36f, 0.71f, 0.45f, 1f);
-            Set(go.AddComponent<CampaignImageModifier>(), "uiKey", "hint_button");
+            SceneKit.Set(go.AddComponent<CampaignImageModifier>(), "uiKey", "hint_button");
             Image sales = Img(go, "Sales Background", new Color(0.98f, 0.56f, 0.27f, 1f));
             sales.gameObject.SetActive(false);
             Image storeImage = Img(go, "Store Button Image", new Color(0.98f, 0.56f, 0.27f, 1f));
-            Set(storeImage.gameObject.AddComponent<CampaignImageModifier>(), "uiKey", "store_button");
+            SceneKit.Set(storeImage.gameObject.AddComponent<CampaignImageModifier>(), "uiKey", "store_button");
             storeImage.gameObject.SetActive(false);
             hintIcon = Img(go, "Hint Icon", Color.white);
             WBText label = Txt<WBText>(go, "Hint Text");
             hintParticles = go.AddComponent<HintButtonParticleController>();
-            Set(hintParticles, "particles", SceneKit.Child(go, "Hint Particles").AddComponent<ParticleSystem>());
+            SceneKit.Set(hintParticles, "particles", SceneKit.Child(go, "Hint Particles").AddComponent<ParticleSystem>());
             var animation = go.AddComponent<AnimateTransformController>();
-            Set(animation, "smallSize", new Vector2(200f, 120f));
-            Set(animation, "smallOffset", new Vector3(50f, 0f, 0f));
+            SceneKit.Set(animation, "smallSize", new Vector2(200f, 120f));
+            SceneKit.Set(animation, "smallOffset", new Vector3(50f, 0f, 0f));
             var resize = go.AddComponent<HintButtonResizeController>();
-            Set(resize, "label", label);
+            SceneKit.Set(resize, "label", label);
 
             HintTextController hints = go.AddComponent<HintTextController>();
-            Set(hints, "hintText", label);
-            Set(hints, "salesButtonBackground", sales);
+            SceneKit.Set(hints, "hintText", label);
+            SceneKit.Set(hints, "salesButtonBackground", sales);
             hints.answerController = answers;
             hints.hintButtonImage = image;
             hints.storeButtonImage = storeImage;
@@ -215,7 +215,7 @@ public static partial class MainScene
             Size(brain, 400f, 400f);
             brain.AddComponent<BrainGrowthAnimation>();
             BrainTextController brainText = SceneKit.Child(view, "Brain Size").AddComponent<BrainTextController>();
-            Set(brainText, "brainText", Txt(brainText.gameObject, "Brain Size Text"));
+            SceneKit.Set(brainText, "brainText", Txt(brainText.gameObject, "Brain Size Text"));
             WBText cheer = Txt<WBText>(view, "Level Complete Text");
             cheer.gameObject.SetActive(false);
 
@@ -224,18 +224,18 @@ public static partial class MainScene
             PackCompletedController packCompleted = packDone.AddComponent<PackCompletedController>();
             Image packImage = Img(packDone, "Pack Image", Color.white);
             packImage.gameObject.SetActive(false);
-            Set(packCompleted, "packImage", packImage);
-            Set(packCompleted, "icon", Img(packDone, "Pack Icon", Color.white));
-            Set(packCompleted, "header", Txt<WBText>(packDone, "Pack Solved Text"));
-            Set(packCompleted, "tickSprite", new Sprite { name = "Tick" });
-            Set(packCompleted, "packBackgroundSprite", new Sprite { name = "Pack Background" });
+            SceneKit.Set(packCompleted, "packImage", packImage);
+            SceneKit.Set(packCompleted, "icon", Img(packDone, "Pack Icon", Color.white));
+            SceneKit.Set(packCompleted, "header", Txt<WBText>(packDone, "Pack Solved Text"));
+            SceneKit.Set(packCompleted, "tickSprite", new Sprite { name = "Tick" });
+            SceneKit.Set(packCompleted, "packBackgroundSprite", new Sprite { name = "Pack Background" });
             // campaignCollectableHelper and its particles are the campaign view's (OtherViews.cs), whose counter they update.
 
             LevelComplete.levelCompleteText = cheer;
             LevelComplete.brainTextController = brainText;
-            Set(LevelComplete, "packCompletedController", packCompleted);
-            Set(LevelComplete, "gameController", Game);
-            Set(LevelComplete, "rankDataSource", PackList);
+            SceneKit.Set(LevelComplete, "packCompletedController", packCompleted);
+            SceneKit.Set(LevelComplete, "gameController", Game);
+            SceneKit.Set(LevelComplete, "rankDataSource", PackList);
         }
 
         /// <summary>The hint meter, a strip under the header over every screen; tagged for the game to find.</summary>
@@ -245,7 +245,7 @@ public static partial class MainScene
             Size(strip, Screen.width, 60f);
             hintometerLayout = strip.AddComponent<HintometerLayoutAdjuster>();
             var animation = strip.AddComponent<AnimateTransformController>();
-            Set(animation, "smallSize", new Vector2(Screen.width, 0f));
+            SceneKit.Set(animation, "smallSize", new Vector2(Screen.width, 0f));
             HintometerHideController hide = strip.AddComponent<HintometerHideController>();
             GameObject background = Img(strip, "Hint Meter Background", Color.white).gameObject;
             Size(background, 640f, 40f);
@@ -258,22 +258,22 @@ public static partial class MainScene
             fillRect.anchorMin = fillRect.pivot = new Vector2(0f, 0.5f);
             fillRect.anchorMax = new Vector2(0f, 0.5f);
             fillRect.sizeDelta = new Vector2(0f, 30f);
-            Set(Hintometer, "meterImage", fill);
-            Set(Hintometer, "hintometerHintIcon", Img(meter, "Meter Hint Icon", Color.white));
-            Set(Hintometer, "rewardParticles", SceneKit.Child(meter, "Reward Particles").AddComponent<ParticleSystem>());
-            Set(Hintometer, "fillbarParticles", SceneKit.Child(meter, "Fill Particles").AddComponent<ParticleSystem>());
-            Set(Hintometer, "hintButtonIcon", hintIcon);
-            Set(Hintometer, "hintButtonParticleController", hintParticles);
-            Set(Hintometer, "gameController", Game);
+            SceneKit.Set(Hintometer, "meterImage", fill);
+            SceneKit.Set(Hintometer, "hintometerHintIcon", Img(meter, "Meter Hint Icon", Color.white));
+            SceneKit.Set(Hintometer, "rewardParticles", SceneKit.Child(meter, "Reward Particles").AddComponent<ParticleSystem>());
+            SceneKit.Set(Hintometer, "fillbarParticles", SceneKit.Child(meter, "Fill Particles").AddComponent<ParticleSystem>());
+            SceneKit.Set(Hintometer, "hintButtonIcon", hintIcon);
+            SceneKit.Set(Hintometer, "hintButtonParticleController", hintParticles);
+            SceneKit.Set(Hintometer, "gameController", Game);
             hide.hintometer = meter;
             hide.hintometerBackground = background;
 
             var below = new RectTransform[viewsBelowHeader.Length];
             for (int i = 0; i < below.Length; i++) below[i] = (RectTransform)viewsBelowHeader[i].transform;
-            Set(hintometerLayout, "adjustDownViewControllers", below);
-            Set(hintometerLayout, "hintometerGameObject", meter);
-            Set(hintometerLayout, "hintometerBackgroundGameObject", background);
-            Set(hintometerLayout, "boardWordTextTransform", (RectTransform)swipedWord.transform);
+            SceneKit.Set(hintometerLayout, "adjustDownViewControllers", below);
+            SceneKit.Set(hintometerLayout, "hintometerGameObject", meter);
+            SceneKit.Set(hintometerLayout, "hintometerBackgroundGameObject", background);
+            SceneKit.Set(hintometerLayout, "boardWordTextTransform", (RectTransform)swipedWord.transform);
         }
 
         // Prefabs (templates copied by the pools and the controllers)
@@ -287,15 +287,15 @@ public static partial class MainScene
             GameObject content = SceneKit.Child(go, "Rank Content");
             Stretch(content);
             cell.content = (RectTransform)content.transform;
-            Set(cell, "canvasGroup", go.GetComponent<CanvasGroup>());
-            Set(cell, "name", Txt(content, "Rank Name"));
-            Set(cell, "sizeText", Txt(content, "Board Size"));
+            SceneKit.Set(cell, "canvasGroup", go.GetComponent<CanvasGroup>());
+            SceneKit.Set(cell, "name", Txt(content, "Rank Name"));
+            SceneKit.Set(cell, "sizeText", Txt(content, "Board Size"));
             Image solved = Img(content, "Solved Icon", Color.white);
             solved.enabled = false;
-            Set(cell, "solvedIcon", solved);
-            Set(cell, "packCellParent", (RectTransform)SceneKit.Child(content, "Packs").transform);
-            Set(cell, "swipeParticles", SceneKit.Child(content, "Swipe Particles").AddComponent<ParticleSystem>());
-            Set(cell, "swipeMaterial", new Material((Material)null) { name = "Rank Swipe", shader = Shader.Find("Custom/RankSwipe") });
+            SceneKit.Set(cell, "solvedIcon", solved);
+            SceneKit.Set(cell, "packCellParent", (RectTransform)SceneKit.Child(content, "Packs").transform);
+            SceneKit.Set(cell, "swipeParticles", SceneKit.Child(content, "Swipe Particles").AddComponent<ParticleSystem>());
+            SceneKit.Set(cell, "swipeMaterial", new Material((Material)null) { name = "Rank Swipe", shader = Shader.Find("Custom/RankSwipe") });
             return cell;
         }
 
@@ -306,9 +306,9 @@ public static partial class MainScene
             go.AddComponent<Image>();
             go.AddComponent<Button>();
             PackCell cell = go.AddComponent<PackCell>();
-            Set(cell, "icon", Img(go, "Pack Icon", Color.white));
-            Set(cell, "nameText", Txt(go, "Pack Name"));
-            Set(cell, "solvedIcon", Img(go, "Solved Icon", Color.white));
+            SceneKit.Set(cell, "icon", Img(go, "Pack Icon", Color.white));
+            SceneKit.Set(cell, "nameText", Txt(go, "Pack Name"));
+            SceneKit.Set(cell, "solvedIcon", Img(go, "Solved Icon", Color.white));
             return cell;
         }
 
@@ -327,8 +327,8 @@ public static partial class MainScene
             preview.AddComponent<CanvasRenderer>();
             cell.preview = preview.AddComponent<LevelPreview>();
             cell.preview.material = new Material((Material)null) { name = "Level Preview", shader = Shader.Find("Custom/UnlitTransparent") };
-            Set(cell, "levelText", Txt(go, "Level Label"));
-            Set(cell, "solvedIcon", Img(go, "Solved Icon", Color.white));
+            SceneKit.Set(cell, "levelText", Txt(go, "Level Label"));
+            SceneKit.Set(cell, "solvedIcon", Img(go, "Solved Icon", Color.white));
             return cell;
         }
 
@@ -338,7 +338,7 @@ public static partial class MainScene
             Size(go, 1000f, 320f);
             LevelListHeaderCell header = go.AddComponent<LevelListHeaderCell>();
             header.icon = Img(go, "Category Icon", Color.white);
-            Set(header, "name", Txt(go, "Pack Name"));
+            SceneKit.Set(header, "name", Txt(go, "Pack Name"));
             header.description = Txt(go, "Pack Description");
             // The list switches its header and footer on when it shows them.
             go.SetActive(false);
@@ -367,11 +367,11 @@ public static partial class MainScene
             tile.selectedColor = new Color(0.98f, 0.56f, 0.27f, 1f);
             tile.defaultLetterColor = new Color(0.13f, 0.2f, 0.26f, 1f);
             tile.selectedLetterColor = Color.white;
-            Set(tile, "image", image);
-            Set(tile, "letterTransform", (RectTransform)letter.transform);
+            SceneKit.Set(tile, "image", image);
+            SceneKit.Set(tile, "letterTransform", (RectTransform)letter.transform);
             GameObject particles = SceneKit.Prefab("Word Particles");
             particles.AddComponent<ParticleSystem>();
-            Set(tile, "particleSystem", particles);
+            SceneKit.Set(tile, "particleSystem", particles);
             return go;
         }
 
@@ -448,21 +448,6 @@ public static partial class MainScene
             rect.anchorMin = Vector2.zero;
             rect.anchorMax = Vector2.one;
             rect.sizeDelta = Vector2.zero;
-        }
-
-        /// <summary>Sets an inspector field, private ones included.</summary>
-        public static void Set(object target, string field, object value)
-        {
-            for (System.Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null)
-                {
-                    f.SetValue(target, value);
-                    return;
-                }
-            }
-            throw new System.MissingFieldException(target.GetType().Name, field);
         }
     }
 }
