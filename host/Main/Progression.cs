@@ -1,6 +1,5 @@
 // Scene "Main", the main progression: the pack list, the level list, the game board with its
 // buttons, the level-complete overlay and the hint meter.
-using System.Reflection;
 using Syreza;
 using Tacticsoft;
 using UnityEngine;
