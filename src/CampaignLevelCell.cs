@@ -153,7 +153,8 @@ public class CampaignLevelCell : MonoBehaviour
 
     private int DayOfYearToday()
     {
-        return DateTime.Now.DayOfYear;
+        // Counted on from the start's day of the year, so a campaign that runs over New Year keeps counting.
+        return DayOfYearStart() + (DateTime.Now.Date - DataHolder.Instance.ActiveCampaign.StartDate().Date).Days;
     }
 
     private int DayOfYearStart()
