@@ -4,7 +4,10 @@ using System.IO;
 using TorroVel;
 using Xunit;
 
-/// <summary>The client library's request queue against the game-server stand-in on 127.0.0.1.</summary>
+/// <summary>
+/// The client library's request queue against the game-server stand-in on 127.0.0.1, named by its
+/// address (not the GAME_SERVER_URL setting, which would also redirect the unanswered address below).
+/// </summary>
 public class QueueExecutorTests : GameTest
 {
     private readonly byte[] key = Encryption.StringToByteArray("00112233");
@@ -32,72 +35,60 @@ public class QueueExecutorTests : GameTest
     [Fact]
     public void AnswerReachesCallbackAndListenersOnUpdate()
     {
-        GameServer server = GameServer.Start();
-        try
-        {
-            QueueExecutor queue = NewQueue(server.Url);
-            SessionUser user = Register(queue);
-            GetMultipleBalancesResponse answer = null;
-            var heard = new List<Type>();
-            queue.ListenToRequests((type, response) => heard.Add(type), typeof(RequestGetMultipleBalances));
-            queue.QueueRequest(new RequestGetMultipleBalances { currencies = new List<int> { 7 } }, (r, e) => answer = r);
+        GameServer server = Server = GameServer.Start();
+        QueueExecutor queue = NewQueue(server.Url);
+        SessionUser user = Register(queue);
+        GetMultipleBalancesResponse answer = null;
+        var heard = new List<Type>();
+        queue.ListenToRequests((type, response) => heard.Add(type), typeof(RequestGetMultipleBalances));
+        queue.QueueRequest(new RequestGetMultipleBalances { currencies = new List<int> { 7 } }, (r, e) => answer = r);
 
-            Assert.Null(answer);
-            Pump(queue, () => answer != null);
+        Assert.Null(answer);
+        Pump(queue, () => answer != null);
 
-            Assert.Equal(GameServer.StartHints, answer.wallet.Find(w => w.currency == 7).amount);
-            Assert.Equal(new[] { typeof(RequestGetMultipleBalances) }, heard);
-            Assert.Contains("commerce/getMultipleBalances", server.Received);
-            Assert.True(server.Users.ContainsKey(user.userId));
-        }
-        finally { server.Stop(); }
+        Assert.Equal(GameServer.StartHints, answer.wallet.Find(w => w.currency == 7).amount);
+        Assert.Equal(new[] { typeof(RequestGetMultipleBalances) }, heard);
+        Assert.Contains("commerce/getMultipleBalances", server.Received);
+        Assert.True(server.Users.ContainsKey(user.userId));
     }
 
     [Fact]
     public void ErrorAnswerReachesCallbackAsError()
     {
-        GameServer server = GameServer.Start();
-        try
-        {
-            QueueExecutor queue = NewQueue(server.Url);
-            Error error = null;
-            bool heard = false;
-            queue.ListenToRequests((type, response) => heard = true, typeof(RequestLogin));
-            queue.QueueRequest(new RequestLogin { user = new SessionUser { userId = 424242 } }, (u, e) => error = e);
-            Pump(queue, () => error != null);
+        GameServer server = Server = GameServer.Start();
+        QueueExecutor queue = NewQueue(server.Url);
+        Error error = null;
+        bool heard = false;
+        queue.ListenToRequests((type, response) => heard = true, typeof(RequestLogin));
+        queue.QueueRequest(new RequestLogin { user = new SessionUser { userId = 424242 } }, (u, e) => error = e);
+        Pump(queue, () => error != null);
 
-            Assert.Contains("unknown username", error.Message);
-            Assert.False(heard);
-        }
-        finally { server.Stop(); }
+        Assert.Contains("unknown username", error.Message);
+        Assert.False(heard);
     }
 
     [Fact]
     public void PersistedRequestWithoutAnswerIsSentAgainAfterRestart()
     {
-        GameServer server = GameServer.Start();
-        try
-        {
-            QueueExecutor first = NewQueue(server.Url);
-            SessionUser user = Register(first);
-            QueueExecutor offline = NewQueue("http://127.0.0.1:9/api/");
-            offline.UserId = user.userId;
-            Error error = null;
-            offline.QueueRequest(new HintDepositRequest { hints = 5, details = "test" }, (r, e) => error = e);
-            Pump(offline, () => error != null);
-            Assert.Equal(0, error.Code);
+        GameServer server = Server = GameServer.Start();
+        QueueExecutor first = NewQueue(server.Url);
+        SessionUser user = Register(first);
+        QueueExecutor offline = NewQueue("http://127.0.0.1:9/api/");
+        offline.UserId = user.userId;
+        Error error = null;
+        offline.QueueRequest(new HintDepositRequest { hints = 5, details = "test" }, (r, e) => error = e);
+        Pump(offline, () => error != null);
+        Assert.Equal(0, error.Code);
 
-            QueueExecutor restarted = NewQueue(server.Url);
-            restarted.UserId = user.userId;
-            restarted.QueuePersistedRequests();
-            Pump(restarted, () => server.Received.Contains("game/genius/hintsDeposit"));
-            Pump(restarted, () => false);
+        QueueExecutor restarted = NewQueue(server.Url);
+        restarted.UserId = user.userId;
+        restarted.QueuePersistedRequests();
+        Pump(restarted, () => server.Received.Contains("game/genius/hintsDeposit"));
+        Pump(restarted, () => false);
 
-            Assert.Equal(GameServer.StartHints + 5, server.Users[user.userId].Wallet[7]);
-            restarted.QueuePersistedRequests();
-            Pump(restarted, () => false);
-            Assert.Single(server.Received.FindAll(r => r == "game/genius/hintsDeposit"));
-        }
-        finally { server.Stop(); }
+        Assert.Equal(GameServer.StartHints + 5, server.Users[user.userId].Wallet[7]);
+        restarted.QueuePersistedRequests();
+        Pump(restarted, () => false);
+        Assert.Single(server.Received.FindAll(r => r == "game/genius/hintsDeposit"));
     }
 }
