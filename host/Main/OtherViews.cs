@@ -207,7 +207,7 @@ public static partial class MainScene
         GameObject card = OtherPrefab(name);
         Image background = card.AddComponent<Image>();
         Store2ProductController controller = card.AddComponent<Store2ProductController>();
-        OtherViewsKit.PrefabButton(card, controller, "MakePurchase");
+        SceneKit.PrefabButton(card, controller, "MakePurchase");
         SceneKit.Set(controller, "backgroundImage", background);
         Text header = SceneKit.Child(card, "Hints").AddComponent<Text>();
         SceneKit.Set(controller, "headerText", header);
@@ -320,7 +320,7 @@ public static partial class MainScene
     {
         GameObject cell = OtherPrefab("Campaign Day");
         CampaignLevelCell controller = cell.AddComponent<CampaignLevelCell>();
-        OtherViewsKit.PrefabButton(cell, controller, "StartLevel");
+        SceneKit.PrefabButton(cell, controller, "StartLevel");
         controller.bgImage = cell.GetComponent<Image>();
         controller.completedBG = SceneKit.Child(cell, "Badge").AddComponent<Image>();
         controller.completedStateImage = SceneKit.Child(controller.completedBG.gameObject, "Tick").AddComponent<Image>();
@@ -510,19 +510,9 @@ public static partial class MainScene
     }
 }
 
-/// <summary>Inspector settings of this part: prefab button calls, event triggers.</summary>
+/// <summary>Inspector settings of this part: event triggers.</summary>
 file static class OtherViewsKit
 {
-    /// <summary>A prefab's root as its button, calling a method of a component of it in each copy.</summary>
-    public static void PrefabButton(GameObject go, Component target, string method)
-    {
-        if (go.GetComponent<Image>() == null) go.AddComponent<Image>();
-        go.AddComponent<Button>();
-        PersistentCall call = go.AddComponent<PersistentCall>();
-        call.target = target;
-        call.method = method;
-    }
-
     public static void Trigger(EventTrigger trigger, EventTriggerType type, Action action)
     {
         var entry = new EventTrigger.Entry { eventID = type };
