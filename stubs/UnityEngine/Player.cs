@@ -354,7 +354,6 @@ namespace UnityEngine
                 if (c.done || !coroutines.Contains(c)) continue;
                 if (c.waitingEndOfFrame != endOfFrame) continue;
                 if (c.wait is WaitForSeconds w && Time.time < w.until) continue;
-                if (c.wait is CustomYieldInstruction y && y.keepWaiting) continue;
                 if (c.wait is Coroutine other && !other.done && coroutines.Contains(other)) continue;
                 Resume(c);
             }
@@ -381,7 +380,6 @@ namespace UnityEngine
                 object y = top.Current;
                 if (y is IEnumerator nested) { c.stack.Push(nested); continue; }
                 if (y is WaitForSeconds w) w.until = Time.time + w.seconds;
-                if (y is WaitForSecondsRealtime r) r.Begin();
                 c.wait = y;
                 c.waitingEndOfFrame = y is WaitForEndOfFrame;
                 return;
@@ -439,6 +437,7 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
+    // Yielded, it runs as a nested enumerator: MoveNext waits while keepWaiting.
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -453,12 +452,9 @@ namespace UnityEngine
     // There is no real clock here: real time is the game time, which passes without sleeping.
     public class WaitForSecondsRealtime : CustomYieldInstruction
     {
-        private readonly float seconds;
-        private float until;
+        private readonly float until;
 
-        public WaitForSecondsRealtime(float time) { seconds = time; until = Time.realtimeSinceStartup + time; }
-
-        internal void Begin() { until = Time.realtimeSinceStartup + seconds; }
+        public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
 
         public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
     }
