@@ -265,11 +265,12 @@ public static partial class MainScene
         mainMenuStore = store.gameObject.AddComponent<StoreABTest>();
         SceneKit.Label(store.gameObject, "Label", "store");
         SceneKit.Label(SceneKit.Button(buttons, "Menu Settings Button", () => Navigation.Push(SettingsView)).gameObject, "Label", "settings");
-        Button moreGames = buttons.AddChildButton("More Games Button");
-        moreGames.onClick.AddListener(moreGames.gameObject.AddComponent<MoreGamesButton>().TrackClick);
+        MoreGamesButton moreGamesTracker = null;
+        Button moreGames = SceneKit.Button(buttons, "More Games Button", () => moreGamesTracker.TrackClick());
+        moreGamesTracker = moreGames.gameObject.AddComponent<MoreGamesButton>();
         SceneKit.Label(moreGames.gameObject, "Label", "more_games");
 
-        Button crossPromo = buttons.AddChildButton("Cross Promo Button");
+        Button crossPromo = SceneKit.Button(buttons, "Cross Promo Button", null);
         crossPromo.gameObject.AddComponent<CrossPromoButton>();
         SceneKit.Child(crossPromo.gameObject, "Label").AddComponent<Text>();
         crossPromo.gameObject.SetActive(false);
@@ -427,16 +428,6 @@ public static partial class MainScene
         rate.feedbackText = SceneKit.Child(SceneKit.Child(go, "Feedback"), "Text").AddComponent<Text>();
         SceneKit.PrefabButton(go, "Close Button", rate, "OnCloseClicked");
         return alert;
-    }
-}
-
-file static class ButtonKit
-{
-    public static Button AddChildButton(this GameObject parent, string name)
-    {
-        GameObject go = SceneKit.Child(parent, name);
-        go.AddComponent<Image>();
-        return go.AddComponent<Button>();
     }
 }
 
