@@ -83,6 +83,7 @@ public static class Program
             case "call":
             {
                 Type type = StaticType(arg);
+                if (type == null && (words.Count < 3 || !words[2].Contains('.'))) throw new ArgumentException("the game's classes have no public static method " + arg);
                 object result = type != null ? Call(type, null, arg.Substring(arg.LastIndexOf('.') + 1), words.Skip(2).ToArray())
                     : Call(Find(arg), words[2], words.Skip(3).ToArray());
                 if (result != null) System.Console.WriteLine("= " + Newtonsoft.Json.JsonConvert.SerializeObject(result));
@@ -176,13 +177,11 @@ public static class Program
         return Call(target.GetType(), target, parts[parts.Length - 1], args);
     }
 
-    /// <summary>The class named by "Class.Method", for a static method; null when there is none.</summary>
+    /// <summary>The game's class (src/) named by "Class.Method", for a static method; null when there is none.</summary>
     private static Type StaticType(string name)
     {
         int dot = name.LastIndexOf('.');
-        if (dot <= 0) return null;
-        string typeName = name.Substring(0, dot);
-        return AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null);
+        return dot > 0 ? typeof(Spitfire).Assembly.GetType(name.Substring(0, dot)) : null;
     }
 
     /// <summary>

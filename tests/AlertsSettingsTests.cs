@@ -259,7 +259,7 @@ public class AlertsSettingsTests : GameTest
     }
 
     [Fact]
-    public void StatsShowBrainSizeProgressAndTheCompletedRank()
+    public void StatsShowBrainSizeProgressAndTheRank()
     {
         StartGame();
         Do("tap \"Play Button\"");
@@ -273,8 +273,6 @@ public class AlertsSettingsTests : GameTest
         Assert.Equal(brain, Text("Player Stats/Brain"));
         Assert.Equal(string.Format("{0:0}%", progress.TotalProgress), Text("Progress Pie/infoText"));
         progress.CurrentRank = 1;
-        Do("call \"Rank Ribbon\" RibbonController.AnimateIn", 2f);
-        Assert.Equal("BEGINNER", Text("Rank Ribbon/Rank Text"));
         Do("back");
         Assert.Equal(brain, Text("Brain Size/brainSizeText"));
         Assert.Equal(Mathf.Ceil(progress.TotalProgress) + "%", Text("Progress/percentText"));

@@ -97,7 +97,7 @@ public class ToolsTests : GameTest
     {
         StartGame();
         Assert.Equal(new[] { "CONSOLE" }, GUI.DrawnButtons);
-        Assert.True(Program.Find("Staging Marker").GetComponent<Image>().enabled);
+        Assert.False(Program.Find("Staging Marker").GetComponent<Image>().enabled);
         Do("press CONSOLE", 0.1f);
         Assert.Equal(new[] { "LOG", "LOCAL NOTIFICATION", "CLOSE" }, GUI.DrawnButtons);
         Assert.Contains("SOLVE LEVEL", GUI.DrawnLabels);

@@ -34,24 +34,10 @@ public static partial class MainScene
 
     static partial void LinkCore()
     {
-        // The header's title switcher listens to the game view (its events are read from the view it sits on).
-        if (Game != null)
-        {
-            HeaderTitle = Game.GetComponent<HeaderTitleActivator>() ?? Game.gameObject.AddComponent<HeaderTitleActivator>();
-            // The game view shows its own level title: it takes the header's place while the game is up.
-            GameTitleController gameTitle = Game.GetComponentInChildren<GameTitleController>(true);
-            if (gameTitle != null)
-            {
-                Object.DestroyImmediate(headerLevelTitle);
-                headerLevelTitle = gameTitle.gameObject;
-            }
-        }
-        else
-        {
-            GameObject holder = SceneKit.Child(headerLogo.transform.parent.gameObject, "Title Switcher");
-            holder.AddComponent<Fenlera.ViewController>();
-            HeaderTitle = holder.AddComponent<HeaderTitleActivator>();
-        }
+        // The header's title switcher listens to the game view (its events are read from the view it sits on);
+        // the game view shows its own level title, which takes the header's place while the game is up.
+        HeaderTitle = Game.GetComponent<HeaderTitleActivator>() ?? Game.gameObject.AddComponent<HeaderTitleActivator>();
+        headerLevelTitle = Game.GetComponentInChildren<GameTitleController>(true).gameObject;
         HeaderTitle.logo = HeaderTitle.logo ?? headerLogo;
         HeaderTitle.levelTitle = HeaderTitle.levelTitle ?? headerLevelTitle;
         SceneKit.Set(MainMenu, "headerTitleActivator", HeaderTitle);
@@ -61,10 +47,7 @@ public static partial class MainScene
         Navigation.levelList = LevelList;
         SceneKit.Set(MainMenu, "rankDataSource", PackList);
         BuildCorePlayerStats(PackList.gameObject);
-        if (Campaign != null)
-        {
-            campaignPlayButton.campaignViewController = Campaign.GetComponent<WBViewController>();
-        }
+        campaignPlayButton.campaignViewController = Campaign.GetComponent<WBViewController>();
         mainMenuStore.oldStore = StoreListView;
         mainMenuStore.newStore = StoreGridView;
         // The starter offers open the store that has cards for them (free and discounted pack prefabs).
@@ -83,7 +66,7 @@ public static partial class MainScene
         CrossPromo = SceneKit.Wire(commander.AddComponent<CrossPromoManager>());
 
         Spitfire = SceneKit.Child(Managers, "Spitfire").AddComponent<Spitfire>();
-        Spitfire.production = false;
+        Spitfire.production = true;
         Spitfire.applicationId = 1;
         SceneKit.Child(Managers, "DevelopmentTestManager").AddComponent<DevelopmentTestManager>();
 
@@ -166,19 +149,13 @@ public static partial class MainScene
 
     /// <summary>
     /// The pack list's stats over the chapters: brain size and total progress, refreshed after each
-    /// state the server sends, and the ribbon of the rank last completed (its AnimateIn is a
-    /// scene-bound call).
+    /// state the server sends (the rank ribbon is left out: nothing calls its AnimateIn).
     /// </summary>
     private static void BuildCorePlayerStats(GameObject packList)
     {
         GameObject stats = SceneKit.Child(packList, "Player Stats");
         SceneKit.Child(stats, "Brain").AddComponent<Text>().gameObject.AddComponent<BrainSizeController>();
         SceneKit.Wire(SceneKit.Child(stats, "Progress Pie").AddComponent<ProgressPieChart>());
-        RibbonController ribbon = SceneKit.Child(stats, "Rank Ribbon").AddComponent<RibbonController>();
-        ribbon.rankText = SceneKit.Child(ribbon.gameObject, "Rank Text").AddComponent<Text>();
-        ribbon.completedText = SceneKit.Label(ribbon.gameObject, "Completed Text", "rank_completed");
-        ribbon.target = (RectTransform)SceneKit.Child(stats, "Ribbon Target").transform;
-        ribbon.target.localPosition = new Vector3(0f, -120f, 0f);
     }
 
     /// <summary>The header: back button, logo or level title, settings button (shown per view by the navigation).</summary>
@@ -193,10 +170,6 @@ public static partial class MainScene
         headerLogo = SceneKit.Child(header, "Logo");
         headerLogo.AddComponent<Image>();
         headerLogo.AddComponent<MiddleHeaderItemActivator>();
-        headerLevelTitle = SceneKit.Child(header, "Level Title");
-        headerLevelTitle.AddComponent<MiddleHeaderItemActivator>();
-        headerLevelTitle.AddComponent<Text>();
-        headerLevelTitle.SetActive(false);
 
         Button settings = SceneKit.Button(header, "Settings Button", () => Navigation.Push(SettingsView));
         settings.gameObject.AddComponent<RightHeaderItemActivator>();

@@ -9,7 +9,7 @@ public static partial class MainScene
 {
     static partial void BuildDeveloperTools()
     {
-        SceneKit.Child(Managers, "Adjust").AddComponent<Adjust>();
+        SceneKit.Child(Managers, "Adjust").AddComponent<Adjust>().environment = AdjustEnvironment.Production;
         GameObject tools = SceneKit.Child(Managers, "Developer Console");
         tools.AddComponent<ConsoleWB2>();
         DeveloperGameConsole solve = tools.AddComponent<DeveloperGameConsole>();

@@ -2,8 +2,6 @@
 // would wire them. Each part of the scene is built in its own file (BuildX), then the parts'
 // references to each other are set (LinkX), then the roots are activated in order: the managers
 // first (Spitfire's queue is read by others' Awake), then the UI.
-using System.Collections.Generic;
-using Fenlera;
 using UnityEngine;
 
 public static partial class MainScene
@@ -16,8 +14,6 @@ public static partial class MainScene
 
     /// <summary>The views, under the canvas, each with its WBViewController.</summary>
     public static GameObject Views;
-
-    private static readonly List<GameObject> views = new List<GameObject>();
 
     // What one part of the scene hands the others (set in BuildX, read in LinkX).
     // Core.cs: the managers, the navigation with its header, the main menu, settings and alerts.
@@ -54,7 +50,6 @@ public static partial class MainScene
 
     public static void Build()
     {
-        views.Clear();
         Managers = SceneKit.Root("Managers");
         Canvas = SceneKit.Root("Canvas");
         Canvas.AddComponent<Canvas>();
@@ -66,17 +61,14 @@ public static partial class MainScene
         LinkProgression();
         LinkOtherViews();
         BuildDeveloperTools();
-        Canvas.AddComponent<HideViewsAfterStart>().views = views;
         Managers.SetActive(true);
         Canvas.SetActive(true);
     }
 
-    /// <summary>A view under Views; it starts active and hides after its first frame unless pushed.</summary>
+    /// <summary>A view under Views; it starts active (the navigation hides it after its first frame unless pushed).</summary>
     public static GameObject View(string name)
     {
-        GameObject view = SceneKit.Child(Views, name);
-        views.Add(view);
-        return view;
+        return SceneKit.Child(Views, name);
     }
 
     static partial void BuildCore();
@@ -88,24 +80,3 @@ public static partial class MainScene
     static partial void BuildDeveloperTools();
 }
 
-/// <summary>
-/// The views start active, so that their Start wires their events before their first push; after
-/// the first frame, the ones not on the navigation stack are hidden.
-/// </summary>
-public class HideViewsAfterStart : MonoBehaviour
-{
-    public List<GameObject> views;
-
-    void Update()
-    {
-        foreach (GameObject view in views)
-        {
-            ViewController controller = view.GetComponent<ViewController>();
-            if (controller == null || !Singleton<NavigationManager>.Instance.HasViewControllerInStack(controller))
-            {
-                view.SetActive(false);
-            }
-        }
-        Destroy(this);
-    }
-}

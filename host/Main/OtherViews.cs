@@ -28,7 +28,6 @@ public static partial class MainScene
         BuildGiftOverlay();
         BuildRemoveAds();
         BuildCrossPromo();
-        BuildWaitingIndicator();
         // Texts set by code have no key; a scene stores an empty one, not none.
         foreach (GameObject go in otherViewObjects)
         {
@@ -41,61 +40,20 @@ public static partial class MainScene
 
     static partial void LinkOtherViews()
     {
-        if (Game != null)
-        {
-            WBViewController gameView = Game.GetComponent<WBViewController>();
-            SceneKit.Set(Campaign, "gameViewController", gameView);
-            StoreABTest storeTest = Game.GetComponent<StoreABTest>();
-            if (storeTest != null)
-            {
-                storeTest.oldStore = storeTest.oldStore ?? StoreListView;
-                storeTest.newStore = storeTest.newStore ?? StoreGridView;
-            }
-            HintButtonParticleController particles = Game.GetComponentInChildren<HintButtonParticleController>(true);
-            if (particles != null)
-            {
-                spinnerController.hintButtonParticleController = particles;
-            }
-        }
-        if (HeaderTitle != null)
-        {
-            SceneKit.Set(Campaign, "headerTitleActivator", HeaderTitle);
-        }
-        if (MainMenu != null)
-        {
-            SceneKit.Set(Campaign.GetComponentInChildren<CampaignCollectableCounter>(true), "mainMenuWC", MainMenu.GetComponent<WBViewController>());
-            // The more-games button opens the cross-promotion modal.
-            MoreGamesButton moreGames = MainMenu.GetComponentInChildren<MoreGamesButton>(true);
-            Button moreGamesButton = moreGames != null ? moreGames.GetComponent<Button>() : null;
-            if (moreGamesButton != null)
-            {
-                WBViewController modal = CrossPromoModal.GetComponent<WBViewController>();
-                moreGamesButton.onClick.AddListener(() => Singleton<NavigationManager>.Instance.Push(modal));
-            }
-        }
-        if (Hintometer != null)
-        {
-            // The spinner button sits beside the hint meter; a won hint flies to the hint button.
-            SpinnerButton.transform.SetParent(Hintometer.transform.parent, false);
-            Image hintButtonIcon = SceneKit.Get(Hintometer, "hintButtonIcon") as Image;
-            if (hintButtonIcon != null)
-            {
-                spinnerController.hintButtonIconTransform = hintButtonIcon.transform;
-            }
-        }
-        if (LevelComplete != null)
-        {
-            PackCompletedController packCompleted = LevelComplete.GetComponentInChildren<PackCompletedController>(true);
-            if (packCompleted != null && SceneKit.Get(packCompleted, "campaignCollectableHelper") == null)
-            {
-                SceneKit.Set(packCompleted, "campaignCollectableHelper", campaignCollectables);
-                SceneKit.Set(packCompleted, "campaignCollectableParticleSystem", campaignCollectableParticles);
-            }
-        }
-        if (Notifier != null && SceneKit.Get(Notifier, "campaignRewardInfoPrefab") == null)
-        {
-            SceneKit.Set(Notifier, "campaignRewardInfoPrefab", campaignRewardInfoAlert);
-        }
+        SceneKit.Set(Campaign, "gameViewController", Game.GetComponent<WBViewController>());
+        spinnerController.hintButtonParticleController = Game.GetComponentInChildren<HintButtonParticleController>(true);
+        SceneKit.Set(Campaign, "headerTitleActivator", HeaderTitle);
+        SceneKit.Set(Campaign.GetComponentInChildren<CampaignCollectableCounter>(true), "mainMenuWC", MainMenu.GetComponent<WBViewController>());
+        // The more-games button opens the cross-promotion modal.
+        WBViewController modal = CrossPromoModal.GetComponent<WBViewController>();
+        MainMenu.GetComponentInChildren<MoreGamesButton>(true).GetComponent<Button>().onClick.AddListener(() => Singleton<NavigationManager>.Instance.Push(modal));
+        // The spinner button sits beside the hint meter; a won hint flies to the hint button.
+        SpinnerButton.transform.SetParent(Hintometer.transform.parent, false);
+        spinnerController.hintButtonIconTransform = ((Image)SceneKit.Get(Hintometer, "hintButtonIcon")).transform;
+        PackCompletedController packCompleted = LevelComplete.GetComponentInChildren<PackCompletedController>(true);
+        SceneKit.Set(packCompleted, "campaignCollectableHelper", campaignCollectables);
+        SceneKit.Set(packCompleted, "campaignCollectableParticleSystem", campaignCollectableParticles);
+        SceneKit.Set(Notifier, "campaignRewardInfoPrefab", campaignRewardInfoAlert);
     }
 
     /// <summary>A modal view: shown over the view below, which stays, with the background blurred.</summary>
@@ -389,11 +347,6 @@ public static partial class MainScene
         SceneKit.Set(spinner, "slicePrefab8x", SpinnerSlice("Spinner Slice 8x"));
         spinnerController.spinner = spinner;
 
-        // Stand-ins until LinkOtherViews finds the game's hint button.
-        spinnerController.hintButtonIconTransform = SceneKit.Child(view, "Hint Target").transform;
-        GameObject hintBurst = SceneKit.Child(view, "Hint Burst");
-        SceneKit.Set(hintBurst.AddComponent<HintButtonParticleController>(), "particles", hintBurst.AddComponent<ParticleSystem>());
-        spinnerController.hintButtonParticleController = hintBurst.GetComponent<HintButtonParticleController>();
         spinnerController.hintParticles = SceneKit.Child(view, "Hint Particles").AddComponent<ParticleSystem>();
 
         // The button that opens it, found by its tag on the first frame.
@@ -491,22 +444,6 @@ public static partial class MainScene
         SceneKit.Label(SceneKit.Button(view, "Word Duel Button", CrossPromoModal.OpenRuzzle).gameObject, "Label", "cross_promo_game_2");
         SceneKit.Label(SceneKit.Button(view, "Puzzle Game Button", CrossPromoModal.OpenPotionPop).gameObject, "Label", "cross_promo_game_3");
         OtherCloseButton(view);
-    }
-
-    /// <summary>The bar shown while a purchase is pending, unless another part made one.</summary>
-    private static void BuildWaitingIndicator()
-    {
-        if (Managers.GetComponentsInChildren<IAPWaitingindicator>(true).Length > 0 || Canvas.GetComponentsInChildren<IAPWaitingindicator>(true).Length > 0)
-        {
-            return;
-        }
-        GameObject bar = SceneKit.Child(Canvas, "Purchase Waiting Bar");
-        otherViewObjects.Add(bar);
-        IAPWaitingindicator indicator = bar.AddComponent<IAPWaitingindicator>();
-        Image image = SceneKit.Child(bar, "Bar").AddComponent<Image>();
-        image.transform.localPosition = new Vector3(0f, -15f, 0f);
-        SceneKit.Set(indicator, "bar", image);
-        SceneKit.Set(indicator, "text", SceneKit.Label(image.gameObject, "Label", "store_buying"));
     }
 }
 

@@ -26,14 +26,12 @@ public static partial class MainScene
 
     static partial void LinkProgression()
     {
-        if (StoreListView != null) Game.GetComponent<StoreABTest>().oldStore = StoreListView;
-        if (StoreGridView != null) Game.GetComponent<StoreABTest>().newStore = StoreGridView;
-        if (ShareView != null) SceneKit.Set(Game, "shareViewController", ShareView);
-        if (Campaign != null) SceneKit.Set(LevelComplete, "campaignViewController", Campaign.GetComponent<WBViewController>());
-        // The meter makes room for itself in the header; until the header exists it sizes its own strip.
-        Transform header = hintometerLayout.transform;
-        if (HeaderTitle != null) header = HeaderTitle.logo != null ? HeaderTitle.logo.transform.parent : HeaderTitle.transform;
-        SceneKit.Set(hintometerLayout, "headerRectTransform", (RectTransform)header);
+        Game.GetComponent<StoreABTest>().oldStore = StoreListView;
+        Game.GetComponent<StoreABTest>().newStore = StoreGridView;
+        SceneKit.Set(Game, "shareViewController", ShareView);
+        SceneKit.Set(LevelComplete, "campaignViewController", Campaign.GetComponent<WBViewController>());
+        // The meter makes room for itself in the header.
+        SceneKit.Set(hintometerLayout, "headerRectTransform", (RectTransform)HeaderTitle.logo.transform.parent);
     }
 
     private static class Progression

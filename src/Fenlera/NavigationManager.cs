@@ -18,12 +18,39 @@ namespace Fenlera {
         public event Action<ViewController> OnModalWillHide;
         public event Action<ViewController> OnModalHidden;
 
+        private bool rootShown;
+
+        /// <summary>The root is the stack's bottom from the start; it is shown on the first frame.</summary>
         public virtual void Awake()
         {
             if (rootViewController != null)
             {
-                InvokePushOnViewController(rootViewController);
                 viewControllerStack.Add(rootViewController);
+            }
+        }
+
+        /// <summary>
+        /// The views start active, so that their Start wires their events before their first show;
+        /// on the first frame, after every Start, the views not on the stack are hidden and the root
+        /// is shown, unless a view was already pushed over it.
+        /// </summary>
+        void LateUpdate()
+        {
+            if (rootShown)
+            {
+                return;
+            }
+            rootShown = true;
+            foreach (ViewController view in FindObjectsOfType(typeof(ViewController)))
+            {
+                if (!HasViewControllerInStack(view))
+                {
+                    view.gameObject.SetActive(false);
+                }
+            }
+            if (rootViewController != null && IsActiveView(rootViewController))
+            {
+                InvokePushOnViewController(rootViewController);
             }
         }
 

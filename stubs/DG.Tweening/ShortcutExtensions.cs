@@ -103,15 +103,6 @@ namespace DG.Tweening
             });
         }
 
-        public static Tweener DOMoveX(this Transform t, float to, float duration, bool snapping = false)
-        {
-            return To(t, duration, () =>
-            {
-                float s = t.position.x;
-                return p => { Vector3 v = t.position; v.x = L(s, to, p, snapping); t.position = v; };
-            });
-        }
-
         // Swings around the start value with a fading amplitude (backward swings scaled by elasticity) and ends on it.
         public static Tweener DOPunchScale(this Transform t, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1f)
         {

@@ -1,6 +1,6 @@
 // Stand-in for the game's web server (the API that the client library in src/TorroVel/ calls): an HTTP
 // server on 127.0.0.1 that answers every route under /api/ with state kept in memory (users, sessions,
-// wallets, progress, used hints, events, solved-by counts, puzzles). The client properties and the
+// wallets, progress, used hints, events). The client properties and the
 // store catalogue come from properties.json and products.json beside the assembly; in their values the
 // token "{{date:N}}" is replaced when served by the local date N days from today as yyyy/MM/dd (the
 // campaign dates' format), so a seasonal campaign can always be running; the setting
@@ -27,14 +27,13 @@ using UnityEngine.Purchasing.Security;
 public sealed class GameServer
 {
     /// <summary>A player account; the server changes it under lock(server).</summary>
-    public class Account
+    internal class Account
     {
         public long UserId;
         public string DeviceId;
         public string Session;
         public bool Payer;
         public int BrainSize;
-        public long Stamps;
         public List<string> Inventory = new List<string>();
         /// <summary>Balance by currency: 7 hints, 2 stars.</summary>
         public Dictionary<int, long> Wallet = new Dictionary<int, long> { { Hints, StartHints }, { Stars, 0 } };
@@ -51,28 +50,25 @@ public sealed class GameServer
     }
 
     /// <summary>The hints a new account starts with (no client call deposits start hints).</summary>
-    public const int StartHints = 10;
+    internal const int StartHints = 10;
     private const int Hints = 7, Money = 3, Stars = 2;
 
     private readonly HttpListener listener = new HttpListener();
     private readonly string propertiesText, productsText;
     private readonly Dictionary<long, Account> users = new Dictionary<long, Account>();
     private readonly Dictionary<string, long> devices = new Dictionary<string, long>();
-    private readonly Dictionary<string, int> solvedBy = new Dictionary<string, int>();
-    private readonly Dictionary<string, JObject> puzzles = new Dictionary<string, JObject>();
-    private readonly Random random = new Random();
     private long lastUserId = 1000;
     private readonly long startStars = long.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_START_STARS"), out long stars) ? stars : 0;
     private string stateFile;
 
     public string Url { get; private set; }
-    public IReadOnlyDictionary<long, Account> Users { get { return users; } }
+    internal IReadOnlyDictionary<long, Account> Users { get { return users; } }
     /// <summary>The routes received, in order.</summary>
-    public List<string> Received { get; } = new List<string>();
+    internal List<string> Received { get; } = new List<string>();
     /// <summary>The event lines received ("ts,eventId,screen,element,value"), in order.</summary>
-    public List<string> Events { get; } = new List<string>();
+    internal List<string> Events { get; } = new List<string>();
     /// <summary>How far the server's clock (the serverTime it answers) runs ahead of this machine's.</summary>
-    public TimeSpan ClockAhead;
+    internal TimeSpan ClockAhead;
 
     private GameServer()
     {
@@ -253,24 +249,6 @@ public sealed class GameServer
                     }
                 }
                 return Genius();
-            case "game/genius/levelSolvedBy":
-                string prefix = request["language"] + "/" + request["pack"] + "/";
-                return new
-                {
-                    status = "ok",
-                    language = (string)request["language"],
-                    pack = (int)request["pack"],
-                    levelSolvedBy = Enumerable.Range(0, (int)request["numberOfLevels"]).Select(i => solvedBy.TryGetValue(prefix + i, out int n) ? n : 0),
-                };
-            case "game/genius/getPuzzle":
-                if (!puzzles.TryGetValue(((string)request["puzzleId"] ?? "").ToUpperInvariant(), out JObject found))
-                {
-                    throw new Fail(404, "unknown puzzle");
-                }
-                return Genius(new JProperty("puzzle", found));
-            case "game/genius/getDailyBoards":
-                return Genius(new JProperty("language", request["language"]), new JProperty("day", (long)request["clientTime"] / 86400000),
-                    new JProperty("boards", new JArray()), new JProperty("hintsGivenByStamps", new JArray()), new JProperty("stampsGivenByLevel", new JArray()));
         }
 
         if (!users.TryGetValue(userId, out Account user))
@@ -329,31 +307,9 @@ public sealed class GameServer
             case "game/genius/hintsDeposit":
                 Pay(user, Hints, -Math.Max(0, (int)request["hints"]), null);
                 return Genius();
-            case "game/genius/stampsDeposit":
-                user.Stamps += Math.Max(0, (int)request["stamps"]);
-                return Genius();
-            case "game/genius/stampsConvert":
-                Pay(user, Hints, -Math.Max(0, (int)request["hints"]), null);
-                user.Stamps = Math.Max(0, user.Stamps - (int)request["stamps"]);
-                return Genius();
             case "game/genius/levelStarted":
-                return Genius();
             case "game/genius/levelCompleted":
-                string key = request["language"] + "/" + request["pack"] + "/" + request["levelInPack"];
-                solvedBy[key] = solvedBy.TryGetValue(key, out int count) ? count + 1 : 1;
                 return Genius();
-            case "game/genius/createPuzzle":
-                JObject puzzle = (JObject)request["puzzle"] ?? new JObject();
-                string id;
-                do
-                {
-                    id = new string(Enumerable.Range(0, 6).Select(_ => "ABCDEFGHJKLMNPQRSTUVWXYZ23456789"[random.Next(32)]).ToArray());
-                }
-                while (puzzles.ContainsKey(id));
-                puzzle["puzzleId"] = id;
-                puzzle["createdByUserId"] = user.UserId;
-                puzzles[id] = puzzle;
-                return Genius(new JProperty("puzzle", puzzle));
         }
         throw new Fail(404, "unknown route " + route);
     }

@@ -56,18 +56,15 @@ namespace UnityEngine.Purchasing
         private static readonly StandardPurchasingModule instance = new StandardPurchasingModule();
         internal static bool paying, signing;
 
-        /// <summary>Store prices by product id (e.g. 0.99m); only tests fill it, cleared by Player.Reset.</summary>
-        public static readonly Dictionary<string, decimal> PricesForTests = new Dictionary<string, decimal>();
-
         static StandardPurchasingModule()
         {
-            Deferred.Reset += () => { paying = false; PricesForTests.Clear(); Store.pending.Clear(); };
+            Deferred.Reset += () => { paying = false; Store.pending.Clear(); };
         }
 
         public static StandardPurchasingModule Instance() { return instance; }
 
         /// <summary>Only tests call this: while on, purchases succeed, with a receipt the store signs unless signReceipts is false. Player.Reset turns it off.</summary>
-        public static void PayForTests(bool pay, bool signReceipts = true) { paying = pay; signing = signReceipts; }
+        internal static void PayForTests(bool pay, bool signReceipts = true) { paying = pay; signing = signReceipts; }
     }
 
     public class ConfigurationBuilder
@@ -144,7 +141,7 @@ namespace UnityEngine.Purchasing
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             var products = builder.products.Select(p => new Product(new ProductDefinition(p.id),
-                new ProductMetadata(StandardPurchasingModule.PricesForTests.TryGetValue(p.id, out decimal price) || Store.catalogue.TryGetValue(p.id, out price) ? price : (decimal?)null))).ToList();
+                new ProductMetadata(Store.catalogue.TryGetValue(p.id, out decimal price) ? price : (decimal?)null))).ToList();
             Deferred.Run(2, () =>
             {
                 if (products.Count == 0)

@@ -37,7 +37,7 @@ namespace UnityEngine
         public static void RegisterScene(string name, Action build) { scenes[name] = build; }
 
         /// <summary>Clears every object, scene and timer; tests start from here.</summary>
-        public static void Reset()
+        internal static void Reset()
         {
             foreach (GameObject go in roots.ToArray()) DestroyNow(go);
             roots.Clear(); keptRoots.Clear(); coroutines.Clear(); invokes.Clear();
@@ -82,11 +82,19 @@ namespace UnityEngine
             RunCoroutines(false);
             FrameUpdate?.Invoke(FrameTime);
             foreach (Behaviour b in ActiveBehaviours()) if (Live(b)) SendMessage(b, "LateUpdate");
+            // The frame's destroys take effect after the updates, before anything is drawn.
+            FinishDestroys();
             GUI.BeginFrame();
             foreach (Behaviour b in ActiveBehaviours()) if (Live(b)) SendMessage(b, "OnGUI");
             GUI.EndFrame();
             Input.EndFrame();
             RunCoroutines(true);
+            FinishDestroys();
+            LoadPendingScene();
+        }
+
+        private static void FinishDestroys()
+        {
             foreach (var d in delayedDestroys.Where(d => d.time <= Time.time).ToList())
             {
                 delayedDestroys.Remove(d);
@@ -94,7 +102,6 @@ namespace UnityEngine
             }
             foreach (Object o in destroyQueue.ToArray()) DestroyNow(o);
             destroyQueue.Clear();
-            LoadPendingScene();
         }
 
         /// <summary>The app goes to the background (true) or comes back (false): OnApplicationPause to the active objects.</summary>
