@@ -283,7 +283,7 @@ public class AdManager : Singleton<AdManager>
     public void RewardedVideoAdClosedEvent()
     {
         Debug.Log("IronSource: (RewardedVideoAdClosedEvent) RewardedVideo ad view is about to be closed.");
-        OnCompleteCallBack(AdResult.Skipped);
+        OnCompleteCallBack(AdResult.Finished);
     }
 
     public void RewardedVideoAvailabilityChangedEvent(bool available)
@@ -305,7 +305,6 @@ public class AdManager : Singleton<AdManager>
     public void RewardedVideoAdRewardedEvent(IronSourcePlacement placement)
     {
         Debug.Log("IronSource: (RewardedVideoAdRewardedEvent) the user completed the video and should be rewarded.");
-        OnCompleteCallBack(AdResult.Finished);
     }
 
     public void RewardedVideoShowFailEvent(IronSourceError error)
@@ -404,10 +403,7 @@ public class AdManager : Singleton<AdManager>
     {
         if (OnComplete != null)
         {
-            // One result per ad: the close that follows a reward reports nothing more.
-            Action<AdResult> callback = OnComplete;
-            OnComplete = null;
-            callback(result);
+            OnComplete(result);
         }
     }
 

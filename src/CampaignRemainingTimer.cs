@@ -8,7 +8,7 @@ public class CampaignRemainingTimer : TimerSource {
 	public override string GetTimeLeft() {
 		
 		DataContainer activeSeasonalCampaign = DataHolder.Instance.GetActiveorNextSeasonalCampaign();
-		// Null means no seasonal campaign is active, and no text is returned.
+		// Null means no seasonal campaign is active or counting down, and no text is returned.
 		if (activeSeasonalCampaign == null) {
 			return null;
 		}

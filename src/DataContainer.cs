@@ -443,7 +443,7 @@ public class DataContainer : ScriptableObject
     }
 
     /// <summary>
-    /// Always gives LevelCount - 1, however many days have already passed.
+    /// The campaign's days left after today.
     /// </summary>
     public int DaysRemaining()
     {
@@ -451,8 +451,8 @@ public class DataContainer : ScriptableObject
         if (campaignStart == null) return 0;
         var numberOfDaysInCampaign = GetLevelManager().LevelCount();
         var endDate = campaignStart.AddDays(numberOfDaysInCampaign);
-        var daysSinceCampaignStart = (int) (endDate - campaignStart).TotalDays;
-        var daysUntilCampaignOver = daysSinceCampaignStart - 1;
+        var daysUntilCampaignEnd = (int) (endDate - DateTime.Now.Date).TotalDays;
+        var daysUntilCampaignOver = daysUntilCampaignEnd - 1;
         return daysUntilCampaignOver;
     }
 

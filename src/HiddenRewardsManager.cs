@@ -198,8 +198,8 @@ public class HiddenRewardsManager : Fenlera.Singleton<HiddenRewardsManager>
     public Point[] GetRewardingTilesForLevel(Level level, WB2Board board)
     {
         // Setting the global seed also changes every later UnityEngine.Random call elsewhere in
-        // the game.
-        UnityEngine.Random.seed = level.board.GetHashCode() + UserMethods.Player.userId.GetHashCode();
+        // the game. The board's hash is computed here: string.GetHashCode changes from one start to the next.
+        UnityEngine.Random.seed = System.Linq.Enumerable.Aggregate(level.board, 17, (hash, letter) => hash * 31 + letter) + UserMethods.Player.userId.GetHashCode();
         Dictionary<string, bool> addedCoords = new Dictionary<string, bool>();
 
         int numberOfLightnings = 0;

@@ -10,7 +10,7 @@ public class HintButtonController : MonoBehaviour {
 
         // The layout is re-applied whenever a settings request completes, as well as on start and
         // on enable.
-        Singleton<SpitfireGameObject>.Instance.QueueExecutor.ListenToRequests(
+        Singleton<Spitfire>.Instance.QueueExecutor.ListenToRequests(
         delegate (System.Type request, Response response)
         {
             updateState();

@@ -252,6 +252,7 @@ public class HintStoreController : MonoBehaviour
             }
         }
         else {
+            IAPOverlayController.isWaitingForPurchase = false;
             NotifyUserPurchaseFailed(purchaseResult.FailureReason);
         }
 

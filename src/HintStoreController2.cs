@@ -313,6 +313,7 @@ public class HintStoreController2 : MonoBehaviour
             }
         }
         else {
+            IAPOverlayController.isWaitingForPurchase = false;
             NotifyUserPurchaseFailed(purchaseResult.FailureReason);
         }
 

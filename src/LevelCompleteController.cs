@@ -150,7 +150,7 @@ public class LevelCompleteController : MonoBehaviour
 			yield return null;
 		}
 
-		// Plain levels do not grow the brain; only extra-pack levels animate it here.
+		// Every completion but None grows the brain.
 		if (levelCompleteType != ProgressManager.LevelCompleteType.None)
 			brain.StartAnimation();
         AnimateInText();

@@ -215,7 +215,7 @@ public class Spinner : MonoBehaviour
 			} 
 			else
 			{
-				StartSpin (mouseOffset.y < 0, mouseOffset.y);
+				StartSpin (mouseOffset.y < 0, mouseOffset.x);
 			}
 		}
 	}

@@ -183,12 +183,10 @@ public class SpinnerController : MonoBehaviour {
         }
 
         // Cumulative pick: with weights 12.857 each, a roll of 30 passes 12.857 and 25.714 and
-        // stops on item 2 at 38.571. The roll stays within the weights' sum, so an item always
-        // matches.
+        // stops on item 2 at 38.571. If weights sum below the roll, no item matches and null is
+        // returned.
+        float percentage = Random.Range(0, 100);
         float percentageCounter = 0;
-        foreach (var item in spinnerItems) { percentageCounter += item.percentage; }
-        float percentage = Random.Range(0f, percentageCounter);
-        percentageCounter = 0;
 
         for (var i = 0; i < spinnerItems.Length; i++)
         {

@@ -77,8 +77,8 @@ public class Store2ProductController : MonoBehaviour
         iABManager = Singleton<MasterCommanderBase>.Instance.IAPManager;
         localisation = Singleton<MasterCommanderBase>.Instance.Localization;
         CommerceProduct cp = product.Product;
-        // Price comes from the store under the resolved Sku, so iABManager must be set before this
-        // line.
+        // The configured price label, else the store's price for the product, so iABManager must
+        // be set before this line.
         priceText.text = product.Config != null && product.Config.PriceLabel != null ? product.Config.PriceLabel : iABManager.GetPriceString(product.Product);
 
         if ( product.Config != null )

@@ -642,7 +642,7 @@ public class WB2GameController : MonoBehaviour
 
         if (!completedAnimationRunningOrItsOver)
         {
-            Singleton<NavigationManager>.Instance.Pop();
+            viewController.Pop(true);
         }
     }
 

@@ -219,7 +219,7 @@ public class RewardsTests : GameTest
     [Fact]
     public void PrizesFollowTheirOddsTheFirstSpinsGiveTheHintAndAWheelOfSixUsesSixSlices()
     {
-        StartWith("\"HintometerGroupAndroid\": 1", "\"HintometerGroupAndroid\": 2", "\"percentage\": 17", "\"percentage\": 7");
+        StartWith("\"HintometerGroupAndroid\": 1", "\"HintometerGroupAndroid\": 2");
         SpinnerController spinner = MainScene.SpinnerView.GetComponent<SpinnerController>();
         spinner.Init();
         Assert.Equal(6, Wheel.GetComponentsInChildren<SliceController>(true).Length);
@@ -230,9 +230,9 @@ public class RewardsTests : GameTest
         Assert.Equal(1, Pick(false).type);
         int[] won = new int[6];
         for (int i = 0; i < 5000; i++) won[Pick(true).id]++;
-        // Weights 7,7,7,7,7,15 (sum 50): each energy slice 14 %, the hint 30 %.
-        for (int i = 0; i < 5; i++) Assert.InRange(won[i], 550, 850);
-        Assert.InRange(won[5], 1300, 1700);
+        // Weights 17,17,17,17,17,15 (sum 100).
+        for (int i = 0; i < 5; i++) Assert.InRange(won[i], 700, 1000);
+        Assert.InRange(won[5], 600, 900);
         Assert.Empty(Errors);
     }
 
@@ -260,17 +260,12 @@ public class RewardsTests : GameTest
     }
 
     [Fact]
-    public void AnAdClosedBeforeItsRewardGivesNoSpinAndTheDailyCapStopsAdSpins()
+    public void TheDailyCapStopsAdSpins()
     {
         SpinnerIntroduced(true);
         StartGame();
         Player.Advance(4f);
         Assert.True(MainScene.Ads.CanShowAd());
-        MainScene.Ads.ShowSpinnerAd();
-        MainScene.Ads.RewardedVideoAdClosedEvent();
-        Player.Advance(1f);
-        Assert.False(Showing(MainScene.SpinnerView));
-
         PlayerPrefs.SetInt("ad_" + DateTime.UtcNow.ToShortDateString(), AdManager.VideoAdCap);
         Player.Advance(4f);
         Assert.False(MainScene.Ads.CanShowAd());

@@ -19,6 +19,7 @@ namespace Fenlera {
         public event Action<ViewController> OnModalHidden;
 
         private bool rootShown;
+        private ViewController hiding;
 
         /// <summary>The root is the stack's bottom from the start; it is shown on the first frame.</summary>
         public virtual void Awake()
@@ -157,7 +158,28 @@ namespace Fenlera {
                 };
                 viewControllerToPop.OnHidden += hidden;
             }
+            hiding = viewControllerToPop;
             viewControllerToPop.Pop(true);
+            hiding = null;
+        }
+
+        /// <summary>
+        /// A view on top that pops itself (its own Pop, as the game view does on the back key), not
+        /// through the navigation, leaves the stack as Pop() takes it off: its will-hide listeners run
+        /// once it is off, then the view below is shown again.
+        /// </summary>
+        internal void OnViewWillHide(ViewController view, Action willHide)
+        {
+            bool poppedItself = view != hiding && IsActiveView(view) && viewControllerStack.Count > 1;
+            if (poppedItself)
+            {
+                viewControllerStack.RemoveAt(viewControllerStack.Count - 1);
+            }
+            willHide();
+            if (poppedItself && !view.isModal)
+            {
+                InvokePushOnViewController(viewControllerStack[viewControllerStack.Count - 1]);
+            }
         }
     }
 }

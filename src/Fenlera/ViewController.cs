@@ -55,7 +55,10 @@ namespace Fenlera {
 
         protected void TriggerOnWillHide()
         {
-            if (OnWillHide != null) OnWillHide();
+            Singleton<NavigationManager>.Instance.OnViewWillHide(this, delegate()
+            {
+                if (OnWillHide != null) OnWillHide();
+            });
         }
 
         protected void TriggerOnHidden()
