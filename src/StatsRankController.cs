@@ -9,6 +9,7 @@ public class StatsRankController : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 	    GetProgressManager().OnStatsUpdated += UpdateRankText;
+	    MasterCommander.Instance.Localization.LocalizationChanged += language => UpdateRankText();
 		UpdateRankText ();
 	}
 

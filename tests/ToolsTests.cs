@@ -47,39 +47,24 @@ public class ToolsTests : GameTest
     }
 
     [Fact]
-    public void SwitchingTheLanguageRefreshesTheTextsSavesTheChoiceAndLoadsThatLanguagesLevelSet()
+    public void SwitchingTheLanguageRefreshesTheTextsLoadsThatLanguagesLevelsAndIsKeptAfterARestart()
     {
         StartGame();
-        Text play = PlayLabel;
-        play.text = "stale";
-        GameObject holder = new GameObject("Old Label");
-        holder.AddComponent<Text>();
-#pragma warning disable CS0618
-        LocalizedString old = holder.AddComponent<LocalizedString>();
-        old.key = "store";
-#pragma warning restore CS0618
-        Player.Advance(0.1f);
-        Assert.Equal("Store", holder.GetComponent<Text>().text);
-
-        Do("call MasterCommander MasterCommander.Localization.SetLanguage en");
-        Assert.Equal("Play", play.text);
-        Assert.Equal("en", UserProperties.Instance.settings.language);
-
-        // Only English is shipped: another language keeps the loaded strings and has no level set.
-        LevelSet english = Levels.currentLevelSet;
         Do("call MasterCommander MasterCommander.Localization.SetLanguage de");
-        Assert.Equal("de", MasterCommander.Instance.Localization.language.value);
-        Assert.Equal("de", UserProperties.Instance.settings.language);
-        Assert.Contains(log, l => l.Contains("lang/de/strings"));
-        Assert.Contains(log, l => l.EndsWith("LevelSetsContainer_de"));
-        Assert.Null(Levels.currentLevelSet);
-        Assert.Equal("Play", play.text);
+        Assert.Equal("Spielen", PlayLabel.text);
+        Assert.Equal("de", Levels.currentLevelSet.language);
+        Do("tap \"Play Button\"");
+        Assert.Equal("TIERE", GameObject.Find("Pack Name").GetComponent<Text>().text);
+
+        RestartGame();
+        Assert.Equal("Spielen", PlayLabel.text);
+        Do("call MasterCommander MasterCommander.Localization.SetLanguage en");
+        Assert.Equal("Play", PlayLabel.text);
+        Assert.Equal("en", Levels.currentLevelSet.language);
 
         // An unknown code falls back to the device's language.
         Do("call MasterCommander MasterCommander.Localization.SetLanguage xx false");
         Assert.Equal("en", MasterCommander.Instance.Localization.language.value);
-        Assert.Same(english, Levels.currentLevelSet);
-        Assert.Equal("de", UserProperties.Instance.settings.language);
     }
 
     [Fact]

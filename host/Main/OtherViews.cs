@@ -220,6 +220,7 @@ public static partial class MainScene
         SceneKit.Child(info.gameObject, "Info Icon").AddComponent<Image>();
         WBText timeLeft = SceneKit.Child(header, "Time Left").AddComponent<WBText>();
         timeLeft.gameObject.AddComponent<CampaignRemainingTimer>();
+        timeLeft.gameObject.AddComponent<TimerText>();
         SceneKit.Set(Campaign, "descriptionText", SceneKit.Child(view, "Description").AddComponent<WBText>());
 
         GameObject grid = SceneKit.Child(view, "Level Grid");

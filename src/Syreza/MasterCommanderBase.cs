@@ -230,6 +230,7 @@ namespace Syreza
 		{
 			yield return new WaitForSecondsRealtime(delay);
 			DataHolder.Instance.RewardUser();
+			Fenlera.Singleton<Notifier>.Instance.TryShowGiveHintPopup();
 		}
 
 
