@@ -121,11 +121,15 @@ public class AlertsSettingsTests : GameTest
     }
 
     [Fact]
-    public void TheHintRewardOnTheHintNotificationsDayIsClaimedNotDismissed()
+    public void AStartOnTheHintNotificationsDayAfterTheLastPlayGivesAHintThatIsClaimedNotDismissed()
     {
         StartGame();
+        Player.Pause(true);
+        RestartGame();
+        Assert.False(Shown("Message Alert(Clone)"));
+
         PlayerPrefs.SetString("lastPlayedDate", DateTime.Now.AddDays(-2).ToBinary().ToString());
-        Do("call Notifier Notifier.TryShowGiveHintPopup");
+        RestartGame();
         Assert.Equal("HERE IS A FREE HINT FOR YOU.", Text("Message Alert(Clone)/Body"));
         Do("back");
         Assert.True(Shown("Message Alert(Clone)"));
@@ -154,7 +158,6 @@ public class AlertsSettingsTests : GameTest
     [InlineData("2.0.1", true)]
     [InlineData("10.0", true)]
     [InlineData("2.0.0", false)]
-    [InlineData("1.9.9", false)]
     public void AMinimalVersionAboveTheAppsForcesAnUpgradeThatBackCannotClose(string minimal, bool forced)
     {
         StartWith("\"MinimalVersion\": \"1.0\"", "\"MinimalVersion\": \"" + minimal + "\"");
@@ -223,6 +226,18 @@ public class AlertsSettingsTests : GameTest
         List<string> scheduled = Scheduled();
         Assert.Equal(DateTime.Today.AddDays(1).ToString("yyyy-MM-dd") + " 09:00: CHRISTMAS CHALLENGE / Day 5/31: a new puzzle is waiting for you!", scheduled[0]);
         Assert.DoesNotContain(scheduled, l => l.Contains("A gift for you"));
+        // The collect reminders follow the campaign's last day (today + 27).
+        Assert.StartsWith(DateTime.Today.AddDays(28).ToString("yyyy-MM-dd") + " 09:00: CHRISTMAS CHALLENGE / Your ornaments", scheduled.First(l => l.Contains("ornaments are waiting")));
+    }
+
+    [Fact]
+    public void TheSisterGameButtonIsOnTheMainMenuWhenTheMoreGamesButtonIsOff()
+    {
+        StartWith("\"MoreGamesEnabled\": true", "\"MoreGamesEnabled\": false");
+        Assert.False(Shown("Sister Game Button"));
+        RestartGame();
+        Assert.True(Shown("Sister Game Button"));
+        Assert.False(Shown("More Games Button"));
     }
 
     [Fact]

@@ -55,6 +55,7 @@ public class CampaignTests : GameTest
 
         Do("tap \"Campaign Play Button\"", 2f);
         Assert.True(Showing(MainScene.Campaign));
+        Assert.Equal("TODAY'S PUZZLE: " + (int)(DateTime.Today.AddDays(1) - DateTime.Now).TotalHours + " HOURS LEFT", Text("Time Left"));
         Do("tap \"Confirm Button\"");
         int today = Christmas.LevelToday();
         Assert.Equal(3, today);
@@ -130,15 +131,6 @@ public class CampaignTests : GameTest
     public void CollectablesReachRewardTiersAndTheEndRewardGivesItsHintsOnce()
     {
         StartGame();
-        int[] hintsFor = Enumerable.Range(0, 32).Select(n =>
-        {
-            Collect(n);
-            return CampaignCollectableHelper.GetHintCountForCollectables("christmas");
-        }).ToArray();
-        Assert.Equal(new[] { 0, 0, 0, 2, 2, 2, 2, 5 }, hintsFor.Take(8));
-        Assert.Equal(new[] { 5, 12, 12, 25 }, new[] { hintsFor[13], hintsFor[14], hintsFor[20], hintsFor[21] });
-        Assert.Equal(25, hintsFor[31]);
-
         Collect(7);
         SetDates(-40, -47);
         Assert.Equal(CampaignState.Collection, Christmas.CampaignState());

@@ -114,6 +114,50 @@ public class ProgressionTests : GameTest
     }
 
     [Fact]
+    public void AWordOrderThatBlocksTheBoardShowsTheStuckNoteAndRestartBringsTheBoardBack()
+    {
+        StartGame();
+        Progress.CurrentRank = 1;
+        Progress.DidCompleteLevel(Levels.GetLevelInPack(2, 0), 0, 1);
+        Progress.DidCompleteLevel(Levels.GetLevelInPack(2, 1), 0, 1);
+        OpenLevel(3, 2);
+        Level level = MainScene.Game.GetCurrentLevel();
+        Assert.Equal(new[] { "river", "leaf" }, level.words);
+
+        // "river" through the other r and e leaves no "leaf" on the board.
+        Do("swipe tile:0,2 tile:1,1 tile:0,0 tile:1,0 tile:2,1", 2f);
+        Assert.Equal(4, Tiles.Length);
+        Assert.True(GameObject.Find("Board Stuck Note") != null);
+        Do("tap \"Restart Button\"", 2f);
+        Assert.Equal(9, Tiles.Length);
+        Assert.Null(GameObject.Find("Board Stuck Note"));
+        Solve(level);
+        Player.Advance(2f);
+        Assert.Equal(State.Completed, Progress.GetStateForLevel(level));
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void SkipMovesToTheNextLevelAndASecondSkipDuringTheCooldownIsRefused()
+    {
+        StartGame();
+        OpenLevel(1, 0);
+        Do("tap \"Skip Level Button\"", 5f);
+        Assert.Equal(State.Completed, Progress.GetStateForLevel(Levels.GetLevelInPack(0, 0)));
+        Assert.Equal(1, MainScene.Game.GetCurrentLevel().levelId);
+        Assert.StartsWith("00:59:", GameObject.Find("Skip Timer").GetComponent<Text>().text);
+
+        Do("tap \"Skip Level Button\"", 5f);
+        Assert.Equal(1, MainScene.Game.GetCurrentLevel().levelId);
+        Assert.Equal(State.Unlocked, Progress.GetStateForLevel(Levels.GetLevelInPack(0, 1)));
+
+        // The back key leaves the game view.
+        Do("back");
+        Assert.True(Showing(MainScene.LevelList));
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
     public void CompletingLevelsReportsLevelNonePackAndChapterAndUnlocksTheNextChapter()
     {
         StartGame();

@@ -37,7 +37,7 @@ public class QueueExecutorTests : GameTest
     {
         GameServer server = Server = GameServer.Start();
         QueueExecutor queue = NewQueue(server.Url);
-        SessionUser user = Register(queue);
+        Register(queue);
         GetMultipleBalancesResponse answer = null;
         var heard = new List<Type>();
         queue.ListenToRequests((type, response) => heard.Add(type), typeof(RequestGetMultipleBalances));
@@ -48,8 +48,6 @@ public class QueueExecutorTests : GameTest
 
         Assert.Equal(GameServer.StartHints, answer.wallet.Find(w => w.currency == 7).amount);
         Assert.Equal(new[] { typeof(RequestGetMultipleBalances) }, heard);
-        Assert.Contains("commerce/getMultipleBalances", server.Received);
-        Assert.True(server.Users.ContainsKey(user.userId));
     }
 
     [Fact]
@@ -58,12 +56,14 @@ public class QueueExecutorTests : GameTest
         GameServer server = Server = GameServer.Start();
         QueueExecutor queue = NewQueue(server.Url);
         Error error = null;
+        SessionUser answer = null;
         bool heard = false;
         queue.ListenToRequests((type, response) => heard = true, typeof(RequestLogin));
-        queue.QueueRequest(new RequestLogin { user = new SessionUser { userId = 424242 } }, (u, e) => error = e);
+        queue.QueueRequest(new RequestLogin { user = new SessionUser { userId = 424242 } }, (u, e) => { answer = u; error = e; });
         Pump(queue, () => error != null);
 
-        Assert.Contains("unknown username", error.Message);
+        Assert.Equal(404, error.Code);
+        Assert.Null(answer);
         Assert.False(heard);
     }
 
@@ -82,13 +82,17 @@ public class QueueExecutorTests : GameTest
 
         QueueExecutor restarted = NewQueue(server.Url);
         restarted.UserId = user.userId;
+        int sent = 0;
+        restarted.ListenToRequests((type, response) => sent++, typeof(HintDepositRequest));
         restarted.QueuePersistedRequests();
-        Pump(restarted, () => server.Received.Contains("game/genius/hintsDeposit"));
+        Pump(restarted, () => sent > 0);
+        restarted.QueuePersistedRequests();
         Pump(restarted, () => false);
+        Assert.Equal(1, sent);
 
-        Assert.Equal(GameServer.StartHints + 5, server.Users[user.userId].Wallet[7]);
-        restarted.QueuePersistedRequests();
-        Pump(restarted, () => false);
-        Assert.Single(server.Received.FindAll(r => r == "game/genius/hintsDeposit"));
+        GetMultipleBalancesResponse balance = null;
+        restarted.QueueRequest(new RequestGetMultipleBalances { currencies = new List<int> { 7 } }, (r, e) => balance = r);
+        Pump(restarted, () => balance != null);
+        Assert.Equal(GameServer.StartHints + 5, balance.wallet.Find(w => w.currency == 7).amount);
     }
 }

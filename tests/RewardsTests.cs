@@ -136,7 +136,7 @@ public class RewardsTests : GameTest
         SpinnerIntroduced(true);
         StartGame();
         Player.Advance(4f);
-        Assert.True(Program.Find("Ad Icon") != null);
+        Assert.NotNull(GameObject.Find("Ad Icon"));
         Do("tap \"Spinner Button\"", 0.5f);
         Assert.True(Showing(MainScene.SpinnerView));
         StopWheelOn(7, 8);
@@ -201,7 +201,8 @@ public class RewardsTests : GameTest
         Level level = MainScene.Game.GetCurrentLevel();
         WB2Board board = MainScene.Game.GetComponentInChildren<WB2BoardController>().GetBoard();
         Point[] coords = MainScene.HiddenRewards.GetRewardingTilesForLevel(level, board);
-        Assert.Equal(coords.Select(c => c.x + "," + c.y), MainScene.HiddenRewards.GetRewardingTilesForLevel(level, board).Select(c => c.x + "," + c.y));
+        // The same tiles on every start of the program, for this board and player.
+        Assert.Equal("1,0 0,0 1,2", string.Join(" ", coords.Select(c => c.x + "," + c.y)));
         HintometerController.UserHasFilledHintometer = 1;
         Do("tap \"Restart Button\"", 2f);
         rewarded = Tiles.Where(t => t.HasHiddenReward()).ToArray();

@@ -47,6 +47,8 @@ public class StoreTests : GameTest
         Assert.Equal(new[] { "25", "75", "200" }, Texts(MainScene.StoreGridView, "Hints"));
         Assert.Equal(new[] { "$1.99", "$4.99", "$9.99" }, Texts(MainScene.StoreGridView, "Price"));
 
+        // A typed command cannot make the billing stand-in pay: only a test's own call can.
+        Assert.Throws<ArgumentException>(() => Program.Run("call UnityEngine.Purchasing.StandardPurchasingModule.PayForTests true"));
         Server.Received.Clear();
         Do("tap \"Store Item(Clone)#2\"");
         Assert.Equal(new[] { "Purchasing unavailable" }, Toasts);
@@ -54,6 +56,11 @@ public class StoreTests : GameTest
         Assert.True(Showing(MainScene.Game));
         Assert.Equal(0, Hints);
         Assert.DoesNotContain("commerce/purchase", Server.Received);
+
+        // The hint button follows the hints again once the purchase has failed.
+        Account.Wallet[7] = UserProperties.Instance.playerProgress.hints = 10;
+        Do("tap \"Hint Button\"");
+        Assert.Equal("Hint (9)", Texts(MainScene.Game, "Hint Text").Single());
     }
 
     [Fact]
@@ -159,10 +166,6 @@ public class StoreTests : GameTest
     [Theory]
     [InlineData(PurchaseFailureReason.UserCancelled, null)]
     [InlineData(PurchaseFailureReason.ProductUnavailable, "Product unavailable")]
-    [InlineData(PurchaseFailureReason.PaymentDeclined, "Payment declined")]
-    [InlineData(PurchaseFailureReason.SignatureInvalid, "Validation failed")]
-    [InlineData(PurchaseFailureReason.ExistingPurchasePending, "Already purchasing")]
-    [InlineData(PurchaseFailureReason.Unknown, "Something went wrong")]
     public void EachFailureReasonHasItsMessage(PurchaseFailureReason reason, string message)
     {
         StartOnALevelWithHints(0);

@@ -78,11 +78,10 @@ public class ToolsTests : GameTest
     }
 
     [Fact]
-    public void TheConsoleOpensTheLogWindowSchedulesATestNotificationAndSolvesTheLevel()
+    public void TheConsoleOpensTheLogWindowAndSchedulesATestNotification()
     {
         StartGame();
         Assert.Equal(new[] { "CONSOLE" }, GUI.DrawnButtons);
-        Assert.False(Program.Find("Staging Marker").GetComponent<Image>().enabled);
         Do("press CONSOLE", 0.1f);
         Assert.Equal(new[] { "LOG", "LOCAL NOTIFICATION", "CLOSE" }, GUI.DrawnButtons);
         Assert.Contains("SOLVE LEVEL", GUI.DrawnLabels);
@@ -92,24 +91,20 @@ public class ToolsTests : GameTest
         Do("press CLOSE", 0.1f);
         Do("press LOCAL NOTIFICATION", 0.1f);
         Assert.Contains(log, l => l.StartsWith("[device] notification at") && l.Contains("I came from the console!"));
-
-        Do("tap \"Play Button\"");
-        Do("tap \"Pack Cell(Clone)#1\"");
-        Do("tap LevelCell0", 2f);
-        Do("press SOLVE LEVEL", 8f);
-        Assert.Equal(ProgressManager.ProgressState.Completed, DataHolder.Instance.GetMainData().GetProgressManager().GetStateForLevel(Levels.GetPack(0).levels[0]));
     }
 
     [Fact]
-    public void TheSolveButtonIsDrawnOnlyInADevelopmentBuild()
+    public void TheSolveButtonAndTheStagingMarkerShowOnlyInADevelopmentBuild()
     {
         StartGame();
         Assert.DoesNotContain("SOLVE", GUI.DrawnButtons);
+        Assert.False(Program.Find("Staging Marker").GetComponent<Image>().enabled);
         try
         {
             UseEnvironment("Development");
             RestartGame();
             Assert.Contains("SOLVE", GUI.DrawnButtons);
+            Assert.True(Program.Find("Staging Marker").GetComponent<Image>().enabled);
             Do("tap \"Play Button\"");
             Do("tap \"Pack Cell(Clone)#1\"");
             Do("tap LevelCell0", 2f);
@@ -136,6 +131,7 @@ public class ToolsTests : GameTest
         Assert.Contains("Analytics: level start Pack 0 {Level=0}", log);
         Assert.Contains("Analytics: custom SolveLevelButton {levelID=0, packID=0}", log);
         Assert.Contains(log, l => l.StartsWith("Analytics: level end Pack 0 score= success=True {Duration=") && l.EndsWith("hints_used=0}"));
+        Assert.Equal(ProgressManager.ProgressState.Completed, DataHolder.Instance.GetMainData().GetProgressManager().GetStateForLevel(Levels.GetPack(0).levels[0]));
 
         StandardPurchasingModule.PayForTests(true);
         UserProperties.Instance.playerProgress.hints = 0;
@@ -147,12 +143,18 @@ public class ToolsTests : GameTest
     }
 
     [Fact]
-    public void TheEndOfTutorialIsSentOnlyWhenAPackOfChapterThreeIsCompleted()
+    public void TheEndOfTutorialIsSentWhenTheLastLevelOfAPackOfChapterThreeIsSolved()
     {
-        var level = new Level(3, 6, 0);
-        SherlockTracking.TrackLevelEnd(level, false);
+        StartGame();
+        ProgressManager progress = DataHolder.Instance.GetMainData().GetProgressManager();
+        for (int i = 0; i < 20; i++) progress.DidCompleteLevel(Levels.GetLevelInPack(i / 3, i % 3), 0, 1);
+        Do("tap \"Play Button\"");
+        Do("tap \"Pack Cell(Clone)#7\"");
+        Do("tap LevelCell2", 2f);
+        string[] swipes = MainScene.Game.GetCurrentLevel().swipes;
+        for (int i = swipes.Length - 1; i > 0; i--) Do("swipe " + string.Join(" ", swipes[i].Split('-').Select(p => "tile:" + p)));
         Assert.DoesNotContain(log, l => l.Contains("END_OF_TUTORIAL"));
-        SherlockTracking.TrackLevelEnd(level, true);
+        Do("swipe " + string.Join(" ", swipes[0].Split('-').Select(p => "tile:" + p)), 3f);
         Assert.Contains("Attribution: event ADJUST_TOKEN_END_OF_TUTORIAL_GOOGLE", log);
     }
 
