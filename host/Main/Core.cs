@@ -10,7 +10,7 @@ using UnityEngine.UI;
 
 public static partial class MainScene
 {
-    private static GameObject headerLogo, headerLevelTitle;
+    private static GameObject headerLogo;
     private static CampaignPlayButton campaignPlayButton;
     private static StoreABTest mainMenuStore;
 
@@ -36,10 +36,9 @@ public static partial class MainScene
     {
         // The header's title switcher listens to the game view (its events are read from the view it sits on);
         // the game view shows its own level title, which takes the header's place while the game is up.
-        HeaderTitle = Game.GetComponent<HeaderTitleActivator>() ?? Game.gameObject.AddComponent<HeaderTitleActivator>();
-        headerLevelTitle = Game.GetComponentInChildren<GameTitleController>(true).gameObject;
-        HeaderTitle.logo = HeaderTitle.logo ?? headerLogo;
-        HeaderTitle.levelTitle = HeaderTitle.levelTitle ?? headerLevelTitle;
+        HeaderTitle = Game.gameObject.AddComponent<HeaderTitleActivator>();
+        HeaderTitle.logo = headerLogo;
+        HeaderTitle.levelTitle = Game.GetComponentInChildren<GameTitleController>(true).gameObject;
         SceneKit.Set(MainMenu, "headerTitleActivator", HeaderTitle);
 
         Navigation.gameController = Game;
