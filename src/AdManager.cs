@@ -283,7 +283,7 @@ public class AdManager : Singleton<AdManager>
     public void RewardedVideoAdClosedEvent()
     {
         Debug.Log("IronSource: (RewardedVideoAdClosedEvent) RewardedVideo ad view is about to be closed.");
-        OnCompleteCallBack(AdResult.Finished);
+        OnCompleteCallBack(AdResult.Skipped);
     }
 
     public void RewardedVideoAvailabilityChangedEvent(bool available)
@@ -305,6 +305,7 @@ public class AdManager : Singleton<AdManager>
     public void RewardedVideoAdRewardedEvent(IronSourcePlacement placement)
     {
         Debug.Log("IronSource: (RewardedVideoAdRewardedEvent) the user completed the video and should be rewarded.");
+        OnCompleteCallBack(AdResult.Finished);
     }
 
     public void RewardedVideoShowFailEvent(IronSourceError error)
@@ -396,6 +397,7 @@ public class AdManager : Singleton<AdManager>
         else
         {
             Notifier.Instance.Toast("Not available");
+            OnComplete(AdResult.Failed);
         }
     }
 
@@ -403,7 +405,10 @@ public class AdManager : Singleton<AdManager>
     {
         if (OnComplete != null)
         {
-            OnComplete(result);
+            // One result per ad: the close that follows a reward reports nothing more.
+            Action<AdResult> callback = OnComplete;
+            OnComplete = null;
+            callback(result);
         }
     }
 

@@ -155,7 +155,7 @@ public class AudioManager : Singleton<AudioManager>
 				break;
 		}
 
-		PlayAudioSource (audioSource);
+		PlayAudioSource (audioSource, delay);
 	}
 
 	public void PlayCorrectAudio(float delay = 0)

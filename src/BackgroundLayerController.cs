@@ -16,6 +16,8 @@ public class BackgroundLayerController : MonoBehaviour
 	public float campaignFadeDuration;
 
 	private Tweener mainBackgroundTweener;
+	private Tweener campaignBackgroundTweener;
+	private Tweener campaignGradientTweener;
 
 	
 
@@ -59,6 +61,11 @@ public class BackgroundLayerController : MonoBehaviour
 	public void ShowCampaignBackground(bool show)
 	{
 		float alpha = show ? 1:0;
+		if (campaignBackgroundTweener != null && campaignBackgroundTweener.IsActive())
+		{
+			campaignBackgroundTweener.Kill(false);
+		}
+
 		if (show)
 		{
 			if (!campaignBackground.gameObject.activeSelf)
@@ -69,7 +76,7 @@ public class BackgroundLayerController : MonoBehaviour
 				campaignBackground.sprite = Fenlera.Singleton<DataHolder>.Instance.GetActiveorNextSeasonalCampaign().backgroundHillSprite;
 			}
 		}
-		campaignBackground.DOFade(alpha, campaignFadeDuration).OnComplete
+		campaignBackgroundTweener = campaignBackground.DOFade(alpha, campaignFadeDuration).OnComplete
 		(() =>
 			{
 				if(!show)
@@ -81,6 +88,11 @@ public class BackgroundLayerController : MonoBehaviour
 	public void ShowMainMenuCampaignGradient(bool show)
 	{
 		float alpha = show ? 1:0;
+		if (campaignGradientTweener != null && campaignGradientTweener.IsActive())
+		{
+			campaignGradientTweener.Kill(false);
+		}
+
 		if (show)
 		{
 			if (!mainMenuCampaignGradientBackground.gameObject.activeSelf)
@@ -92,7 +104,7 @@ public class BackgroundLayerController : MonoBehaviour
 		// Fades only while the image is enabled and active in the hierarchy, so hiding an already
 		// hidden gradient does nothing.
 		if(mainMenuCampaignGradientBackground.IsActive()) {
-			mainMenuCampaignGradientBackground.DOFade(alpha, campaignFadeDuration).OnComplete
+			campaignGradientTweener = mainMenuCampaignGradientBackground.DOFade(alpha, campaignFadeDuration).OnComplete
 			(() =>
 				{
 					if(!show)

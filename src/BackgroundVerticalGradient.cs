@@ -71,6 +71,11 @@ public class BackgroundVerticalGradient : MonoBehaviour
         meshRectTransform.localScale = uiRectTransform.sizeDelta * 1.15f;
     }
 
+    void OnDestroy()
+    {
+        if (Singleton<DataHolder>.IsAlive()) Singleton<DataHolder>.Instance.OnCampaignSwapped -= SetActiveCampaignColors;
+    }
+
     private void SetActiveCampaignColors()
     {
         if (!hasForceSetColors)
@@ -86,6 +91,7 @@ public class BackgroundVerticalGradient : MonoBehaviour
 
     public void ForceSetColors(Color top, Color bottom)
     {
+        gameObject.SetActive(true);
         StartCoroutine(AnimateToColors(top, bottom));
         hasForceSetColors = true;
     }

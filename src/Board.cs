@@ -123,7 +123,6 @@ public class Board
 
             if (addresses.Count == 0) return null;
 
-            // random.Next(1) is always 0, so the reroll below never runs.
             Point to = addresses[BoardGenerator.random.Next(addresses.Count)];
 
             if (preventSameDirection && to != null)
@@ -131,7 +130,7 @@ public class Board
                 Point direction = new Point(to.x - from.x, to.y - from.y);
                 if(lastDirection != null && direction.x == lastDirection.x 
                     && direction.y == lastDirection.y
-                    && BoardGenerator.random.Next(1) == 1)
+                    && BoardGenerator.random.Next(2) == 1)
                 {
                     to = addresses[BoardGenerator.random.Next(addresses.Count)];
                     direction = new Point(to.x - from.x, to.y - from.y);

@@ -27,6 +27,7 @@ public class Brick
 	}
 	
 	public string toString(){
+		if( pos == null ) return string.Format( "[{0}]", label );
 		return string.Format( "[{0}:{1} {2}]", pos.x, pos.y, label );
 	}
 	

@@ -103,7 +103,7 @@ public class CampaignLevelGrid : MonoBehaviour
         if (m_contentGridLayout == null) m_contentGridLayout = levelCellContainer.GetComponent<GridLayoutGroup>();
 
         var viewRectWidth = m_contentViewRect.rect.width - (m_contentGridLayout.padding.left + m_contentGridLayout.padding.right);
-        var viewRectHeight = m_contentViewRect.rect.height - (m_contentGridLayout.padding.left + m_contentGridLayout.padding.top);
+        var viewRectHeight = m_contentViewRect.rect.height - (m_contentGridLayout.padding.bottom + m_contentGridLayout.padding.top);
 
         float ratio = viewRectHeight / viewRectWidth;
         int rowCount = Mathf.RoundToInt(Mathf.Sqrt(cellCount * ratio));

@@ -32,6 +32,12 @@ public class CampaignParticles : MonoBehaviour
         NavigationManager.Instance.OnModalHidden += ModalHidden;
     }
 
+    void OnDestroy()
+    {
+        if (MasterCommanderBase.IsAlive()) MasterCommanderBase.Instance.Localization.LocalizationChanged -= OnLanguageChanged;
+        if (NavigationManager.IsAlive()) NavigationManager.Instance.OnModalHidden -= ModalHidden;
+    }
+
     void OnEnable()
     {
         SetDataOnParticles();

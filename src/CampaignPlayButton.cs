@@ -98,7 +98,7 @@ public class CampaignPlayButton : MonoBehaviour
     /// </summary>
     public void OnTap()
     {
-        switch (data.CampaignState())
+        switch (data == null ? DataContainer.State.Disabled : data.CampaignState())
         {
             case DataContainer.State.ActivePlayable:
             case DataContainer.State.ActiveComplete:
@@ -125,10 +125,13 @@ public class CampaignPlayButton : MonoBehaviour
 
     void SetLayoutFor(DataContainer.State state)
     {
-        // Title and subtitle are reset on every call. States without their own case are left with
-        // an empty subtitle.
+        // Title and subtitle are reset on every call: the title goes back to the centre anchor and the
+        // subtitle is hidden. States without their own case keep that layout.
         SetTitle(CampaignLocalisation.GetLocalisedCampaignKey("campaign_name", true));
         SetSubTitle(string.Empty);
+        title.gameObject.transform.SetParent(titleCenterTransform);
+        title.gameObject.transform.localPosition = Vector2.zero;
+        subtitle.gameObject.SetActive(false);
 
         switch (state)
         {

@@ -54,6 +54,7 @@ public class CampaignTextModifier : CampaignUIModifier
         {
             text.key = defaultKey;
             text.ForceUpdate();
+            text.color = defaultColor;
         }
     }
 

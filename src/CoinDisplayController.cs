@@ -25,6 +25,11 @@ public class CoinDisplayController : MonoBehaviour {
 		MasterCommanderBase.Instance.CoinsManager.CoinsAmountDidUpdate += this.UpdateCoinsAmount;
 	}
 
+	void OnDestroy () {
+		MasterCommanderBase.Instance.CoinsManager.CoinsStatusDidUpdate -= this.UpdateCoinsStatus;
+		MasterCommanderBase.Instance.CoinsManager.CoinsAmountDidUpdate -= this.UpdateCoinsAmount;
+	}
+
 	// Debug
 	private void DebugDoCount() {
 		this.UpdateCoinsAmount(this.currentAmount + 50);
@@ -39,8 +44,8 @@ public class CoinDisplayController : MonoBehaviour {
 			return;
 		}
 		
-		// Kill existing tweens
-		this.coinIcon.DOKill();
+		// Kill existing tweens, completing a punch so the scale is back where it started
+		this.coinIcon.transform.DOKill(true);
 		this.StopAllCoroutines();
 		
 		float duration = 1.0f;

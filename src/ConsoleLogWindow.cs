@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections;
+using System.Runtime.CompilerServices;
 
 /// <summary>
 /// On-screen log viewer that keeps the most recent log lines in a fixed-size ring buffer and draws
@@ -58,12 +59,14 @@ public class ConsoleLogWindow : MonoBehaviour
     
     void Start(){
         m_mainController = GetComponent<Console>();
-        // The threaded callback can fire off the main thread, so Log may run at the same time as
-        // OnGUI reads the buffer.
-        Application.logMessageReceivedThreaded += Log;
-        // The buffer is created after the handler is attached, so a message arriving in between
-        // would index a null array.
+        // The buffer is created before the handler is attached. The threaded callback can fire off
+        // the main thread, so Log and OnGUI take turns on the buffer.
         SetLogSize(_logSize);
+        Application.logMessageReceivedThreaded += Log;
+    }
+
+    void OnDestroy(){
+        Application.logMessageReceivedThreaded -= Log;
     }
     
     public void Show(){
@@ -74,6 +77,7 @@ public class ConsoleLogWindow : MonoBehaviour
     /// Each message is split into one buffer line per text line; errors and exceptions also add a
     /// "Call stack:" header and one line per stack line.
     /// </summary>
+    [MethodImpl(MethodImplOptions.Synchronized)]
     private void Log(string log, string stack, LogType type){
         Color col = Color.white;
         switch(type){
@@ -156,6 +160,7 @@ public class ConsoleLogWindow : MonoBehaviour
         }        
     }
     
+    [MethodImpl(MethodImplOptions.Synchronized)]
     private void OnGUI(){
         if(!m_visible){
             return;

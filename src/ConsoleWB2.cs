@@ -71,13 +71,13 @@ public class ConsoleWB2 : Console {
     }
 
     /// <summary>
-    /// Returns the controller only if it is enabled. The call that first finds it still returns
-    /// null, so the first press after lookup does nothing.
+    /// Returns the controller only if it is enabled, looking it up while none is known.
     /// </summary>
     WB2GameController GetGameController() {
         if (_gameController == null) {
             _gameController = FindObjectOfType<WB2GameController>();
-        } else if (_gameController.enabled) {
+        }
+        if (_gameController != null && _gameController.enabled) {
             return _gameController;
         }
 

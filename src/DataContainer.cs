@@ -55,8 +55,8 @@ public class DataContainer : ScriptableObject
     [Header("SOCIAL"), Space(10), SerializeField] private string followUSURL = string.Empty;
 
     /// <summary>
-    /// Built lazily because the progress key depends on the stored start year, which is only fixed
-    /// on first use.
+    /// Built lazily because the progress key depends on the stored start year, which is set on
+    /// first use.
     /// </summary>
     public virtual ProgressManager GetProgressManager()
     {
@@ -368,15 +368,15 @@ public class DataContainer : ScriptableObject
     }
 
     /// <summary>
-    /// The year is stored the first time it is read and then kept, so a campaign that runs across
-    /// New Year keeps one key.
+    /// The year of the run's start date is stored, so a campaign that runs across New Year keeps one
+    /// key and a run in a later year gets its own; with no config the stored year is kept.
     /// </summary>
     private string GetOrSetStartYear()
     {
         var startYear = PlayerPrefs.GetString("StartYear" + campaignKey, string.Empty);
-        if (string.IsNullOrEmpty(startYear))
+        if (string.IsNullOrEmpty(startYear) || Config != null && startYear != Config.StartDate().Year.ToString())
         {
-            startYear = DateTime.Now.Year.ToString();
+            startYear = (Config != null ? Config.StartDate() : DateTime.Now).Year.ToString();
             PlayerPrefs.SetString("StartYear" + campaignKey, startYear);
         }
 

@@ -102,13 +102,13 @@ public class DiscoveredWordsController : Singleton<DiscoveredWordsController>
 	}
 
 	string GetPrefString(int packId, int levelId){
-		var z_prefString = "PlayerDiscoveredWords_" + packId.ToString () + levelId.ToString ();
+		var z_prefString = "PlayerDiscoveredWords_" + packId.ToString () + "_" + levelId.ToString ();
 		var z_curLanguage = Singleton<MasterCommanderBase>.Instance.Localization.language;
 		// English keeps the key without a language code; every other language puts its code before
 		// the ids.
 		if (z_curLanguage.isLanguage("en"))
 			return z_prefString;
 		else 
-			return "PlayerDiscoveredWords_" + z_curLanguage.value + packId.ToString () + levelId.ToString ();
+			return "PlayerDiscoveredWords_" + z_curLanguage.value + packId.ToString () + "_" + levelId.ToString ();
 	}
 }

@@ -36,9 +36,15 @@ public class Divider : MonoBehaviour
 	void MatrixalizeRefactor()
 	{
 		//Resetting
-		homePosition = divideIconPulsator.transform.localPosition;
+		// Home is taken only while the icon rests there; a slide under way starts its outward leg
+		// again and keeps the home it had.
+		if(!this.backStepAlpha && !this.runloopEnquierer)
+		{
+			homePosition = divideIconPulsator.transform.localPosition;
+		}
 		divideIconPulsator.color = HyperDo(true);
 		this.backStepAlpha = true;
+		this.runloopEnquierer = false;
 		eventQueRefluxor = 0;
 
 		//Seeding

@@ -56,8 +56,16 @@ using Syreza;
 
 			iABManager = Singleton<IABManager>.Instance as GeniusIABManager;
 			iABManager.VerificationFailed += DidReceivePurchaseResponse;
-			// Static event subscription; nothing here unsubscribes it.
+			// Static event subscription; OnDestroy unsubscribes it.
 			OpenIABEventManager.purchaseFailedEvent += PurchaseFailed;
+		}
+
+		void OnDestroy()
+		{
+			if (iABManager != null) {
+				iABManager.VerificationFailed -= DidReceivePurchaseResponse;
+			}
+			OpenIABEventManager.purchaseFailedEvent -= PurchaseFailed;
 		}
 
 		/// <summary>

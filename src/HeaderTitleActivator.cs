@@ -10,9 +10,9 @@ public class HeaderTitleActivator : MonoBehaviour {
 	public GameObject levelTitle;
 
 	/// <summary>
-	/// Static, so the last instance to Awake replaces the controller for all instances.
+	/// The view controller on this object, whose show and hide events switch the header.
 	/// </summary>
-	protected static ViewController viewController;
+	protected ViewController viewController;
 
 	private void Awake() {
 		viewController = GetComponent<ViewController>();

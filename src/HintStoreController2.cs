@@ -241,6 +241,7 @@ public class HintStoreController2 : MonoBehaviour
         if (isPurchasing) {
             return;
         }
+        SetupGrid();
         AddProducts();
         // Without this, rebuilt cards would stay at zero scale when the store is already showing.
         ShowProducts(false);

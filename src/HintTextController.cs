@@ -29,6 +29,11 @@ public class HintTextController : HintAmountController
         Fenlera.Singleton<DataHolder>.Instance.OnCampaignSwapped += new Action(OnCampaignSwapped);
     }
 
+    private void OnDestroy()
+    {
+        if (Fenlera.Singleton<DataHolder>.IsAlive()) Fenlera.Singleton<DataHolder>.Instance.OnCampaignSwapped -= new Action(OnCampaignSwapped);
+    }
+
     public void OnCampaignSwapped()
     {
         Color a = this.hintButtonImage.GetComponent<CampaignImageModifier>().TryGetModifierColor();

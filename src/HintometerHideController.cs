@@ -18,6 +18,11 @@ public class HintometerHideController : MonoBehaviour
         DataHolder.Instance.OnCampaignSwapped += SetHintometerVisibility;
     }
 
+    void OnDestroy()
+    {
+        if (DataHolder.IsAlive()) DataHolder.Instance.OnCampaignSwapped -= SetHintometerVisibility;
+    }
+
     void SetHintometerVisibility()
     {
         // When hiding, the objects are deactivated before the shrink animation. When showing, the

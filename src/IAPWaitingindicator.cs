@@ -57,15 +57,15 @@ public class IAPWaitingindicator : Singleton<IAPWaitingindicator>
 			// Each fade starts the next from its completion, alternating between alpha 1 and 0.2
 			// until the tweens on the text are killed.
 			text.DOFade(1, pulseAnimationDuration).SetEase(Ease.OutCubic).OnComplete(() => {
-				DoPulseAnimation();
 				pulseVisible = true;
+				DoPulseAnimation();
 			});
 		}
 		else
 		{
 			text.DOFade(0.2f, pulseAnimationDuration).SetEase(Ease.InCubic).OnComplete(() => {
-				DoPulseAnimation();
 				pulseVisible = false;
+				DoPulseAnimation();
 			});
 		}
 	}

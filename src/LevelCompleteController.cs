@@ -481,8 +481,8 @@ public class LevelCompleteController : MonoBehaviour
 		if(Singleton<MasterCommanderBase>.Instance.Localization.ContainsKey("random_cheers")) {
 			int numberOfCheers = int.Parse( Singleton<MasterCommanderBase>.Instance.Localization.GetString ("random_cheers") );
 			// Random.Range with ints excludes the maximum, so with N cheers the keys run from 0 to
-			// N-2 and the last is never picked; N must parse as an integer.
-			string cheerKey = "random_cheer_" + UnityEngine.Random.Range (0, numberOfCheers - 1);
+			// N-1; N must parse as an integer.
+			string cheerKey = "random_cheer_" + UnityEngine.Random.Range (0, numberOfCheers);
 
 			if (Singleton<MasterCommanderBase>.Instance.Localization.ContainsKey (cheerKey)) {
 

@@ -35,7 +35,7 @@ public class LevelListDownActivator : CustomActivator {
         float toY = -duration;
         transform.DOMove(new Vector2(0, toY), scaledDuration).SetDelay(0.01f).SetEase(Ease.InBack).OnComplete(() =>
             {
-                isActive = true;
+                isActive = false;
                 if (callback != null) { callback(); }
             }).easeOvershootOrAmplitude = 0.5f;
 
@@ -44,8 +44,10 @@ public class LevelListDownActivator : CustomActivator {
 
         //Hide header row
         LevelListHeaderCell cell = GetLevelListHeaderCell();
-        // This throws if no header cell is active, because cell is used without a null check.
-        cell.AnimateOut(0.06f);
+        // No header cell is active when it is scrolled away or recycled; there is none to animate.
+        if (cell != null) {
+            cell.AnimateOut(0.06f);
+        }
 
         image.DOFade(0, 0.2f);
     }
@@ -72,7 +74,9 @@ public class LevelListDownActivator : CustomActivator {
 
         //Show header row
         LevelListHeaderCell cell = GetLevelListHeaderCell();
-        cell.AnimateIn(0.4f);
+        if (cell != null) {
+            cell.AnimateIn(0.4f);
+        }
 
         image.DOFade(0.14f, 0.2f).SetDelay(0.5f);
     }

@@ -40,8 +40,10 @@ public class LevelListUpActivator : CustomActivator {
 
         //Hide header row
         LevelListHeaderCell cell = GetLevelListHeaderCell();
-        // This throws if no header cell is active, because cell is used without a null check.
-        cell.AnimateOut(0f);
+        // No header cell is active when it is scrolled away or recycled; there is none to animate.
+        if (cell != null) {
+            cell.AnimateOut(0f);
+        }
 
         image.DOFade(0, 0.2f);
     }
@@ -68,7 +70,9 @@ public class LevelListUpActivator : CustomActivator {
 
         //Show header row
         LevelListHeaderCell cell = GetLevelListHeaderCell();
-        cell.AnimateIn(0.5f);
+        if (cell != null) {
+            cell.AnimateIn(0.5f);
+        }
 
         image.DOFade(0.14f, 0.2f).SetDelay(0.4f);
     }

@@ -45,7 +45,8 @@ public class LevelTimer : MonoBehaviour
             ClearAllTimers();
             PlayerPrefs.SetInt(timedProgressChapterKey, currentRankOffset);
         }
-        else if (progressChapter < currentRankOffset)
+
+        if (progressChapter < currentRankOffset)
         {
             return;
         }
@@ -84,11 +85,13 @@ public class LevelTimer : MonoBehaviour
 
     private void OnApplicationFocus(bool hasFocus)
     {
+        // Losing focus pauses the ticks but keeps the timer running, so only a running timer
+        // resumes when focus returns.
         if (!hasFocus)
         {
-            Stop();
+            CancelInvoke("AddSecond");
         }
-        else
+        else if (m_isRunning)
         {
             TryStartTimer(level);
         }

@@ -71,6 +71,12 @@ public class MainMenuViewController : MonoBehaviour
 		DataHolder.Instance.OnCampaignConfigsMapped += SetCampaignLayout;
 	}
 
+	private void OnDestroy()
+	{
+		if (DataHolder.IsAlive()) DataHolder.Instance.OnCampaignConfigsMapped -= SetCampaignLayout;
+		if (NavigationManager.IsAlive()) NavigationManager.Instance.OnModalHidden -= ModalHidden;
+	}
+
 	private void ModalHidden(ViewController viewController)
 	{
 		SetCampaignLayout();
@@ -87,7 +93,8 @@ public class MainMenuViewController : MonoBehaviour
 	private void OnWillShow()
 	{
 		// Re-subscribed on every show because OnWillHide removes it; Start also subscribes, so the
-		// first show adds a second handler.
+		// handler is removed first to keep a single one.
+		DataHolder.Instance.OnCampaignConfigsMapped -= SetCampaignLayout;
 		DataHolder.Instance.OnCampaignConfigsMapped += SetCampaignLayout;
 		NavigationManager.Instance.OnModalHidden += ModalHidden;
 		backgroundLayerController.ShowMainMenuBackground(true);

@@ -54,6 +54,7 @@ public class PackCompletedController : MonoBehaviour {
         currentPack = data.GetLevelManager().GetPack(packId);
         Reset();
         if (Data().IsMain()) {
+            packImage.gameObject.SetActive(true);
             icon.sprite = Singleton<IconsManager>.Instance.GetIconForCategory(currentPack.name);
             string packSolvedText = Singleton<Syreza.MasterCommanderBase>.Instance.Localization.GetString("level_pack_solved");
             header.ForceSetText(string.Format(packSolvedText, currentPack.categoryLocalized.ToUpper()));

@@ -77,6 +77,7 @@ public class PlayerProgress
 		{
 			ParsedUsedHints hintToSave = new ParsedUsedHints(hintFound.usedHints).Merge(new ParsedUsedHints(newUsedHint.usedHints));
 			hintFound.usedHints = hintToSave.ToString();
+			hintFound.count = hintToSave.TotalCount;
 		}
 	}
 

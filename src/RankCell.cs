@@ -187,8 +187,10 @@ public class RankCell : TableViewCell
         name.text = rankDataSource.GetData().GetLevelManager().GetRankNameforChapter(chapter.chapterId);
         sizeText.text = chapter.boardWidth + "x" + chapter.boardHeight;
 
-        // A per-cell copy keeps each cell's swipe shader values from affecting the other cells.
-        swipeMaterialInstance = new Material(swipeMaterial);
+        // A per-cell copy keeps each cell's swipe shader values from affecting the other cells; it
+        // is made once and kept when the table rebinds this cell.
+        if (swipeMaterialInstance == null)
+            swipeMaterialInstance = new Material(swipeMaterial);
 
         int currentRank = rankDataSource.GetData().GetProgressManager().CurrentRank;
         // Ranks above the player's current rank count as locked.
@@ -248,6 +250,7 @@ public class RankCell : TableViewCell
         yield return new WaitForSeconds(delay);
 
         Debug.Log("PACKINDEX:" + packIndex);
+        Chapter animatedChapter = chapter;
         // packIndex is compared with packId rather than array position, so every pack with that id
         // animates.
         for (int i = 0; i < chapter.packs.Length; i++)
@@ -260,8 +263,10 @@ public class RankCell : TableViewCell
 
         yield return new WaitForSeconds(.5f);
 
-        // Unlocks clicks half a second after the completion animation starts.
-        locked = false;
+        // Unlocks clicks half a second after the completion animation starts, unless the cell has
+        // been rebound to another chapter meanwhile.
+        if (chapter == animatedChapter)
+            locked = false;
     }
 
     public void AnimateChapterUnlock()
@@ -362,7 +367,9 @@ public class RankCell : TableViewCell
             swipeParticles.gameObject.SetActive(false);
         }
 
-        locked = false;
+        // A cell rebound to another rank keeps the lock that Init gave it.
+        if (rankName == name.text)
+            locked = false;
     }
 
     /// <summary>

@@ -55,10 +55,10 @@ public class SolvedBy  {
 
         float b = 2.3f;
         string language = Singleton<MasterCommanderBase>.Instance.Localization.language.value;
-        // Seeding from the language hash makes the offset repeat for one language; it also resets
-        // the shared Unity random state.
-        UnityEngine.Random.seed = language.GetHashCode();
-        float random = UnityEngine.Random.Range(-0.1f, 0.1f);       // Makes sure that each language has a different distribution but the same over all distribution.  
+        // A generator of its own, seeded from the language hash, makes the offset repeat for one
+        // language and leaves the shared Unity random state alone.
+        System.Random generator = new System.Random(language.GetHashCode());
+        float random = -0.1f + (float)generator.NextDouble() * 0.2f;       // Makes sure that each language has a different distribution but the same over all distribution.  
         b += random;
 
 		// With the offset in [-0.1, 0.1], b lies in [2.2, 2.4], so languages show slightly

@@ -113,7 +113,7 @@ public class Spinner : MonoBehaviour
 
 			// The ticker is told of a direction change only when the direction actually flips, and
 			// SetDirection also clears its last collider so the next contact ticks.
-			if (previousRotationZ < rotation.z)
+			if (rotation.z > 0)
 			{
 				if (rightSpin)
 				{
@@ -122,7 +122,7 @@ public class Spinner : MonoBehaviour
 
 				rightSpin = false;
 			}
-			else if (previousRotationZ > rotation.z)
+			else if (rotation.z < 0)
 			{
 				if (!rightSpin)
 				{

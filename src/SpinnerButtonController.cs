@@ -44,6 +44,12 @@ public class SpinnerButtonController : MonoBehaviour
         SetState(State.NotAvailable);
     }
 
+    void OnDestroy()
+    {
+        if (AdManager.IsAlive()) { AdManager.Instance.OnSpinnerAdAvailable -= AdSpinAvailable; }
+        if (DataHolder.IsAlive()) { DataHolder.Instance.OnCampaignSwapped -= OnCampaignSwitched; }
+    }
+
     public void AddFreeSpinsAvailable(int amount, float particleSystemDelay = 0)
     {
         PlayerPrefs.SetInt(freeSpinAmountKey, GetFreeSpinAmount() + amount);
@@ -198,7 +204,9 @@ public class SpinnerButtonController : MonoBehaviour
         if (show)
         {
             if (!flare.activeSelf) { flare.SetActive(true); }
-            // Each 20s full turn restarts itself for as long as the flare stays active.
+            // Each 20s full turn restarts itself for as long as the flare stays active; a turn
+            // already running is replaced, not joined.
+            DOTween.Kill(flare.transform);
             flare.transform.DORotate(new Vector3(0f, 0f, 360f), 20f, RotateMode.LocalAxisAdd).SetEase(Ease.Linear).OnComplete(() =>
             {
                 if (flare.activeSelf)
@@ -208,7 +216,7 @@ public class SpinnerButtonController : MonoBehaviour
             });
         }
         else {
-            DOTween.Kill(flare.gameObject);
+            DOTween.Kill(flare.transform);
             flare.SetActive(false);
         }
     }

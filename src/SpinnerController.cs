@@ -258,6 +258,7 @@ public class SpinnerController : MonoBehaviour {
 				hintButtonParticleController.PlayParticlesWithDelay();
 				GiveHint();
 				ResetHintIcon();
+				hintIcon.transform.DOScale(new Vector3(1, 1, 1), 0.05f);
 				WBNavigationManager.Instance.Invoke("Pop", 0.75f);
 			});
 		}

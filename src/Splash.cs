@@ -30,6 +30,11 @@ public class Splash : MonoBehaviour
         logo1.DOFade(1f, 0.2f).OnComplete(() => { });
     }
 
+    void OnDestroy()
+    {
+        SceneManager.sceneLoaded -= SceneManager_sceneLoaded;
+    }
+
     private void SceneManager_sceneLoaded(Scene arg0, LoadSceneMode arg1)
     {
         if (arg0.name == "Main")

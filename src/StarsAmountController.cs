@@ -27,6 +27,14 @@ public class StarsAmountController : MonoBehaviour
         UpdateText();
     }
 
+    void OnDestroy()
+    {
+        if (Singleton<NavigationManager>.IsAlive())
+        {
+            Singleton<NavigationManager>.Instance.OnModalWillHide -= OnModalWillHide;
+        }
+    }
+
     void OnEnable()
     {
         UpdateText();

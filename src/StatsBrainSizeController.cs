@@ -8,10 +8,15 @@ public class StatsBrainSizeController : MonoBehaviour {
 	// Use this for initialization
 	void Start ()
 	{
-	    // Subscribed once and never removed, so the handler runs for this object's lifetime.
+	    // Subscribed once and removed in OnDestroy, as the progress manager can outlive this object.
 	    GetProgressManager().OnStatsUpdated += UpdateBrainSizeText;
 		UpdateBrainSizeText ();
     }
+
+	void OnDestroy ()
+	{
+	    if (MasterCommander.IsAlive() && DataHolder.IsAlive()) GetProgressManager().OnStatsUpdated -= UpdateBrainSizeText;
+	}
 
     public void UpdateBrainSizeText()
     {

@@ -17,6 +17,14 @@ public class StatsProgressionController : MonoBehaviour {
 		UpdateProgress();
 	}
 
+	void OnDestroy () {
+	    if (MasterCommander.IsAlive() && DataHolder.IsAlive())
+	    {
+	        GetProgressManager().OnStatsUpdated -= UpdateProgress;
+	        MasterCommander.Instance.Localization.LocalizationChanged -= OnLanguageChanged;
+	    }
+	}
+
     void OnLanguageChanged(Language lang)
     {
         UpdateProgress();

@@ -9,7 +9,19 @@ public class StatsRankController : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 	    GetProgressManager().OnStatsUpdated += UpdateRankText;
-	    MasterCommander.Instance.Localization.LocalizationChanged += language => UpdateRankText();
+	    MasterCommander.Instance.Localization.LocalizationChanged += OnLanguageChanged;
+		UpdateRankText ();
+	}
+
+	void OnDestroy () {
+	    if (MasterCommander.IsAlive() && DataHolder.IsAlive())
+	    {
+	        GetProgressManager().OnStatsUpdated -= UpdateRankText;
+	        MasterCommander.Instance.Localization.LocalizationChanged -= OnLanguageChanged;
+	    }
+	}
+
+	void OnLanguageChanged (Language language) {
 		UpdateRankText ();
 	}
 

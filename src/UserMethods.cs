@@ -226,10 +226,10 @@ public class UserMethods : Methods
 	/// </summary>
 	static void Login(bool newDevice = false) {
 		
-		// The device id is written into a fresh copy from persistence that is then dropped; the
-		// request below reads another copy.
-		AddPlayerDeviceId(Player);
-		QueueExecutor.QueueRequest<SessionUser> (new RequestLogin () {user = Player, advertisingId = AppUtils.GetAdvertisingIdentifier()}, delegate(SessionUser fetchedDeviceUser, Error error) 
+		// The device id is written into a fresh copy from persistence, which the request below
+		// sends.
+		SessionUser player = AddPlayerDeviceId(Player);
+		QueueExecutor.QueueRequest<SessionUser> (new RequestLogin () {user = player, advertisingId = AppUtils.GetAdvertisingIdentifier()}, delegate(SessionUser fetchedDeviceUser, Error error) 
 		                                         {
 			if (error != null)
 			{

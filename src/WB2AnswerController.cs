@@ -363,12 +363,10 @@ public class WB2AnswerController : MonoBehaviour
 			
 			if (tile != null) 
 			{
-				// The count goes up before the manager is asked, even when UseHint then returns
-				// false.
-				wordHints[nextWordToHint]++;
-
+				// The count goes up only when the manager grants the hint.
 				if (hintResult = hintsManager.UseHint(level,nextWordToHint,words.Count))
 				{
+					wordHints[nextWordToHint]++;
 					RectTransform tileTransform = tile.transform as RectTransform;
 					AnimateHint (true, tileTransform);
 				}

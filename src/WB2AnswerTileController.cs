@@ -74,6 +74,13 @@ public class WB2AnswerTileController : MonoBehaviour {
 	}
 	void HighlightDisable() {
 		var toColor = GetTileDefaultColor();
+		// A pulse still running would end on the highlight colour.
+		if(imageSequence != null) {
+			imageSequence.Kill();
+		}
+		if(textSequence != null) {
+			textSequence.Kill();
+		}
 		text.DOColor(toColor, pulseDuration);
 		GetComponent<Image>().DOColor(toColor, pulseDuration);
 	}

@@ -149,8 +149,8 @@ public class WB2Board
 	public int[] GetPositionsForSolution ()
 	{
 		var usedPositions = new Dictionary<int, int> ();
-		// Room for four letters; positions are indexes into the board string.
-		var positions = new int[4];
+		// One position per letter; positions are indexes into the board string.
+		var positions = new int[level.words[0].Length];
 		string word = level.words[0];
 		string solution = level.board;
 		for (int i = 0; i < word.Length; i++) 
@@ -160,7 +160,7 @@ public class WB2Board
 			{
 				if (usedPositions.ContainsKey(position))
 				{
-					position = solution.IndexOf(word.Substring(i,1),position+j);
+					position = solution.IndexOf(word.Substring(i,1),position+1);
 				}
 				else 
 				{

@@ -183,11 +183,12 @@ public class WB2BoardController : MonoBehaviour
 
         tiles = new WB2TileController[tilesData.Length];
 
+        // Any empty tile entry makes the board non-square.
+        bool dirty = false;
+
         for (int i = 0; i < tilesData.Length; i++)
 
         {
-
-            bool dirty = false;
 
             if (tilesData[i] != null)
 
@@ -399,7 +400,7 @@ public class WB2BoardController : MonoBehaviour
 
             Color ac = tutorialSplashImage.color;
 
-            ac.a = 255f;
+            ac.a = 1f;
 
             tutorialSplashImage.color = ac;
 

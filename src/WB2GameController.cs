@@ -204,7 +204,7 @@ public class WB2GameController : MonoBehaviour
         var shareShown = PlayerPrefs.GetInt("ShareTheLovePopupForceShown", 0) == 1;
         var enabled = Common.GetClientProperty("ShareTheLoveEnabled", false);
         var hasShareButtonBeenDisplayed = PlayerPrefs.GetInt(hasShareButtonBeenDisplayedKey, 0) == 1;
-        if (!shareShown && WBNavigationManager.Instance.ActiveView() == viewController && !AlertViewManagerNew.Instance.IsShowingAlert && hasShareButtonBeenDisplayed ) {
+        if (!shareShown && WBNavigationManager.Instance.ActiveView() == viewController && !AlertViewManagerNew.Instance.IsShowingAlert && hasShareButtonBeenDisplayed && enabled ) {
             OpenSharePopup(shareViewController);
             PlayerPrefs.SetInt("ShareTheLovePopupForceShown", 1);
         }

@@ -69,8 +69,8 @@ public class WB2TileController : MonoBehaviour
 
 	public IEnumerator RunParticles()
 	{
-		// The spawned instance is parented to this tile so it follows the tile, and is destroyed
-		// rather than despawned once its particles have died out.
+		// The spawned instance is parented to this tile so it follows the tile, and is despawned
+		// back to its pool once its particles have died out.
 		var particleSystemInstance = PoolManager.Pools["WordParticles"].Spawn(particleSystem, this.transform.position, Quaternion.identity).gameObject;
 		particleSystemInstance.transform.SetParent(this.gameObject.transform);
 		var particles = particleSystemInstance.GetComponent<ParticleSystem>();
@@ -85,7 +85,7 @@ public class WB2TileController : MonoBehaviour
 		// Waits one particle lifetime after Stop so already emitted particles can fade before the
 		// object goes.
 		yield return new WaitForSeconds(particles.startLifetime);
-		Destroy(particleSystemInstance);
+		PoolManager.Pools["WordParticles"].Despawn(particleSystemInstance.transform);
 	}
 
 	#endregion
@@ -105,7 +105,7 @@ public class WB2TileController : MonoBehaviour
 	public void SetSelected(bool selected, bool animate = true)
 	{
 		this.selected = selected;
-		SetImageState(selected);
+		SetImageState(selected, animate);
 		// This scale value is not applied; a selected tile only gets the push animation.
 		float scale = (selected) ? 0.95f : 1f;
 		

@@ -128,11 +128,53 @@ public class CampaignTests : GameTest
     }
 
     [Fact]
+    public void ARunInALaterYearStartsWithoutTheOrnamentsOfAnEarlierRun()
+    {
+        StartGame();
+        SetDates(-400, -407);
+        Collect(7);
+        SetDates(-3, -10);
+        Assert.Equal(CampaignState.ActivePlayable, Christmas.CampaignState());
+        Assert.Equal(0, CampaignCollectableHelper.GetCollectableAmount("christmas"));
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void SettingsArrivingBehindThePackListLeaveTheMainMenuBackgroundHidden()
+    {
+        StartGame();
+        Do("tap \"Play Button\"");
+        Assert.Null(GameObject.Find("Main Menu Background"));
+        Do("call Common.ReadClientSettings", 2f);
+        Assert.True(Showing(MainScene.PackList));
+        Assert.Null(GameObject.Find("Main Menu Background"));
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void BackToTheMenuDuringTheBackgroundsFadeKeepsTheCampaignBackgrounds()
+    {
+        StartGame();
+        Do("tap \"Play Button\"");
+        Do("tap \"Pack Cell(Clone)#1\"");
+        Do("tap LevelCell0", 2f);
+        Do("swipe tile:0,1 tile:1,1 tile:0,0 tile:1,0", 4f);
+        for (int i = 0; i < 5 && !Showing(MainScene.MainMenu); i++) Do("back");
+        Assert.NotNull(GameObject.Find("Campaign Background"));
+        Do("tap \"Play Button\"", 0.1f);
+        Do("back");
+        Assert.True(Showing(MainScene.MainMenu));
+        Assert.NotNull(GameObject.Find("Campaign Background"));
+        Assert.NotNull(GameObject.Find("Campaign Gradient"));
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
     public void CollectablesReachRewardTiersAndTheEndRewardGivesItsHintsOnce()
     {
         StartGame();
-        Collect(7);
         SetDates(-40, -47);
+        Collect(7);
         Assert.Equal(CampaignState.Collection, Christmas.CampaignState());
         int hints = Hints;
         DataHolder.Instance.RewardUser();

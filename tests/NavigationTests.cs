@@ -93,4 +93,31 @@ public class NavigationTests : GameTest
         Assert.Equal(new[] { "will show store", "hidden store" }, modalEvents);
         Assert.Empty(Errors);
     }
+
+    [Fact]
+    public void EachHeaderTitleFollowsTheViewItSitsOn()
+    {
+        canvas = new GameObject("Canvas");
+        canvas.SetActive(false);
+        WBViewController menu = View("menu"), game = View("game"), daily = View("daily");
+        GameObject gameTitle = HeaderTitle(game), dailyTitle = HeaderTitle(daily);
+        NavigationManager nav = StartWith(menu);
+
+        nav.Push(game);
+        Player.Advance(1f);
+        Assert.True(gameTitle.activeSelf);
+        Assert.False(dailyTitle.activeSelf);
+        Assert.Empty(Errors);
+    }
+
+    /// <summary>A header title switcher on the view, which starts active as the scene's views do; returns its title.</summary>
+    private GameObject HeaderTitle(WBViewController view)
+    {
+        view.gameObject.SetActive(true);
+        var activator = view.gameObject.AddComponent<HeaderTitleActivator>();
+        activator.logo = new GameObject(view.name + " logo");
+        activator.levelTitle = new GameObject(view.name + " title");
+        activator.levelTitle.SetActive(false);
+        return activator.levelTitle;
+    }
 }

@@ -114,6 +114,17 @@ public class ProgressionTests : GameTest
     }
 
     [Fact]
+    public void AScoredWordsParticlesGoBackToTheirPoolOnceTheyHaveDiedOut()
+    {
+        StartGame();
+        Progress.CurrentRank = 1;
+        OpenLevel(3, 0);
+        Do("swipe tile:2,1 tile:2,0 tile:1,1 tile:0,1", 7f);
+        Assert.Equal(4, GameObject.Find("WordParticles").GetComponentsInChildren<ParticleSystem>(true).Length);
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
     public void AWordOrderThatBlocksTheBoardShowsTheStuckNoteAndRestartBringsTheBoardBack()
     {
         StartGame();
@@ -134,6 +145,23 @@ public class ProgressionTests : GameTest
         Solve(level);
         Player.Advance(2f);
         Assert.Equal(State.Completed, Progress.GetStateForLevel(level));
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void AWordThatBlocksTheBoardWhileTheNextWordPulsesLeavesNoAnswerHighlighted()
+    {
+        StartGame();
+        Progress.CurrentRank = 1;
+        Progress.DidCompleteLevel(Levels.GetLevelInPack(2, 0), 0, 1);
+        OpenLevel(3, 1);
+        Assert.Equal(new[] { "sun", "sky", "sea" }, MainScene.Game.GetCurrentLevel().words);
+
+        // "sun" starts the pulse on "sky"; "sea" then leaves no "sky" on the board.
+        Do("swipe tile:1,1 tile:2,2 tile:2,1", 0.5f);
+        Do("swipe tile:1,1 tile:0,1 tile:0,0", 2f);
+        Assert.True(GameObject.Find("Board Stuck Note") != null);
+        Assert.All(MainScene.Game.GetComponentsInChildren<WB2AnswerTileController>(), t => Assert.Equal(Color.white, t.image.color));
         Assert.Empty(Errors);
     }
 
@@ -180,6 +208,61 @@ public class ProgressionTests : GameTest
         Do("tap \"Play Button\"");
         Assert.Equal(1f, Alpha(1));
         Assert.True(Alpha(2) < 1f);
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void CompletingAPackShowsThePackImageUntilTheIconFlipsToTheTick()
+    {
+        StartGame();
+        Progress.DidCompleteLevel(Levels.GetLevelInPack(0, 0), 0, 1);
+        Progress.DidCompleteLevel(Levels.GetLevelInPack(0, 1), 0, 1);
+        OpenLevel(1, 2);
+        Solve(MainScene.Game.GetCurrentLevel());
+        bool shown = false;
+        for (int i = 0; i < 60; i++)
+        {
+            Player.Advance(0.1f);
+            shown |= GameObject.Find("Pack Image") != null;
+        }
+        Assert.True(shown);
+        Assert.Null(GameObject.Find("Pack Image"));
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void ALevelBelowANewlyReachedRankIsNotTimed()
+    {
+        StartGame();
+        Progress.CurrentRank = 1;
+        OpenLevel(1, 0);
+        Assert.Equal(0, MainScene.Game.GetCurrentLevel().chapterId);
+        Player.Advance(3f);
+        Assert.Equal(0, PlayerPrefs.GetInt("levelTimeKey_0_0"));
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void WordsFoundInPack1Level12AreNotTakenAsFoundInPack11Level2()
+    {
+        StartGame();
+        Assert.True(DiscoveredWordsController.Instance.TryDiscoverWord("cat", new[] { "cat" }, 1, 12));
+        Assert.True(DiscoveredWordsController.Instance.TryDiscoverWord("cat", new[] { "cat" }, 11, 2));
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void AHintRefusedForLackOfHintsRevealsNothingAndTheNextHintShowsTheFirstLetter()
+    {
+        StartGame();
+        OpenLevel(1, 0);
+        UserProperties.Instance.playerProgress.hints = 0;
+        Do("call Answers WB2AnswerController.UseHint");
+
+        UserProperties.Instance.playerProgress.hints = 1;
+        Do("tap \"Hint Button\"");
+        var shown = MainScene.Game.GetComponentsInChildren<WB2AnswerTileController>().Where(t => t.text.gameObject.activeSelf);
+        Assert.Equal("B", Assert.Single(shown).letter);
         Assert.Empty(Errors);
     }
 

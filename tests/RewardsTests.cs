@@ -273,4 +273,38 @@ public class RewardsTests : GameTest
         Assert.Null(GameObject.Find("Ad Icon"));
         Assert.Empty(Errors);
     }
+
+    [Fact]
+    public void AnAdSpinPressedWhenNoAdCanBeShownLeavesTheNextAdSpinWorking()
+    {
+        SpinnerIntroduced(true);
+        StartGame();
+        Player.Advance(4f);
+        string watched = "ad_" + DateTime.UtcNow.ToShortDateString();
+        // The cap is reached before the button's next availability check.
+        PlayerPrefs.SetInt(watched, AdManager.VideoAdCap);
+        Do("tap \"Spinner Button\"", 4f);
+        Assert.False(Showing(MainScene.SpinnerView));
+        // A new day: the count starts again.
+        PlayerPrefs.DeleteKey(watched);
+        Player.Advance(4f);
+        Do("tap \"Spinner Button\"", 0.5f);
+        Assert.True(Showing(MainScene.SpinnerView));
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void TheFlareStopsTurningOnceTheFreeSpinIsUsed()
+    {
+        SpinnerIntroduced();
+        StartGame();
+        Transform flare = MainScene.SpinnerButton.GetComponentsInChildren<Transform>(true).First(t => t.name == "Flare");
+        Assert.True(flare.gameObject.activeSelf);
+        Do("call \"Daily Spinner\" SpinnerButtonController.SpinnerButtonPressed", 2f);
+        Assert.False(flare.gameObject.activeSelf);
+        Quaternion hidden = flare.rotation;
+        Player.Advance(2f);
+        Assert.Equal(hidden, flare.rotation);
+        Assert.Empty(Errors);
+    }
 }

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using Fenlera;
 using UnityEngine;
@@ -32,5 +34,28 @@ public class StartupTests : GameTest
         Input.PressKey(KeyCode.Escape);
         Player.Step();
         Assert.True(Player.QuitRequested);
+    }
+
+    [Fact]
+    public void ANewDevicesExtraStartHintsAreGivenOnceNotOnEachSettingsReread()
+    {
+        string properties = Path.Combine(DataPath, "properties.json");
+        Directory.CreateDirectory(DataPath);
+        File.WriteAllText(properties, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "properties.json")).Replace("\"ExtraStartHintsAmount\": 0", "\"ExtraStartHintsAmount\": 5"));
+        System.Environment.SetEnvironmentVariable("GAME_SERVER_PROPERTIES", properties);
+        try
+        {
+            StartGame();
+        }
+        finally
+        {
+            System.Environment.SetEnvironmentVariable("GAME_SERVER_PROPERTIES", null);
+        }
+        Assert.Equal(15, UserProperties.Instance.playerProgress.hints);
+
+        Program.Run("call Common.ReadClientSettings");
+        Player.Advance(2f);
+        Assert.Equal(15, UserProperties.Instance.playerProgress.hints);
+        Assert.Equal(15, Server.Users.Values.Single().Wallet[7]);
     }
 }

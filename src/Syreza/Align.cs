@@ -71,9 +71,9 @@ namespace Syreza
 			float newOffsetXPosition = rightOfRect.position.x;
 			if(compensateCenterPivot)
 			{
-				// Here the half width is taken from the neighbour, while PlaceToRight uses this
-				// element's own.
-				newOffsetXPosition = newOffsetXPosition - rightOfRect.sizeDelta.x/2;
+				// As in PlaceToRight, the half width is this element's own.
+				RectTransform thisRect = (RectTransform)this.transform;
+				newOffsetXPosition = newOffsetXPosition - thisRect.sizeDelta.x/2;
 			}
 			newOffsetXPosition = newOffsetXPosition - paddingRight;
 			this.transform.position = new Vector3(newOffsetXPosition, this.transform.position.y, 1);

@@ -304,9 +304,15 @@ namespace Syreza
 		public void OnNewDeviceLogin()
 		{				
 			// Extra start hints are granted only when the next settings response arrives and the
-			// amount is positive.
+			// amount is positive; the listener stays registered but ignores later responses.
+			bool answered = false;
 			Fenlera.Singleton<Spitfire>.Instance.QueueExecutor.ListenToRequests(delegate(System.Type request, TorroVel.Response response)
 			{
+				if (answered)
+				{
+					return;
+				}
+				answered = true;
 				int extraHints = Common.GetClientProperty<int>("ExtraStartHintsAmount", 0);
 
 				if (extraHints > 0)

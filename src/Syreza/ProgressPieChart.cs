@@ -22,7 +22,20 @@ namespace Syreza
         {
             base.Start();
 
-            Singleton<MasterCommanderBase>.Instance.Localization.LocalizationChanged += (a) => SetPieValues();
+            Singleton<MasterCommanderBase>.Instance.Localization.LocalizationChanged += OnLocalizationChanged;
+        }
+
+        private void OnDestroy()
+        {
+            if (Singleton<MasterCommanderBase>.IsAlive())
+            {
+                Singleton<MasterCommanderBase>.Instance.Localization.LocalizationChanged -= OnLocalizationChanged;
+            }
+        }
+
+        private void OnLocalizationChanged(Language language)
+        {
+            SetPieValues();
         }
 
         private void OnEnable()
@@ -49,7 +62,8 @@ namespace Syreza
                 if (gameObject.IsActivated())
                 {
                     // StartCoroutine fails on an inactive object, so animated updates are skipped
-                    // while hidden; OnEnable catches up.
+                    // while hidden; OnEnable catches up. A running animation gives way to the new one.
+                    StopAllCoroutines();
                     StartCoroutine(AnimateToValue(value, delay));
                 }
             }
