@@ -59,6 +59,8 @@ public class LeftToRightActivator : CustomActivator
 		var startPos = -screenSize;
 		var endPos = 0;
 
+		// A slide out still running is stopped, so its end does not switch the shown panel off.
+		transform.DOKill();
 		transform.position = new Vector2 (startPos, 0);
 		transform.DOMove(new Vector2(endPos, 0), duration, false).SetEase(Ease.InOutSine).OnComplete(()=>
 		{

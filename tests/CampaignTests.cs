@@ -152,7 +152,7 @@ public class CampaignTests : GameTest
     }
 
     [Fact]
-    public void BackToTheMenuDuringTheBackgroundsFadeKeepsTheCampaignBackgrounds()
+    public void BackToTheMenuDuringItsSlideOutKeepsTheMenuAndTheCampaignBackgrounds()
     {
         StartGame();
         Do("tap \"Play Button\"");
@@ -164,6 +164,7 @@ public class CampaignTests : GameTest
         Do("tap \"Play Button\"", 0.1f);
         Do("back");
         Assert.True(Showing(MainScene.MainMenu));
+        Assert.True(MainScene.MainMenu.gameObject.activeInHierarchy);
         Assert.NotNull(GameObject.Find("Campaign Background"));
         Assert.NotNull(GameObject.Find("Campaign Gradient"));
         Assert.Empty(Errors);
