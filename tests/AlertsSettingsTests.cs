@@ -39,17 +39,6 @@ public class AlertsSettingsTests : GameTest
 
     private List<string> Scheduled() => device.Where(l => l.StartsWith("[device] notification at")).Select(l => l.Substring(25)).ToList();
 
-    /// <summary>Serves the client properties with texts replaced (pairs of old, new).</summary>
-    private void StartWith(params string[] replacements)
-    {
-        string text = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "properties.json"));
-        for (int i = 0; i < replacements.Length; i += 2) text = text.Replace(replacements[i], replacements[i + 1]);
-        Directory.CreateDirectory(DataPath);
-        File.WriteAllText(Path.Combine(DataPath, "properties.json"), text);
-        System.Environment.SetEnvironmentVariable("GAME_SERVER_PROPERTIES", Path.Combine(DataPath, "properties.json"));
-        try { StartGame(); } finally { System.Environment.SetEnvironmentVariable("GAME_SERVER_PROPERTIES", null); }
-    }
-
     private const string CampaignNow = "\"Start\": \"{{date:-3}}\", \"End\": \"{{date:+27}}\", \"ManualStart\": false, \"CountdownStart\": \"{{date:-10}}\"";
     private const string CampaignLater = "\"Start\": \"{{date:20}}\", \"End\": \"{{date:50}}\", \"ManualStart\": false, \"CountdownStart\": \"{{date:10}}\"";
 

@@ -33,6 +33,16 @@ public class CampaignTests : GameTest
         Christmas.SetConfig(new SeasonalCampaignConfig { CampaignKey = "christmas", IsEnabled = true, Start = Day(start), End = Day(start + 30), CountdownStart = Day(countdown) });
     }
 
+    /// <summary>Plays the main game's first level, then goes back to the main menu.</summary>
+    private static void SolveTheFirstLevelAndGoBackToTheMenu()
+    {
+        Do("tap \"Play Button\"");
+        Do("tap \"Pack Cell(Clone)#1\"");
+        Do("tap LevelCell0", 2f);
+        Do("swipe tile:0,1 tile:1,1 tile:0,0 tile:1,0", 4f);
+        for (int i = 0; i < 5 && !Showing(MainScene.MainMenu); i++) Do("back");
+    }
+
     /// <summary>Marks the first days of the campaign played and the others not.</summary>
     private static void Collect(int days)
     {
@@ -44,11 +54,7 @@ public class CampaignTests : GameTest
     public void PlayerOpensTheCampaignFromTheMainMenuAndSolvesTodaysLevel()
     {
         StartGame();
-        Do("tap \"Play Button\"");
-        Do("tap \"Pack Cell(Clone)#1\"");
-        Do("tap LevelCell0", 2f);
-        Do("swipe tile:0,1 tile:1,1 tile:0,0 tile:1,0", 4f);
-        for (int i = 0; i < 5 && !Showing(MainScene.MainMenu); i++) Do("back");
+        SolveTheFirstLevelAndGoBackToTheMenu();
         Assert.True(Showing(MainScene.MainMenu));
         Assert.Equal("PLAY TODAY'S PUZZLE", Text("Subtitle"));
         Assert.Equal(new Color(0.08f, 0.35f, 0.22f, 1f), Program.Find("Campaign Play Button").GetComponent<Image>().color);
@@ -155,11 +161,7 @@ public class CampaignTests : GameTest
     public void BackToTheMenuDuringItsSlideOutKeepsTheMenuAndTheCampaignBackgrounds()
     {
         StartGame();
-        Do("tap \"Play Button\"");
-        Do("tap \"Pack Cell(Clone)#1\"");
-        Do("tap LevelCell0", 2f);
-        Do("swipe tile:0,1 tile:1,1 tile:0,0 tile:1,0", 4f);
-        for (int i = 0; i < 5 && !Showing(MainScene.MainMenu); i++) Do("back");
+        SolveTheFirstLevelAndGoBackToTheMenu();
         Assert.NotNull(GameObject.Find("Campaign Background"));
         Do("tap \"Play Button\"", 0.1f);
         Do("back");

@@ -48,6 +48,19 @@ public abstract class GameTest : IDisposable
         Player.Advance(5f);
     }
 
+    /// <summary>Starts the program as StartGame does (or by start), the server serving the client properties with texts replaced (pairs of old, new).</summary>
+    protected void StartWith(params string[] replacements) => StartWith(StartGame, replacements);
+
+    protected void StartWith(Action start, params string[] replacements)
+    {
+        string text = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "properties.json"));
+        for (int i = 0; i < replacements.Length; i += 2) text = text.Replace(replacements[i], replacements[i + 1]);
+        Directory.CreateDirectory(DataPath);
+        File.WriteAllText(Path.Combine(DataPath, "properties.json"), text);
+        System.Environment.SetEnvironmentVariable("GAME_SERVER_PROPERTIES", Path.Combine(DataPath, "properties.json"));
+        try { start(); } finally { System.Environment.SetEnvironmentVariable("GAME_SERVER_PROPERTIES", null); }
+    }
+
     // The saved properties are kept in a static, as in one run of the program; a new program reads them again.
     private static void ForgetUserProperties()
     {

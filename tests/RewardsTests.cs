@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Fenlera;
@@ -36,17 +35,6 @@ public class RewardsTests : GameTest
         if (fromMenu) { Do("tap \"Play Button\""); Do("tap \"Pack Cell(Clone)#" + packCell + "\""); Do("tap LevelCell" + level, 2f); }
         string[] swipes = MainScene.Game.GetCurrentLevel().swipes;
         for (int i = swipes.Length - 1; i >= 0; i--) Do("swipe " + string.Join(" ", swipes[i].Split('-').Select(p => "tile:" + p)), 2f);
-    }
-
-    /// <summary>Serves the client properties with one text replaced.</summary>
-    private void StartWith(params string[] replacements)
-    {
-        string text = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "properties.json"));
-        for (int i = 0; i < replacements.Length; i += 2) text = text.Replace(replacements[i], replacements[i + 1]);
-        Directory.CreateDirectory(DataPath);
-        File.WriteAllText(Path.Combine(DataPath, "properties.json"), text);
-        Environment.SetEnvironmentVariable("GAME_SERVER_PROPERTIES", Path.Combine(DataPath, "properties.json"));
-        try { StartGame(); } finally { Environment.SetEnvironmentVariable("GAME_SERVER_PROPERTIES", null); }
     }
 
     private static void SpinnerIntroduced(bool adInfoSeen = false)

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Fenlera;
 using UnityEngine;
@@ -39,18 +38,7 @@ public class StartupTests : GameTest
     [Fact]
     public void ANewDevicesExtraStartHintsAreGivenOnceNotOnEachSettingsReread()
     {
-        string properties = Path.Combine(DataPath, "properties.json");
-        Directory.CreateDirectory(DataPath);
-        File.WriteAllText(properties, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "properties.json")).Replace("\"ExtraStartHintsAmount\": 0", "\"ExtraStartHintsAmount\": 5"));
-        System.Environment.SetEnvironmentVariable("GAME_SERVER_PROPERTIES", properties);
-        try
-        {
-            StartGame();
-        }
-        finally
-        {
-            System.Environment.SetEnvironmentVariable("GAME_SERVER_PROPERTIES", null);
-        }
+        StartWith("\"ExtraStartHintsAmount\": 0", "\"ExtraStartHintsAmount\": 5");
         Assert.Equal(15, UserProperties.Instance.playerProgress.hints);
 
         Program.Run("call Common.ReadClientSettings");

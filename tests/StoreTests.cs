@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Fenlera;
 using UnityEngine;
@@ -92,18 +91,7 @@ public class StoreTests : GameTest
     [Fact]
     public void WithTheNewStoreOffTheHintButtonOpensTheListStoreWithTheSamePacks()
     {
-        string properties = Path.Combine(DataPath, "properties.json");
-        Directory.CreateDirectory(DataPath);
-        File.WriteAllText(properties, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "properties.json")).Replace("\"NewStoreEnabled\": true", "\"NewStoreEnabled\": false"));
-        System.Environment.SetEnvironmentVariable("GAME_SERVER_PROPERTIES", properties);
-        try
-        {
-            StartOnALevelWithHints(0);
-        }
-        finally
-        {
-            System.Environment.SetEnvironmentVariable("GAME_SERVER_PROPERTIES", null);
-        }
+        StartWith(() => StartOnALevelWithHints(0), "\"NewStoreEnabled\": true", "\"NewStoreEnabled\": false");
         Do("tap \"Hint Button\"");
         Assert.True(Showing(MainScene.StoreListView));
         Assert.Equal(new[] { "25 HINTS", "75 HINTS", "200 HINTS" }, Texts(MainScene.StoreListView, "Hints"));
