@@ -48,7 +48,7 @@ public class ABTestManager : MonoBehaviour
 
     int StringToInt(string value)
     {
-        int intValue = -1;
+        int intValue;
         if(Int32.TryParse(value, out intValue))
         {
             return intValue;

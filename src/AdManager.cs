@@ -346,8 +346,8 @@ public class AdManager : Singleton<AdManager>
     {
         Tracker.TrackInterstitialEvent("dismissed", interstitialPlacement);
 
-        int watchedInt = PlayerPrefs.GetInt(KEY_INTERSTITAL_WATCHED_COUNT, 0);
-        PlayerPrefs.SetInt(KEY_INTERSTITAL_WATCHED_COUNT, watchedInt + 1);
+        int watchedCount = PlayerPrefs.GetInt(KEY_INTERSTITAL_WATCHED_COUNT, 0);
+        PlayerPrefs.SetInt(KEY_INTERSTITAL_WATCHED_COUNT, watchedCount + 1);
         Debug.Log("AdManager: Interstitial Ad Closed Event");
     }
 
@@ -508,8 +508,8 @@ public class AdManager : Singleton<AdManager>
             Debug.Log($"AdManager: lastWatchedDateString = {lastWatchedDateString}");
             try
             {
-                long temp = Convert.ToInt64(lastWatchedDateString);
-                DateTime oldDate = DateTime.FromBinary(temp);
+                long lastWatchedBinary = Convert.ToInt64(lastWatchedDateString);
+                DateTime oldDate = DateTime.FromBinary(lastWatchedBinary);
                 print($"AdManager: oldDate: {oldDate}");
                 TimeSpan diff = currentDate.Subtract(oldDate);
                 var diffMin = diff.TotalMinutes;

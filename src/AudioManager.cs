@@ -98,7 +98,7 @@ public class AudioManager : Singleton<AudioManager>
 	/// </summary>
 	public void PlayTileSelected(int selectedTileCount, float delay = 0)
 	{
-		AudioSource audioSource = null;
+		AudioSource audioSource;
 
 		switch (selectedTileCount)
 		{

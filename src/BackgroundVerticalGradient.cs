@@ -102,8 +102,8 @@ public class BackgroundVerticalGradient : MonoBehaviour
         // one left off.
         Color oldTopColor = colors[1];
         Color oldBottomColor = colors[0];
-        Color colorTop = default(Color);
-        Color colorBottom = default(Color);
+        Color colorTop;
+        Color colorBottom;
         float time = 0f;
 
         while (time < colorMorphDuration)
