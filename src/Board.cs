@@ -63,18 +63,18 @@ public class Board
         // This splits into single characters.
         string[] splitKernel = Regex.Split(kernel, "(?!^)(?!$)");
 
-        int x = 0;
-        int y = size - 1;
+        int row = 0;
+        int column = size - 1;
         for (int i = splitKernel.Length - 1; i >= 0; i--)
         {
             string c = splitKernel[i];
-            Brick brick = new Brick(c, new Point(y, x));
+            Brick brick = new Brick(c, new Point(column, row));
             this.addBrick(brick);
-            y--;
-            if (y < 0)
+            column--;
+            if (column < 0)
             {
-                x++;
-                y = size - 1;
+                row++;
+                column = size - 1;
             }
         }
     }
@@ -254,14 +254,14 @@ public class Board
         {
             for (int x = 0; x < size; x++)
             {
-                Brick c = board[x][y];
-                if (c == null)
+                Brick brick = board[x][y];
+                if (brick == null)
                 {
                     sb.Append('_');
                 }
                 else
                 {
-                    sb.Append(c.label);
+                    sb.Append(brick.label);
                 }
             }
         }

@@ -122,15 +122,15 @@ public class BoardGenerator{
 			return null;
 		}
 		
-		Board tmp;
+		Board candidate;
 		do
 		{
-			tmp = new Board( board );
+			candidate = new Board( board );
 			// The swipe list is shared with the source board, not copied, so a successful add is
 			// seen by every board built from it.
-			tmp.swipes = board.swipes == null ? new List<string>() : board.swipes;
+			candidate.swipes = board.swipes == null ? new List<string>() : board.swipes;
 
-			bool hasNoFreePos = false;
+			bool deployFailed = false;
 			
 			// start with no neighbours
 			Point lastPos = null;
@@ -140,17 +140,17 @@ public class BoardGenerator{
 				char c = word[i];
 				
 				// pos for the brick
-				Point point = tmp.getRandomNewFreePos( lastPos, preventSameDirection );
+				Point point = candidate.getRandomNewFreePos( lastPos, preventSameDirection );
 				
 				if( point == null ){
 					
-					hasNoFreePos = true;
+					deployFailed = true;
 					break;
 				}
 				
 				// Each brick holds one letter as a string.
 				Brick brick = new Brick( "" + c, point );
-				tmp.addBrick( brick );
+				candidate.addBrick( brick );
 				
 				// deploy again if the brick is somehow unswipable (no available neighbour fields everywhere )
 				swipe.Add( brick );
@@ -160,7 +160,7 @@ public class BoardGenerator{
                 if (!isDeploymentSwipable(swipe))
                 {
 
-	                hasNoFreePos = true;	
+	                deployFailed = true;	
 					
 	                break;
 	            }
@@ -170,10 +170,10 @@ public class BoardGenerator{
 	            }
 			}
 
-			if (!hasNoFreePos)
+			if (!deployFailed)
 			{
-				tmp.swipes.Add(GetSwipeString(swipe));
-				return tmp;
+				candidate.swipes.Add(GetSwipeString(swipe));
+				return candidate;
 			}
 			
 			// Cleared so the next attempt's chain is checked from its first brick.
