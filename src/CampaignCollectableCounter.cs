@@ -42,14 +42,14 @@ public class CampaignCollectableCounter : MonoBehaviour
             return;
         }
         
-        int challengeAmount = CampaignCollectableHelper.GetCollectableAmount(currentCampaign.GetCampaignKey());
+        int collectedAmount = CampaignCollectableHelper.GetCollectableAmount(currentCampaign.GetCampaignKey());
         int maxAmount = CampaignCollectableHelper.GetMaxCollectableAmount(currentCampaign.GetCampaignKey());
 
-        string amount = challengeAmount.ToString() + "/" + maxAmount.ToString();  
+        string amount = collectedAmount.ToString() + "/" + maxAmount.ToString();  
         string totalText = Singleton<MasterCommanderBase>.Instance.Localization.GetString("campaign_challenge_x_collectables_collected");
-        string objectName = DataHolder.Instance.ActiveCampaign.GetCollectableNameForAmount(maxAmount);
+        string collectableName = DataHolder.Instance.ActiveCampaign.GetCollectableNameForAmount(maxAmount);
 
         // {0} is the progress, e.g. 3 of 10 gives "3/10"; {1} is the name for the maximum amount.
-        text.ForceSetText(string.Format(totalText, amount, objectName).ToUpper());
+        text.ForceSetText(string.Format(totalText, amount, collectableName).ToUpper());
     }
 }

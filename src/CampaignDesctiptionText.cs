@@ -24,12 +24,12 @@ public class CampaignDesctiptionText : MonoBehaviour
     {
         Text text = GetComponent<Text>();
 
-        string fairyName = DataHolder.Instance
+        string collectableName = DataHolder.Instance
                                      .ActiveCampaign
                                      .GetCollectableNameForAmount(0);
 
         string localizationFormat = MasterCommanderBase.Instance.Localization.GetString("campaign_challenge_description");
 
-        text.text = string.Format(localizationFormat, fairyName);
+        text.text = string.Format(localizationFormat, collectableName);
     }
 }

@@ -140,8 +140,8 @@ public class CampaignLevelCell : MonoBehaviour
         }
         else if (doyLevel > doyToday)
         {
-            Color tempColor = campaignView.GetFutureColor();
-            bgImage.color = new Color(tempColor.r, tempColor.g, tempColor.b, 0.3f);
+            Color futureColor = campaignView.GetFutureColor();
+            bgImage.color = new Color(futureColor.r, futureColor.g, futureColor.b, 0.3f);
 
             completedBG.enabled = false;
             completedStateImage.enabled = false;

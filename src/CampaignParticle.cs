@@ -58,10 +58,10 @@ public class CampaignParticle : MonoBehaviour
                  .SetLoops(10000, LoopType.Yoyo);
 
         int startMovementSize = 40;
-        Vector3 startMovementOffset = startPosition + new Vector2(UnityEngine.Random.Range(-startMovementSize, startMovementSize),
+        Vector3 startMovementPosition = startPosition + new Vector2(UnityEngine.Random.Range(-startMovementSize, startMovementSize),
                                                                   UnityEngine.Random.Range(-startMovementSize, startMovementSize));
 
-        transform.localPosition = startMovementOffset;
+        transform.localPosition = startMovementPosition;
 
         // The integer range gives an angle from -45 to 44 degrees.
         float rotation = -45 + UnityEngine.Random.Range(0, 90);
@@ -78,12 +78,12 @@ public class CampaignParticle : MonoBehaviour
         Vector2 finalPosition = Vector2.up.Rotate(rotation);
         finalPosition.Scale(new Vector2(distanceFromCenter, distanceFromCenter));
 
-        float finalX = finalPosition.x  + startMovementOffset.x;
+        float finalX = finalPosition.x  + startMovementPosition.x;
         // Easing X with InSine and Y with OutSine bends the path into a curve.
         transform.DOLocalMoveX(finalX, duration, false)
                  .SetEase(Ease.InSine);
 
-        transform.DOLocalMoveY(finalPosition.y + startMovementOffset.y, duration, false)
+        transform.DOLocalMoveY(finalPosition.y + startMovementPosition.y, duration, false)
                  .SetEase(Ease.OutSine)
                  .OnComplete(() => image.DOFade(0.0f, 0.5f)
                                         .OnComplete(() => Invoke("StartMovement", UnityEngine.Random.Range(1.0f, 6.0f))));

@@ -14,13 +14,13 @@ public class CampaignRemainingTimer : TimerSource {
 		}
 
 		DateTime nextDay = DateTime.Today.AddDays(1);
-		String today = MasterCommander.Instance.Localization.GetString("campaign_button_todays_puzzle").ToUpper() + ": ";
-		String hours = " " + MasterCommander.Instance.Localization.GetString("full_hours").ToUpper() + " ";
-		String remaining = MasterCommander.Instance.Localization.GetString("campaign_button_remaining").ToUpper();
+		String todayText = MasterCommander.Instance.Localization.GetString("campaign_button_todays_puzzle").ToUpper() + ": ";
+		String hoursText = " " + MasterCommander.Instance.Localization.GetString("full_hours").ToUpper() + " ";
+		String remainingText = MasterCommander.Instance.Localization.GetString("campaign_button_remaining").ToUpper();
 
 		// Truncates toward zero, so 1h59m left shows 1 and the final hour shows 0.
 		int hoursLeft = (int)(nextDay - DateTime.Now).TotalHours;
 
-		return today + hoursLeft + hours + remaining;
+		return todayText + hoursLeft + hoursText + remainingText;
 	}
 }

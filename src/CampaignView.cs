@@ -120,13 +120,13 @@ public class CampaignView : MonoBehaviour, IPackCompletedTarget
         string body = Singleton<MasterCommanderBase>.Instance.Localization.GetString("campaign_startpopup_body");
 
         string messageBody = string.Format(body, campaignName, campaignCollectableMultiple).ToUpper();
-        MessageChoiceAlertData showLevelCompletedViewdArgs = new MessageChoiceAlertData
+        MessageChoiceAlertData campaignInfoData = new MessageChoiceAlertData
         {
             titleText = campaignName,
             bodyText = messageBody
         };
 
-        Singleton<Notifier>.Instance.ShowCampaignInfo(showLevelCompletedViewdArgs);
+        Singleton<Notifier>.Instance.ShowCampaignInfo(campaignInfoData);
     }
 
     /// <summary>
@@ -135,8 +135,8 @@ public class CampaignView : MonoBehaviour, IPackCompletedTarget
     /// </summary>
     private string GetPopupShownKey()
     {
-        string campaignKey = CampaignLocalisation.GetLocalisedCampaignKey("campaign_name", true);
-        return "campaign_info_popup_shown_" + campaignKey;
+        string campaignName = CampaignLocalisation.GetLocalisedCampaignKey("campaign_name", true);
+        return "campaign_info_popup_shown_" + campaignName;
     }
 
 
@@ -156,8 +156,8 @@ public class CampaignView : MonoBehaviour, IPackCompletedTarget
             levelGrid.UpdateState();
         }
 
-        string descriptionKey = CampaignLocalisation.GetLocalisedCampaignKey("campaign_levellist_description", false);
-        descriptionText.ForceSetText(string.Format(descriptionKey, data.GetCollectableNameForAmount( 0 )));
+        string descriptionFormat = CampaignLocalisation.GetLocalisedCampaignKey("campaign_levellist_description", false);
+        descriptionText.ForceSetText(string.Format(descriptionFormat, data.GetCollectableNameForAmount( 0 )));
 
 
         headerTitleActivator.ShowLogo(false);
