@@ -81,8 +81,6 @@ public class CampaignImageModifier : CampaignUIModifier
         if (data == null) return defaultColor;
 
         var imageComponent = data.GetCampaignImageForKey(uiKey);
-        var sprite = (imageComponent == null ? defaultSprite : imageComponent.sprite);
-        if (sprite == null) sprite = defaultSprite;
 
         var color = (imageComponent == null ? defaultColor : imageComponent.color);
         if (color.a == 0) color = defaultColor;

@@ -107,26 +107,26 @@ public class CampaignLevelGrid : MonoBehaviour
 
         float ratio = viewRectHeight / viewRectWidth;
         int rowCount = Mathf.RoundToInt(Mathf.Sqrt(cellCount * ratio));
-        int columCount = Mathf.CeilToInt((float)cellCount / (float)rowCount);
+        int columCount = Mathf.CeilToInt((float)cellCount / rowCount);
 
         Debug.Log("ratio = " + ratio + ", columCount = " + columCount + ", rowCount = " + rowCount);
 
-        float spacing_x = 0.16f * viewRectWidth / (float)columCount;
+        float spacing_x = 0.16f * viewRectWidth / columCount;
 
-        float cell_height_not = (viewRectHeight - rowCount * spacing_x - spacing_x) / rowCount;
+        float cell_height = (viewRectHeight - rowCount * spacing_x - spacing_x) / rowCount;
         float cell_width = (viewRectWidth - columCount * spacing_x - spacing_x) / columCount;
 
         // Cells stay square by taking the smaller of the two fitted sizes.
-        if(cell_height_not < cell_width)
+        if(cell_height < cell_width)
         {
-            cell_width = cell_height_not;
+            cell_width = cell_height;
         }
         else
         {
-            cell_height_not = cell_width;
+            cell_height = cell_width;
         }
 
-        Vector2 cell_size = new Vector2(cell_width, cell_height_not);
+        Vector2 cell_size = new Vector2(cell_width, cell_height);
 
         // The leftover height is split across rowCount + 1 gaps, including above and below.
         float spacing_y = (viewRectHeight - rowCount * cell_size.y) / ((float)rowCount + 1);

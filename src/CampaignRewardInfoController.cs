@@ -45,7 +45,7 @@ public class CampaignRewardInfoController : MonoBehaviour
             if (previousTier != null)
                 tierMax = previousTier.collectableAmount - 1;
 
-            InstansiateRewardRow(tier.collectableAmount, tierMax, tier.hintReward);
+            InstantiateRewardRow(tier.collectableAmount, tierMax, tier.hintReward);
             adjustAmount += GetRowHeight();
         }
 
@@ -59,7 +59,7 @@ public class CampaignRewardInfoController : MonoBehaviour
         scrollRect.normalizedPosition = new Vector2(0, 1f);
     }
 
-    private void InstansiateRewardRow(int tierMin, int? tierMax, int hintsAmount)
+    private void InstantiateRewardRow(int tierMin, int? tierMax, int hintsAmount)
     {
         GameObject clone = Instantiate(rewardRowPrefab, tierContainer.transform);
         CampaignRewardRowController controller = clone.GetComponent<CampaignRewardRowController>();

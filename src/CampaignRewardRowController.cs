@@ -27,9 +27,9 @@ public class CampaignRewardRowController : MonoBehaviour
     {
         collectableImage.sprite = Fenlera.Singleton<DataHolder>.Instance.ActiveCampaign.GetCollectableSprite();
 
-        string collecablesText = hintAmount + " " + Fenlera.Singleton<Syreza.MasterCommanderBase>.Instance.Localization.GetString("game_hints").ToUpper();
+        string hintRewardText = hintAmount + " " + Fenlera.Singleton<Syreza.MasterCommanderBase>.Instance.Localization.GetString("game_hints").ToUpper();
 
-        string tierString = string.Empty;
+        string tierString;
 
         if (tierMax.HasValue)
         {
@@ -50,7 +50,7 @@ public class CampaignRewardRowController : MonoBehaviour
         }
 
         collectableText.ForceSetText(tierString);
-        hintText.ForceSetText(collecablesText);
+        hintText.ForceSetText(hintRewardText);
 
         int playerHintCount = CampaignCollectableHelper.GetHintCountForCollectables(Fenlera.Singleton<DataHolder>.Instance.GetActiveorNextSeasonalCampaign().GetCampaignKey());
     }

@@ -36,7 +36,7 @@ public class CampaignStats : ScriptableObject
     public static CampaignStats CampaignStatsForKey(string key)
     {
         string id = "campaignStats_" + key;
-        CampaignStats stats = null;
+        CampaignStats stats;
 
         if (PlayerPrefs.HasKey(id))
         {
