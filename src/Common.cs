@@ -142,6 +142,6 @@ public class Common : Methods
             }
         });
 
-        return persistedSettings == null ? null : persistedSettings;
+        return persistedSettings;
     }
 }

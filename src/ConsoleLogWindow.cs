@@ -199,10 +199,10 @@ public class ConsoleLogWindow : MonoBehaviour
         Rect layout = OnGUI_DrawLayout();        
         GUI.Box(layout, string.Empty);
         
-        bool mouseButton = Input.GetButton("Fire1") || Input.touchCount > 0;
+        bool isPressed = Input.GetButton("Fire1") || Input.touchCount > 0;
         // Auto-scroll only when the view is already at the bottom and nothing is being pressed, so
         // the user can scroll back through older lines.
-        bool autoScroll = (m_scrollPosition.y >= m_textSize.y - layout.height) && !mouseButton;
+        bool autoScroll = (m_scrollPosition.y >= m_textSize.y - layout.height) && !isPressed;
         
         m_scrollPosition = GUI.BeginScrollView(layout, m_scrollPosition, new Rect(0, 0, m_textSize.x, m_textSize.y), true, true);
         // Every row uses the height of a sample string, so all lines are spaced evenly.
@@ -254,7 +254,6 @@ public class ConsoleLogWindow : MonoBehaviour
         float padding = Screen.width * 0.05f;
         float itemWidth = (Screen.width - padding*2) / 4;
         float buttonHeight = Screen.height / 8f;
-        float inputY = Screen.height - buttonHeight - padding;
         
         Rect box = new Rect(padding, Screen.height - buttonHeight - padding, itemWidth, buttonHeight);
         if(GUI.Button(box, "CLOSE")){
