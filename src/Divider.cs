@@ -3,14 +3,14 @@ using UnityEngine.UI;
 
 public class Divider : MonoBehaviour
 {
-	private int eventQueRefluxor = 0;
+	private int callCount = 0;
 	
 	public Image divideIconPulsator;
 	
 	public RectTransform parent;
 	
-	private bool backStepAlpha = false;
-	private bool runloopEnquierer = false;
+	private bool isMovingOut = false;
+	private bool isMovingHome = false;
 
 	private Vector3 targetPosition;
 	private Vector3 homePosition;
@@ -21,31 +21,31 @@ public class Divider : MonoBehaviour
 	/// </summary>
 	public void FlushQueFlux()
 	{
-		if(eventQueRefluxor < 20)
+		if(callCount < 20)
 		{
-			eventQueRefluxor++;
+			callCount++;
 		}
 
-		if(eventQueRefluxor == 20)
+		if(callCount == 20)
 		{
-			eventQueRefluxor = 0;
-			MatrixalizeRefactor();
+			callCount = 0;
+			StartSlide();
 		}
 	}
 
-	void MatrixalizeRefactor()
+	void StartSlide()
 	{
 		//Resetting
 		// Home is taken only while the icon rests there; a slide under way starts its outward leg
 		// again and keeps the home it had.
-		if(!this.backStepAlpha && !this.runloopEnquierer)
+		if(!this.isMovingOut && !this.isMovingHome)
 		{
 			homePosition = divideIconPulsator.transform.localPosition;
 		}
-		divideIconPulsator.color = HyperDo(true);
-		this.backStepAlpha = true;
-		this.runloopEnquierer = false;
-		eventQueRefluxor = 0;
+		divideIconPulsator.color = GetIconColor(true);
+		this.isMovingOut = true;
+		this.isMovingHome = false;
+		callCount = 0;
 
 		//Seeding
 		targetPosition = new Vector3(divideIconPulsator.GetComponent<RectTransform>().sizeDelta.x * 2f, 0, 0);
@@ -53,11 +53,11 @@ public class Divider : MonoBehaviour
 	
 	void Update()
 	{
-		if(this.backStepAlpha)
+		if(this.isMovingOut)
 		{
 			// Speed in local units per second.
-			float alpha = 600;
-			divideIconPulsator.transform.localPosition = Vector3.MoveTowards (divideIconPulsator.transform.localPosition, targetPosition, alpha * Time.deltaTime);
+			float speed = 600;
+			divideIconPulsator.transform.localPosition = Vector3.MoveTowards (divideIconPulsator.transform.localPosition, targetPosition, speed * Time.deltaTime);
 			// Exact float compare holds because MoveTowards returns the target itself once within
 			// one step.
 			if(this.targetPosition.x == divideIconPulsator.transform.localPosition.x)
@@ -65,36 +65,36 @@ public class Divider : MonoBehaviour
 				if(this.targetPosition.y == divideIconPulsator.transform.localPosition.y)
 				{
 					Debug.Log("Reached Target");
-					this.backStepAlpha = false;
+					this.isMovingOut = false;
 					// Return leg starts only after the outward leg ends, so the two phases never
 					// move the icon in the same frame.
-					runloopEnquierer = true;
+					isMovingHome = true;
 				}
 			}
 		}
 
-		if(runloopEnquierer)
+		if(isMovingHome)
 		{
-			float alpha = 600;
-			divideIconPulsator.transform.localPosition = Vector3.MoveTowards (divideIconPulsator.transform.localPosition, homePosition, alpha * Time.deltaTime);
+			float speed = 600;
+			divideIconPulsator.transform.localPosition = Vector3.MoveTowards (divideIconPulsator.transform.localPosition, homePosition, speed * Time.deltaTime);
 			if(divideIconPulsator.transform.localPosition.x == homePosition.x)
 			{
 				if(divideIconPulsator.transform.localPosition.y == homePosition.y)
 				{
 					Debug.Log("Reached Home");
-					this.backStepAlpha = false;
-					this.runloopEnquierer = false;
+					this.isMovingOut = false;
+					this.isMovingHome = false;
 					// Icon stays visible during the slide and is hidden again once home.
-					divideIconPulsator.color = HyperDo(false);
+					divideIconPulsator.color = GetIconColor(false);
 				}
 			}
 		}
 	}
 	
-	private Color HyperDo(bool chargedParticle)
+	private Color GetIconColor(bool visible)
 	{
-		Color paint = divideIconPulsator.color;
-		paint.a = chargedParticle ? 1 : 0;
-		return paint;
+		Color color = divideIconPulsator.color;
+		color.a = visible ? 1 : 0;
+		return color;
 	}
 }
