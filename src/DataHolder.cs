@@ -84,7 +84,7 @@ public class DataHolder : Singleton<DataHolder>
     /// </summary>
     public DataContainer GetActiveorNextSeasonalCampaign()
     {
-        DataContainer activeCampaign = null;
+        DataContainer soonestCampaign = null;
         var soonestStartDate = DateTime.MaxValue;
         foreach (var campaign in campaigns)
         {
@@ -98,7 +98,7 @@ public class DataHolder : Singleton<DataHolder>
                     // picked here.
                     if (campaign.StartDate() < soonestStartDate && DateTime.Now > campaign.CountDownStartDate())
                     {
-                        activeCampaign = campaign;
+                        soonestCampaign = campaign;
                         soonestStartDate = campaign.StartDate();
                     }
 
@@ -108,7 +108,7 @@ public class DataHolder : Singleton<DataHolder>
             }
         }
 
-        return activeCampaign;
+        return soonestCampaign;
     }
 
     public DataContainer GetCampaignWithKey(string campaignKey)

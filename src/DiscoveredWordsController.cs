@@ -74,10 +74,10 @@ public class DiscoveredWordsController : Singleton<DiscoveredWordsController>
 		discoveredWords = new List<int> ();
 		foreach (var item in dataSplit) 
 		{
-			int num;
-			if (int.TryParse(item, out num))
+			int wordIndex;
+			if (int.TryParse(item, out wordIndex))
 			{
-				discoveredWords.Add(num);
+				discoveredWords.Add(wordIndex);
 			}
 		}
 	}
@@ -87,28 +87,28 @@ public class DiscoveredWordsController : Singleton<DiscoveredWordsController>
 		var data = string.Empty;
 		// Set once anything is written, so commas go only between entries, e.g. [0,2,3] is saved
 		// as "0,2,3".
-		var first = false;
+		var wroteAny = false;
 		foreach (var item in discoveredWords) 
 		{
-			if (first)
+			if (wroteAny)
 			{
 				data += ',';
 			}
 			data += item;
-			first = true;
+			wroteAny = true;
 		}
 		PlayerPrefs.SetString (GetPrefString (pack, level), data);
 		PlayerPrefs.Save ();
 	}
 
 	string GetPrefString(int packId, int levelId){
-		var z_prefString = "PlayerDiscoveredWords_" + packId.ToString () + "_" + levelId.ToString ();
-		var z_curLanguage = Singleton<MasterCommanderBase>.Instance.Localization.language;
+		var prefString = "PlayerDiscoveredWords_" + packId.ToString () + "_" + levelId.ToString ();
+		var language = Singleton<MasterCommanderBase>.Instance.Localization.language;
 		// English keeps the key without a language code; every other language puts its code before
 		// the ids.
-		if (z_curLanguage.isLanguage("en"))
-			return z_prefString;
+		if (language.isLanguage("en"))
+			return prefString;
 		else 
-			return "PlayerDiscoveredWords_" + z_curLanguage.value + packId.ToString () + "_" + levelId.ToString ();
+			return "PlayerDiscoveredWords_" + language.value + packId.ToString () + "_" + levelId.ToString ();
 	}
 }

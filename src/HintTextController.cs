@@ -26,25 +26,25 @@ public class HintTextController : HintAmountController
         // Runs once right away so the colours exist before the first update, then again every time
         // the campaign changes.
         OnCampaignSwapped();
-        Fenlera.Singleton<DataHolder>.Instance.OnCampaignSwapped += new Action(OnCampaignSwapped);
+        Fenlera.Singleton<DataHolder>.Instance.OnCampaignSwapped += OnCampaignSwapped;
     }
 
     private void OnDestroy()
     {
-        if (Fenlera.Singleton<DataHolder>.IsAlive()) Fenlera.Singleton<DataHolder>.Instance.OnCampaignSwapped -= new Action(OnCampaignSwapped);
+        if (Fenlera.Singleton<DataHolder>.IsAlive()) Fenlera.Singleton<DataHolder>.Instance.OnCampaignSwapped -= OnCampaignSwapped;
     }
 
     public void OnCampaignSwapped()
     {
-        Color a = this.hintButtonImage.GetComponent<CampaignImageModifier>().TryGetModifierColor();
-        Color b = this.storeButtonImage.GetComponent<CampaignImageModifier>().TryGetModifierColor();
-        DataContainer c = Fenlera.Singleton<DataHolder>.Instance.ActiveCampaign;
+        Color hintButtonColor = this.hintButtonImage.GetComponent<CampaignImageModifier>().TryGetModifierColor();
+        Color storeButtonColor = this.storeButtonImage.GetComponent<CampaignImageModifier>().TryGetModifierColor();
+        DataContainer activeCampaign = Fenlera.Singleton<DataHolder>.Instance.ActiveCampaign;
         // With no active campaign the previous colours stay; the flag below is still set, so later
         // updates will not retry.
-        if (c != null)
+        if (activeCampaign != null)
         {
-            this.hintColor = new Color(a.r, a.g, a.b, a.a);
-            this.showSolutionColor = new Color(b.r, b.g, b.b, b.a);
+            this.hintColor = hintButtonColor;
+            this.showSolutionColor = storeButtonColor;
         }
         this.hasSetDefaultColors = true;
     }
@@ -62,7 +62,7 @@ public class HintTextController : HintAmountController
         {
             return;
         }
-        int num = Fenlera.Singleton<MasterCommanderBase>.Instance.HintsManager.HintBalance();
+        int balance = Fenlera.Singleton<MasterCommanderBase>.Instance.HintsManager.HintBalance();
         if (this.answerController != null && this.answerController.CanShowSolution())
         {
             if (this.button != null)
@@ -74,7 +74,7 @@ public class HintTextController : HintAmountController
             }
             this.hintText.ForceSetText(Fenlera.Singleton<MasterCommanderBase>.Instance.Localization.GetString("hint_button_show_solution").ToUpper());
         }
-        else if (num > 0)
+        else if (balance > 0)
         {
             if (this.button != null)
             {
@@ -83,7 +83,7 @@ public class HintTextController : HintAmountController
             }
             // The "%d" placeholder takes the balance, so a balance of 3 turns "%d hints" into "3
             // hints".
-            this.hintText.ForceSetText(Fenlera.Singleton<MasterCommanderBase>.Instance.Localization.GetString("hint_n").Replace("%d", string.Empty + num));
+            this.hintText.ForceSetText(Fenlera.Singleton<MasterCommanderBase>.Instance.Localization.GetString("hint_n").Replace("%d", string.Empty + balance));
         }
         else
         {
