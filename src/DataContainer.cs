@@ -153,9 +153,9 @@ public class DataContainer : ScriptableObject
     /// </summary>
     public CampaignImage GetCampaignImageForKey(string uiKey)
     {
-        var componentFromMainData =
+        var useEverywhereComponent =
             DataHolder.Instance.TryGetUseEverywhereComponent<CampaignImage>(uiKey);
-        if (componentFromMainData != null) return componentFromMainData;
+        if (useEverywhereComponent != null) return useEverywhereComponent;
 
         for (var i = 0; i < campaignImages.Length; i++)
         {
@@ -168,9 +168,9 @@ public class DataContainer : ScriptableObject
 
     public CampaignText GetCampaignTextForKey(string uiKey)
     {
-        var componentFromMainData =
+        var useEverywhereComponent =
             DataHolder.Instance.TryGetUseEverywhereComponent<CampaignText>(uiKey);
-        if (componentFromMainData != null) return componentFromMainData;
+        if (useEverywhereComponent != null) return useEverywhereComponent;
 
         for (var i = 0; i < campaignTexts.Length; i++)
         {
@@ -183,9 +183,9 @@ public class DataContainer : ScriptableObject
 
     public CampaignComponentEnabled GetCampaignComponentEnabledForKey(string uiKey)
     {
-        var componentFromMainData =
+        var useEverywhereComponent =
             DataHolder.Instance.TryGetUseEverywhereComponent<CampaignComponentEnabled>(uiKey);
-        if (componentFromMainData != null) return componentFromMainData;
+        if (useEverywhereComponent != null) return useEverywhereComponent;
 
         for (var i = 0; i < campaignEnabledComponent.Length; i++)
         {
@@ -306,11 +306,11 @@ public class DataContainer : ScriptableObject
     /// </summary>
     private DateTime ManualStartDate()
     {
-        var s = PlayerPrefs.GetString("startedCampaignDate:" + campaignKey, string.Empty);
-        if (string.IsNullOrEmpty(s))
+        var savedDate = PlayerPrefs.GetString("startedCampaignDate:" + campaignKey, string.Empty);
+        if (string.IsNullOrEmpty(savedDate))
         {
-            s = DateTime.Now.ToShortDateString();
-            PlayerPrefs.SetString("startedCampaignDate:" + campaignKey, s);
+            savedDate = DateTime.Now.ToShortDateString();
+            PlayerPrefs.SetString("startedCampaignDate:" + campaignKey, savedDate);
             // Returns the time of day here but a date-only value on later calls; callers compare
             // only .Date.
             return DateTime.Now;
@@ -318,7 +318,7 @@ public class DataContainer : ScriptableObject
 
         try
         {
-            var date = DateTime.Parse(s);
+            var date = DateTime.Parse(savedDate);
             Debug.LogWarning("StartedDate: " + date);
             return date;
         }
@@ -339,8 +339,7 @@ public class DataContainer : ScriptableObject
     /// </summary>
     public DateTime EndDate()
     {
-        var c = StartDate().AddDays(GetLevelManager().LevelCount() - 1);
-        return c;
+        return StartDate().AddDays(GetLevelManager().LevelCount() - 1);
     }
 
     public Color GetBackgroundTopColor()
@@ -409,7 +408,7 @@ public class DataContainer : ScriptableObject
         var bodyText = CampaignLocalisation.GetLocalisedCampaignKey("campaign_challenge_completed_body", true);
         var titleText = CampaignLocalisation.GetLocalisedCampaignKey("campaign_challenge_completed_title", true);
         var buttonText = CampaignLocalisation.GetLocalisedCampaignKey("campaign_challenge_completed_button", true);
-        var hintsInConjunction = hintsToClaim == 1
+        var hintWord = hintsToClaim == 1
             ? Fenlera.Singleton<MasterCommanderBase>.Instance.Localization.GetString("game_hint")
             : Fenlera.Singleton<MasterCommanderBase>.Instance.Localization.GetString("game_hints");
 
@@ -417,7 +416,7 @@ public class DataContainer : ScriptableObject
         {
             titleText = string.Format(titleText, CampaignLocalisation.GetLocalisedCampaignKey("campaign_name", true)),
             bodyText = string.Format(bodyText, collectableCount, GetCollectableNameForAmount(collectableCount)).ToUpper(),
-            confirmButtonText = string.Format(buttonText, hintsToClaim, hintsInConjunction).ToUpper()
+            confirmButtonText = string.Format(buttonText, hintsToClaim, hintWord).ToUpper()
         };
 
         // Hints are granted and the rewarded flag is set as the popup hides, so the flag is
@@ -496,9 +495,9 @@ public class DataContainer : ScriptableObject
         var campaignRewarded = PlayerPrefs.GetInt("CampaignRewarded_" + GetKeyForYear(), 0);
         if(campaignRewarded == 1) return null;
         
-        var days = 3;
-        var notifications = new string[days];
-        for (var i = 0; i < days; i++)
+        var reminderCount = 3;
+        var notifications = new string[reminderCount];
+        for (var i = 0; i < reminderCount; i++)
         {
             var completeString = string.Format(Fenlera.Singleton<MasterCommanderBase>.Instance.Localization.GetString("campaign_notification_collect_reminder_" + i), GetCollectableNameForAmount(0));
 

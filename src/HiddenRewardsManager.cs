@@ -263,10 +263,10 @@ public class HiddenRewardsManager : Fenlera.Singleton<HiddenRewardsManager>
         }
 
         // Iterates over a copy because items are removed from coordinateList inside the loop.
-        foreach (Point c in new List<Point>(coordinateList))
+        foreach (Point coord in new List<Point>(coordinateList))
         {
-            if (GetLightningStatusUsed(level, c)){
-                coordinateList.Remove(c);
+            if (GetLightningStatusUsed(level, coord)){
+                coordinateList.Remove(coord);
             }
         }
 
@@ -298,29 +298,28 @@ public class HiddenRewardsManager : Fenlera.Singleton<HiddenRewardsManager>
 
         // The last entry whose FromSize is at or below boardSize wins, so entries must be ordered
         // by ascending FromSize. Entry 0 is the fallback when none match.
-        string probability = lightningConfig.Probabilities[0].Values;            
+        string probabilityValues = lightningConfig.Probabilities[0].Values;            
         for (int i = 0; i < lightningConfig.Probabilities.Length; i++){            
-            Probability p = lightningConfig.Probabilities[i];  
-            if (boardSize >= p.FromSize)
+            Probability entry = lightningConfig.Probabilities[i];  
+            if (boardSize >= entry.FromSize)
             {                
-                 probability = p.Values;
+                 probabilityValues = entry.Values;
             }      
         }
 
-        string[] strings = probability.Split(',');
-        float[] floats = new float[strings.Length];
-        for (int i = 0; i < strings.Length; i++)
+        string[] valueTexts = probabilityValues.Split(',');
+        float[] probabilities = new float[valueTexts.Length];
+        for (int i = 0; i < valueTexts.Length; i++)
         {
-            string str = strings[i];
-            float value = StringToFloat(str);
+            float value = StringToFloat(valueTexts[i]);
             // Values that fail to parse, or that are zero or negative, stay as 0 in the array, so
             // that count is never chosen.
             if (value > 0)
             {
-                floats[i] = value;
+                probabilities[i] = value;
             }
         }
-        return floats;
+        return probabilities;
     }
 
     public void SetLightningStatusUsed(Level level, Point coordinate)
@@ -384,8 +383,7 @@ public class HiddenRewardsManager : Fenlera.Singleton<HiddenRewardsManager>
         {
             // The invariant culture keeps "0.15" parsing the same on devices whose locale uses a
             // comma as the decimal separator.
-            float number = System.Convert.ToSingle(value, System.Globalization.CultureInfo.InvariantCulture);
-            return number;
+            return System.Convert.ToSingle(value, System.Globalization.CultureInfo.InvariantCulture);
         }
         catch (System.FormatException)
         {
