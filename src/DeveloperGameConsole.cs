@@ -20,7 +20,7 @@ public class DeveloperGameConsole : MonoBehaviour
 	void OnGUI() {
 		// Button is a fifth of the screen wide and a ninth tall, anchored to the right edge.
 		float width = UnityEngine.Screen.width / 5.0f;
-		float height = (float)UnityEngine.Screen.height / 9.0f;
+		float height = UnityEngine.Screen.height / 9.0f;
 
 		if (GUI.Button(new Rect((Screen.width - width), 110.0f, width, height), "SOLVE")) {
 			gameController.ShowSolution();

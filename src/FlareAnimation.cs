@@ -8,6 +8,6 @@ public class FlareAnimation : MonoBehaviour
     void Start()
     {
         // One full turn every 15 seconds, looping forever.
-        transform.transform.DORotate(new Vector3(0, 0, 360), 15f, RotateMode.FastBeyond360).SetLoops(-1).SetEase(Ease.Linear);
+        transform.DORotate(new Vector3(0, 0, 360), 15f, RotateMode.FastBeyond360).SetLoops(-1).SetEase(Ease.Linear);
     }
 }

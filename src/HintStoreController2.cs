@@ -85,7 +85,7 @@ public class HintStoreController2 : MonoBehaviour
     }
 
     /// <summary>
-    /// For example, w = 1000 gives cellSize 440, cellHeight 497.2, and padding (int)(1000 * 0.12 *
+    /// For example, width = 1000 gives cellSize 440, cellHeight 497.2, and padding (int)(1000 * 0.12 *
     /// 0.332) = 39. That makes 39 + 440 + 39 + 440 = 958, so two columns fit.
     /// </summary>
     void SetupGrid()
@@ -93,13 +93,13 @@ public class HintStoreController2 : MonoBehaviour
         float seperatorMultipler = 0.44f;
 
         // Uses the rect's real on-screen size, which is why OnWillShow runs this again.
-        float w = RectTransformExtensions.GetRealSizeForRectTransform((RectTransform)transform).x;
+        float width = RectTransformExtensions.GetRealSizeForRectTransform((RectTransform)transform).x;
 
-        float cellSize = w * seperatorMultipler;
+        float cellSize = width * seperatorMultipler;
         cellHeight = cellSize * 1.13f;
         grid.cellSize = new Vector2(cellSize, cellHeight);
 
-        int padding = (int)(w * (1f - seperatorMultipler * 2) * 0.332f);
+        int padding = (int)(width * (1f - seperatorMultipler * 2) * 0.332f);
 
         // Top padding is the ads-info height when ads show, otherwise the side padding.
         grid.padding = new RectOffset(padding, 0, GetAdsInfoHeight(padding), 0);
@@ -115,9 +115,9 @@ public class HintStoreController2 : MonoBehaviour
         AddProducts();
     }
 
-    int GetAdsInfoHeight(int def)
+    int GetAdsInfoHeight(int defaultHeight)
     {
-        return IsShowingAds() ? (int)((RectTransform)adsInfo.transform).GetRealSizeForRectTransform().y : def;
+        return IsShowingAds() ? (int)((RectTransform)adsInfo.transform).GetRealSizeForRectTransform().y : defaultHeight;
     }
 
     /// <summary>
@@ -148,9 +148,9 @@ public class HintStoreController2 : MonoBehaviour
             foreach (Store2ProductController productRow in productRows) {
                 // Integer division pairs cards: indexes 0 and 1 get delay 0, 2 and 3 get 0.05s, so
                 // one grid row animates at a time.
-                int x = (int)i;
-                x /= 2;
-                productRow.transform.DOScale(Vector3.one, 0.28f).SetEase(Ease.OutBack).SetDelay(x * 0.05f).easeOvershootOrAmplitude = 0.95f;
+                int row = (int)i;
+                row /= 2;
+                productRow.transform.DOScale(Vector3.one, 0.28f).SetEase(Ease.OutBack).SetDelay(row * 0.05f).easeOvershootOrAmplitude = 0.95f;
                 i++;
             }
         }
@@ -166,10 +166,10 @@ public class HintStoreController2 : MonoBehaviour
         // Counts down, so the last pair of cards animates out first.
         float i = productRows.Count - 1;
         foreach (Store2ProductController productRow in productRows) {
-            int x = (int)i;
-            x /= 2;
-            Debug.Log(" + + + + " + x);
-            productRow.transform.DOScale(Vector3.zero, 0.28f).SetEase(Ease.InBack).SetDelay(x * 0.05f).easeOvershootOrAmplitude = 0.95f;
+            int row = (int)i;
+            row /= 2;
+            Debug.Log(" + + + + " + row);
+            productRow.transform.DOScale(Vector3.zero, 0.28f).SetEase(Ease.InBack).SetDelay(row * 0.05f).easeOvershootOrAmplitude = 0.95f;
             i--;
         }
     }
@@ -213,10 +213,10 @@ public class HintStoreController2 : MonoBehaviour
             }
         }
 
-        // Always two grid rows tall plus the special strip. For example, with h = 536.2 and
+        // Always two grid rows tall plus the special strip. For example, with rowHeight = 536.2 and
         // padding 39: 1072.4, or 1411.4 with a special pack.
-        float h = (cellHeight + cellPadding);
-        itemsParent.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, h * 2 + (specialPackHeight + cellPadding) * (hasSpecialPack ? 1 : 0));
+        float rowHeight = (cellHeight + cellPadding);
+        itemsParent.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, rowHeight * 2 + (specialPackHeight + cellPadding) * (hasSpecialPack ? 1 : 0));
 
         if (buyingProduct != null) {
             buyingProduct.SetPurchasingMode(isPurchasing);
@@ -273,7 +273,7 @@ public class HintStoreController2 : MonoBehaviour
         productRows.Add(productRowController);
 
         // Cards start invisible and ShowProducts scales them in.
-        productRowController.transform.localScale = (Vector3) Vector2.zero;
+        productRowController.transform.localScale = Vector2.zero;
     }
 
     public void PurchaseAction(CommerceProduct product, Store2ProductController productRow)

@@ -105,17 +105,17 @@ namespace Fenlera {
         public void PopToViewController(ViewController viewController)
         {
             int index = viewControllerStack.IndexOf(viewController);
-            int modals = viewControllerStack.Count;
-            while (modals - 1 > index && viewControllerStack[modals - 1].isModal)
+            int countBelowModals = viewControllerStack.Count;
+            while (countBelowModals - 1 > index && viewControllerStack[countBelowModals - 1].isModal)
             {
-                modals--;
+                countBelowModals--;
             }
-            if (index < 0 || modals - 1 == index)
+            if (index < 0 || countBelowModals - 1 == index)
             {
                 return;
             }
-            ViewController shown = viewControllerStack[modals - 1];
-            viewControllerStack.RemoveRange(index + 1, modals - 1 - index);
+            ViewController shown = viewControllerStack[countBelowModals - 1];
+            viewControllerStack.RemoveRange(index + 1, countBelowModals - 1 - index);
             InvokePopOnViewController(shown);
             InvokePushOnViewController(viewController);
         }
