@@ -14,9 +14,9 @@ public class HintsManager : MonoBehaviour
 	public int GetNumHintsUsedForWord(Level level, int wordIndex)
 	{
 		ParsedUsedHints parsedHints = UserProperties.Instance.playerProgress.ParsedUsedHintsOnLevel (level.packId, level.levelId, 0);
-        int hintedIndex = parsedHints.GetHintsForWordIndex(wordIndex);
+        int hintsUsed = parsedHints.GetHintsForWordIndex(wordIndex);
 
-        return hintedIndex;
+        return hintsUsed;
 	}
 
 	/// <summary>

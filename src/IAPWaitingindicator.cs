@@ -26,7 +26,7 @@ public class IAPWaitingindicator : Singleton<IAPWaitingindicator>
 
 	public void SetVisible(bool visible)
 	{
-		Vector3 targetPosition = new Vector3();
+		Vector3 targetPosition;
 		if (visible)
 		{
 			// Shown at y 15, hidden at y -15, relative to its parent.

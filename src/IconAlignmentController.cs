@@ -29,6 +29,6 @@ public class IconAlignmentController : MonoBehaviour {
     float GetResizedTextRatio() {
         // This is 1 when best fit keeps the font size, and less than 1 when the text is shrunk to
         // fit.
-        return (float)alignText.cachedTextGenerator.fontSizeUsedForBestFit / (float)alignText.font.fontSize;
+        return (float)alignText.cachedTextGenerator.fontSizeUsedForBestFit / alignText.font.fontSize;
     }
 }

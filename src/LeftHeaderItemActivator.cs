@@ -10,10 +10,10 @@ public class LeftHeaderItemActivator : CustomActivator {
 
 	public override void Hide(float? delay, Action callback) {
 		RectTransform rect = transform as RectTransform;
-		// Despite the name, this is the full width; it moves the item its width plus 10 units left
-		// of the origin to put it off screen.
-		var halfWidth = rect.sizeDelta.x;
-		var tween = rect.DOLocalMoveX(-halfWidth - 10, duration);
+		// This is the full width; it moves the item its width plus 10 units left of the origin to
+		// put it off screen.
+		var width = rect.sizeDelta.x;
+		var tween = rect.DOLocalMoveX(-width - 10, duration);
 		tween.SetEase(Ease.InOutSine);
 		if (delay != null) tween.SetDelay((float) delay);
 		tween.OnComplete(() => {

@@ -34,8 +34,8 @@ public class LevelCell : TableViewCell
 		this.onClick = onClick;
 
 		// The label is 1-based, so row 0 shows level 1.
-		int levelNumberString = (row + 1);
-		levelText.text = Singleton<MasterCommanderBase>.Instance.Localization.GetString ("game_level").ToUpper () + " " + levelNumberString;
+		int levelNumber = (row + 1);
+		levelText.text = Singleton<MasterCommanderBase>.Instance.Localization.GetString ("game_level").ToUpper () + " " + levelNumber;
 
 		InitializePreview (level);
 
