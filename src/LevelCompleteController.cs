@@ -251,10 +251,7 @@ public class LevelCompleteController : MonoBehaviour
 
 		Singleton<NavigationManager>.Instance.PopToViewController (campaignViewController);
 
-		var isExtraPackLevel = levelCompleteType == ProgressManager.LevelCompleteType.ExtraPackLevel || levelCompleteType == ProgressManager.LevelCompleteType.ExtraPackPackComplete;
-
-		var hintReward = 0;
-			hintReward = UserProperties.Instance.packHintReward;
+		var hintReward = UserProperties.Instance.packHintReward;
 
 
 		Singleton<AudioManager>.Instance.PlayPackCompleteNoHint ();
@@ -319,10 +316,7 @@ public class LevelCompleteController : MonoBehaviour
 		rankDataSource.PopToRankList();
 		rankDataSource.SetScrollPositionToChapter(chapterId);
 
-		var isExtraPackLevel = levelCompleteType == ProgressManager.LevelCompleteType.ExtraPackLevel || levelCompleteType == ProgressManager.LevelCompleteType.ExtraPackPackComplete;
-
-		var hintReward = 0;
-		hintReward = UserProperties.Instance.packHintReward;
+		var hintReward = UserProperties.Instance.packHintReward;
 
 		// With the hintometer enabled, the sound without hints plays and no pack hints are given
 		// here.
@@ -401,8 +395,6 @@ public class LevelCompleteController : MonoBehaviour
 			yield return null;
 		}            
         
-		var isExtraPackLevel = levelCompleteType == ProgressManager.LevelCompleteType.ExtraPackLevel;
-
 		if (HintometerLayoutAdjuster.IsHintometerEnabled())
 		{ 
 			Singleton<AudioManager>.Instance.PlayChapterCompleteNoHint ();

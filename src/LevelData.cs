@@ -34,13 +34,13 @@ public class LevelData
 		LevelData ld = new LevelData ();
 		ld.board = n ["board"].Value;
 
-		int num = n ["words"].AsArray.Count;
-		List<string> tmp = new List<string> ();
-		for (int i = 0; i < num; i++)
+		int wordCount = n ["words"].AsArray.Count;
+		List<string> words = new List<string> ();
+		for (int i = 0; i < wordCount; i++)
 		{
-			tmp.Add (n["words"][i].Value);
+			words.Add (n["words"][i].Value);
 		}
-		ld.words = tmp.ToArray ();
+		ld.words = words.ToArray ();
 		ld.locked = false;
 
 		return ld;

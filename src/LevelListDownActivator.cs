@@ -20,19 +20,19 @@ public class LevelListDownActivator : CustomActivator {
 
     public override void Hide(float? delay, System.Action callback)
     {
-        float duration = panel.sizeDelta.y;
+        float distance = panel.sizeDelta.y;
         if (transform.parent != null) {
             // The size of the parent, multiplied by its scale, sets both the travel distance and
             // the duration.
-            duration = (transform.parent as RectTransform).sizeDelta.y * transform.parent.localScale.y;
+            distance = (transform.parent as RectTransform).sizeDelta.y * transform.parent.localScale.y;
         }
         // A 2000 unit parent gives 0.7 seconds.
-        float scaledDuration = duration * 0.00035f;
+        float scaledDuration = distance * 0.00035f;
         float fromY = 0f;
         // This jumps to y 0 before the move, so a tween that was already running is not continued
         // from where it stopped.
         transform.position = new Vector2(0, fromY);
-        float toY = -duration;
+        float toY = -distance;
         transform.DOMove(new Vector2(0, toY), scaledDuration).SetDelay(0.01f).SetEase(Ease.InBack).OnComplete(() =>
             {
                 isActive = false;
@@ -54,13 +54,13 @@ public class LevelListDownActivator : CustomActivator {
 
     public override void Show(float? delay, System.Action callback)
     {
-        float duration = panel.sizeDelta.y;
+        float distance = panel.sizeDelta.y;
         if (transform.parent != null) {
-            duration = (transform.parent as RectTransform).sizeDelta.y * transform.parent.localScale.y;
+            distance = (transform.parent as RectTransform).sizeDelta.y * transform.parent.localScale.y;
         }
-        float scaledDuration = duration * 0.00035f;
+        float scaledDuration = distance * 0.00035f;
         // The panel enters from one parent height above and moves down to 0.
-        float fromY = duration;
+        float fromY = distance;
         transform.position = new Vector2(0, fromY);
         float toY = 0;
         transform.DOMove(new Vector2(0, toY), scaledDuration).SetDelay(0.35f).SetEase(Ease.OutBack).OnComplete(() =>
@@ -106,11 +106,11 @@ public class LevelListDownActivator : CustomActivator {
     }
 
     LevelListHeaderCell GetLevelListHeaderCell() {
-        foreach (Transform i in scrollRect.content)
+        foreach (Transform child in scrollRect.content)
         {
-            if (i.GetComponent<LevelListHeaderCell>() != null && i.gameObject.activeSelf == true)
+            if (child.GetComponent<LevelListHeaderCell>() != null && child.gameObject.activeSelf == true)
             {
-                LevelListHeaderCell cell = i.GetComponent<LevelListHeaderCell>();
+                LevelListHeaderCell cell = child.GetComponent<LevelListHeaderCell>();
                 if (cell != null){
                     return cell;
                 }
@@ -121,12 +121,12 @@ public class LevelListDownActivator : CustomActivator {
 
     List<LevelCell> GetActiveLevelCells() {
         List<LevelCell> cells = new List<LevelCell>();
-        foreach (Transform i in scrollRect.content)
+        foreach (Transform child in scrollRect.content)
         {
             // The padding rows, found by these names, are never animated.
-            if (i.name != "TopPadding" && i.name != "Bottom" && i.gameObject.activeSelf == true)
+            if (child.name != "TopPadding" && child.name != "Bottom" && child.gameObject.activeSelf == true)
             {
-                LevelCell cell = i.GetComponent<LevelCell>();
+                LevelCell cell = child.GetComponent<LevelCell>();
                 if (cell != null){
                     cells.Add(cell);
                 }

@@ -20,14 +20,14 @@ public class LevelListUpActivator : CustomActivator {
 
     public override void Hide(float? delay, System.Action callback)
     {
-        float duration = panel.sizeDelta.y;
+        float distance = panel.sizeDelta.y;
         if (transform.parent != null) {
-            duration = (transform.parent as RectTransform).sizeDelta.y * transform.parent.localScale.y;
+            distance = (transform.parent as RectTransform).sizeDelta.y * transform.parent.localScale.y;
         }
-        float scaledDuration = duration * 0.00035f;
+        float scaledDuration = distance * 0.00035f;
         float fromY = 0;
         // The panel travels up by one parent height, then is deactivated.
-        float toY = duration;
+        float toY = distance;
         transform.position = new Vector2(0, fromY);
         transform.DOMove(new Vector2(0, toY), scaledDuration).SetDelay(0.075f).SetEase(Ease.InBack).OnComplete(() =>
             {
@@ -50,13 +50,13 @@ public class LevelListUpActivator : CustomActivator {
 
     public override void Show(float? delay, System.Action callback)
     {
-        float duration = panel.sizeDelta.y;
+        float distance = panel.sizeDelta.y;
         if (transform.parent != null) {
-            duration = (transform.parent as RectTransform).sizeDelta.y * transform.parent.localScale.y;
+            distance = (transform.parent as RectTransform).sizeDelta.y * transform.parent.localScale.y;
         }
-        float scaledDuration = duration * 0.00035f;
+        float scaledDuration = distance * 0.00035f;
         // The panel enters from one parent height below.
-        float fromY = -duration;
+        float fromY = -distance;
         float toY = 0;
         transform.position = new Vector2(0, fromY);
         transform.DOMove(new Vector2(0, toY), scaledDuration).SetDelay(0.35f).SetEase(Ease.OutBack).OnComplete(() =>
@@ -101,11 +101,11 @@ public class LevelListUpActivator : CustomActivator {
     }
 
     LevelListHeaderCell GetLevelListHeaderCell() {
-        foreach (Transform i in scrollRect.content)
+        foreach (Transform child in scrollRect.content)
         {
-            if (i.GetComponent<LevelListHeaderCell>() != null && i.gameObject.activeSelf == true)
+            if (child.GetComponent<LevelListHeaderCell>() != null && child.gameObject.activeSelf == true)
             {
-                LevelListHeaderCell cell = i.GetComponent<LevelListHeaderCell>();
+                LevelListHeaderCell cell = child.GetComponent<LevelListHeaderCell>();
                 if (cell != null){
                     return cell;
                 }
@@ -116,12 +116,12 @@ public class LevelListUpActivator : CustomActivator {
 
     List<LevelCell> GetActiveLevelCells() {
         List<LevelCell> cells = new List<LevelCell>();
-        foreach (Transform i in scrollRect.content)
+        foreach (Transform child in scrollRect.content)
         {
             // The padding rows, found by these names, are skipped.
-            if (i.name != "TopPadding" && i.name != "Bottom" && i.gameObject.activeSelf == true)
+            if (child.name != "TopPadding" && child.name != "Bottom" && child.gameObject.activeSelf == true)
             {
-                LevelCell cell = i.GetComponent<LevelCell>();
+                LevelCell cell = child.GetComponent<LevelCell>();
                 if (cell != null){
                     cells.Add(cell);
                 }
