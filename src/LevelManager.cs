@@ -62,20 +62,20 @@ public class LevelManager
 
 	private LevelSet LoadLevelSet(Language language)
 	{
-		string value = language.value;
+		string languageValue = language.value;
 		// Sets are cached by language value; a missing container is not cached, so each later call
 		// tries the load again.
-		if (!this.levelSets.ContainsKey(value))
+		if (!this.levelSets.ContainsKey(languageValue))
 		{
-			string text = string.Concat(new string[]
+			string resourcePath = string.Concat(new string[]
 			{
 				"LevelSetContainers/",
 				this.levelPath,
 				"/LevelSetsContainer_",
-				value
+				languageValue
 			});
-			Debug.Log("+ + + will load levelet: " + text);
-			LevelSetContainer levelSetContainer = (LevelSetContainer)Resources.Load(text);
+			Debug.Log("+ + + will load levelet: " + resourcePath);
+			LevelSetContainer levelSetContainer = (LevelSetContainer)Resources.Load(resourcePath);
 			if (levelSetContainer == null)
 			{
 				return null;
@@ -83,11 +83,11 @@ public class LevelManager
 			// The chosen version depends on the install version and the "ABTestLevelSetVersion"
 			// client property at the time of the first load for that language.
 			LevelSet levelSetForVersion = levelSetContainer.GetLevelSetForVersion(Fenlera.Singleton<MasterCommanderBase>.Instance.GetInstallationVersion(), Common.GetClientProperty("ABTestLevelSetVersion", string.Empty));
-			this.levelSets.Add(value, levelSetForVersion);
+			this.levelSets.Add(languageValue, levelSetForVersion);
 			this.ModifyFirstLevel(levelSetForVersion);
 			return levelSetForVersion;
 		}
-		return this.levelSets[value];
+		return this.levelSets[languageValue];
 	}
 
 	private void ModifyFirstLevel(LevelSet levelSet)
@@ -114,11 +114,11 @@ public class LevelManager
 
 	public void SetLanguage(Language language)
 	{
-		LevelSet levelSet = this.currentLevelSet;
+		LevelSet previousLevelSet = this.currentLevelSet;
 		this.currentLevelSet = this.LoadLevelSet(language);
 		// Listeners are told only when the set object actually changes; a cache hit for the same
 		// language stays silent.
-		if (this.currentLevelSet != levelSet && this.DidLoadLevelSet != null)
+		if (this.currentLevelSet != previousLevelSet && this.DidLoadLevelSet != null)
 		{
 			this.DidLoadLevelSet();
 		}
@@ -127,8 +127,8 @@ public class LevelManager
 	public string GetRankNameforChapter(int chapterId)
 	{
 		// Chapter ids start at 0 and rank keys at 1, so chapter 0 reads "rank_1".
-		int num = chapterId + 1;
-		return Fenlera.Singleton<MasterCommanderBase>.Instance.Localization.GetString("rank_" + num).ToUpper();
+		int rankNumber = chapterId + 1;
+		return Fenlera.Singleton<MasterCommanderBase>.Instance.Localization.GetString("rank_" + rankNumber).ToUpper();
 	}
 
 	public Pack GetPack(int packId)
@@ -149,46 +149,46 @@ public class LevelManager
 
 	public int PackCount()
 	{
-		int num = 0;
+		int packCount = 0;
 		if (this.currentLevelSet == null)
 		{
-			return num;
+			return packCount;
 		}
 		Chapter[] chapters = this.currentLevelSet.chapters;
 		foreach (Chapter chapter in chapters)
 		{
-			num += chapter.PackCount;
+			packCount += chapter.PackCount;
 		}
-		return num;
+		return packCount;
 	}
 
 	public int LevelCount()
 	{
-		int num = 0;
+		int levelCount = 0;
 		// Assumes pack ids run 0..PackCount-1 with no gaps; a missing id makes GetPack return null
 		// here.
 		for (int i = 0; i < this.PackCount(); i++)
 		{
-			num += this.GetPack(i).LevelCount;
+			levelCount += this.GetPack(i).LevelCount;
 		}
-		return num;
+		return levelCount;
 	}
 
 	public int GlobalLevelNumber(int packId, int levelIndex)
 	{
-		int num = 0;
+		int levelsBefore = 0;
 		// Adds up the level counts of all earlier packs: with packs of 10 and 12 levels, pack 2
 		// level 3 gives 25.
 		for (int i = 0; i < this.PackCount(); i++)
 		{
 			if (i == packId)
 			{
-				return num + levelIndex;
+				return levelsBefore + levelIndex;
 			}
-			num += this.GetPack(i).LevelCount;
+			levelsBefore += this.GetPack(i).LevelCount;
 		}
 		// A pack id at or past the end returns the total level count.
-		return num;
+		return levelsBefore;
 	}
 
 	public Level GetLevelInPack(int packId, int levelIndex)
@@ -221,8 +221,8 @@ public class LevelManager
 		int chapterId = pack.chapterId;
 		// Indexes chapters by chapterId, so chapter ids must match their array positions.
 		Chapter chapter = this.currentLevelSet.chapters[chapterId];
-		Pack pack2 = chapter.packs[chapter.PackCount - 1];
-		return pack2.packId == pack.packId;
+		Pack lastPack = chapter.packs[chapter.PackCount - 1];
+		return lastPack.packId == pack.packId;
 	}
 
 	public bool IsLastLevelInPack(int packId, int levelIndex)

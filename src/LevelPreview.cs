@@ -54,20 +54,20 @@ public class LevelPreview : MonoBehaviour {
 	/// </summary>
 	public void InitializeLevelPreview(string board)
 	{
-		int tileCount 	= (int)Mathf.Sqrt(board.Length);
+		int tilesPerSide 	= (int)Mathf.Sqrt(board.Length);
 		float shortSide	= ((RectTransform)transform).sizeDelta.x;
-		float tileRatio	= 1f/tileCount;
+		float tileRatio	= 1f/tilesPerSide;
 		float tileSize	= shortSide * tileRatio;
 		// Moves the grid left and down by half its size so that it is centred on the pivot.
-		Vector3 offset = new Vector3 (tileSize * -0.5f * tileCount, tileSize * -0.5f * tileCount, 0f);
+		Vector3 offset = new Vector3 (tileSize * -0.5f * tilesPerSide, tileSize * -0.5f * tilesPerSide, 0f);
 
 		BoardPreview boardTilesPreview = BoardPreview.instance;
 		
-		var verts = new UIVertex[tileCount * tileCount * 4];
+		var verts = new UIVertex[tilesPerSide * tilesPerSide * 4];
 		var count = 0;
-		for (int y = 0; y < tileCount; y++ )
+		for (int y = 0; y < tilesPerSide; y++ )
 		{
-			for (int x = 0; x < tileCount; x++)
+			for (int x = 0; x < tilesPerSide; x++)
 			{
 				// Rows are placed from the top down; each row sits one tile lower than the one
 				// before.
@@ -78,7 +78,7 @@ public class LevelPreview : MonoBehaviour {
 				
 				// The UVs are read as top-left, top-right, bottom-left, bottom-right, while the
 				// vertices go clockwise, so indices 3 and 2 appear swapped.
-				Vector2[] uvs = boardTilesPreview.GetUVsOfTile(board.Substring((y*tileCount + x),1));
+				Vector2[] uvs = boardTilesPreview.GetUVsOfTile(board.Substring((y*tilesPerSide + x),1));
 				
 				var vert = UIVertex.simpleVert;
 				vert.position = position;

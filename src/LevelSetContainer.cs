@@ -34,9 +34,9 @@ public class LevelSetContainer : ScriptableObject
 	{
 		// Both strings must be in System.Version format, or the constructor throws.
 		Version version = new Version(v1);
-		Version obj = new Version(v2);
-		int num = version.CompareTo(obj);
-		return num >= 0;
+		Version otherVersion = new Version(v2);
+		int comparison = version.CompareTo(otherVersion);
+		return comparison >= 0;
 	}
 
 	[Serializable]

@@ -36,25 +36,24 @@ public class LevelTimer : MonoBehaviour
         this.level = level;
 
         var progressChapter = level.chapterId;
-        var currentRankOffset = Fenlera.Singleton<Syreza.MasterCommanderBase>.Instance.ProgressManagerMain.CurrentRank;
+        var currentRank = Fenlera.Singleton<Syreza.MasterCommanderBase>.Instance.ProgressManagerMain.CurrentRank;
         var lastPlayedChapter = PlayerPrefs.GetInt(timedProgressChapterKey, 0);
 
         // Reset timers if new chapter has been reached
-        if (currentRankOffset > lastPlayedChapter)
+        if (currentRank > lastPlayedChapter)
         {
             ClearAllTimers();
-            PlayerPrefs.SetInt(timedProgressChapterKey, currentRankOffset);
+            PlayerPrefs.SetInt(timedProgressChapterKey, currentRank);
         }
 
-        if (progressChapter < currentRankOffset)
+        if (progressChapter < currentRank)
         {
             return;
         }
 
         // Get the last timer value for the current level
         currentLevelKey = GetKeyForLevel(level.packId, level.levelId);
-        int value = PlayerPrefs.GetInt(currentLevelKey, 0);
-        this.duration = value;
+        this.duration = PlayerPrefs.GetInt(currentLevelKey, 0);
 
         // Start the timer
         CancelInvoke("AddSecond");

@@ -36,7 +36,6 @@ public class LightningController : MonoBehaviour, IHiddenReward
 		transform.parent = lightningCounter;
 
 		float targetX = Fenlera.Singleton<HintometerController>.Instance.GetAnimationDestinationXForLightning ();
-		float y = lightningCounter.position.y;
 
 		transform.DOPunchScale (Vector3.one * 0.3f, 0.5f, 10, 1f).SetDelay (0.3f);
 		transform.DOScale (Vector3.one * transform.localScale.x * 0.25f, scaleOutDuration).SetDelay (0.8f);

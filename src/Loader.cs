@@ -13,7 +13,7 @@ public class Loader : MonoBehaviour
     {
         // Spins one turn every 1.8 s while enabled. OnDisable kills the tween so re-enabling does
         // not stack spins.
-        transform.transform.DORotate(new Vector3(0, 0, -360), 1.8f, RotateMode.WorldAxisAdd).SetLoops(-1).SetEase(Ease.Linear);
+        transform.DORotate(new Vector3(0, 0, -360), 1.8f, RotateMode.WorldAxisAdd).SetLoops(-1).SetEase(Ease.Linear);
     }
 
     void OnDisable()
