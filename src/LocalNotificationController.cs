@@ -257,7 +257,6 @@ public class LocalNotificationController : NotificationScheduler
 
         string alertTitle = string.Empty;
         string alertBody = string.Empty;
-        string message = string.Empty;
 
         // Unknown types leave title and body empty.
         switch (notification.type)
@@ -302,23 +301,23 @@ public class LocalNotificationController : NotificationScheduler
     /// <param name="key">Key.</param>
     string GetNextNotificationString(string key)
     {
-        int spinIndex = PlayerPrefs.GetInt(key, 0);
-        string spinKey = key + "_" + spinIndex;
+        int messageIndex = PlayerPrefs.GetInt(key, 0);
+        string messageKey = key + "_" + messageIndex;
 
         // Check if this is the last value, and reset index.
-        if(!MasterCommanderBase.Instance.Localization.ContainsKey(spinKey))
+        if(!MasterCommanderBase.Instance.Localization.ContainsKey(messageKey))
         {
             // Reset to zero.
-            spinIndex = 0;
+            messageIndex = 0;
         }
 
         // So that content is guaranteed from the known list.
-        spinKey = key + "_" + spinIndex;
-        string returnValue = MasterCommanderBase.Instance.Localization.GetString(key + "_" + spinIndex);
+        messageKey = key + "_" + messageIndex;
+        string returnValue = MasterCommanderBase.Instance.Localization.GetString(messageKey);
 
         // Advance the key index.
-        spinIndex++;
-        SetNoticationMessageIndex(key, spinIndex);
+        messageIndex++;
+        SetNoticationMessageIndex(key, messageIndex);
 
         return returnValue;
     }

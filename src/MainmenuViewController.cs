@@ -147,20 +147,20 @@ public class MainMenuViewController : MonoBehaviour
 
 	private void OnBackButtonPressed()
 	{
-		WBViewController component = base.GetComponent<WBViewController>();
+		WBViewController menuViewController = base.GetComponent<WBViewController>();
 		// Back on the topmost view quits the app; otherwise the view handles back itself.
-		if (WBNavigationManager.Instance.IsActiveView(component))
+		if (WBNavigationManager.Instance.IsActiveView(menuViewController))
 		{
 			Application.Quit();
 			return;
 		}
-		component.OnBackButtonPressed();
+		menuViewController.OnBackButtonPressed();
 	}
 
 	private void SetButtonLayoutAlignment()
 	{
-		bool clientProperty = Common.GetClientProperty("MoreGamesEnabled", false);
-		if (clientProperty)
+		bool moreGamesEnabled = Common.GetClientProperty("MoreGamesEnabled", false);
+		if (moreGamesEnabled)
 		{
 			SetButtonLayoutAlignment(ButtonLayoutVerticalAlignment.Top);
 			return;
@@ -198,13 +198,13 @@ public class MainMenuViewController : MonoBehaviour
 				break;
 			default:
 			{
-				bool flag = DataHolder.Instance.GetMainData().GetProgressManager().GetCurrentBrainSize() > 0;
-				bool flag2 = !DataHolder.Instance.ActiveCampaign.IsMain() || NavigationManager.Instance.IsActiveView(viewController);
-				if (flag2 && flag)
+				bool hasProgress = DataHolder.Instance.GetMainData().GetProgressManager().GetCurrentBrainSize() > 0;
+				bool seasonalActiveOrMenuShown = !DataHolder.Instance.ActiveCampaign.IsMain() || NavigationManager.Instance.IsActiveView(viewController);
+				if (seasonalActiveOrMenuShown && hasProgress)
 				{
 					campaignLayout.SetActive(true);
-					CampaignPlayButton componentInChildren = campaignLayout.GetComponentInChildren<CampaignPlayButton>();
-					componentInChildren.SetCampaign(activeorNextSeasonalCampaign);
+					CampaignPlayButton campaignPlayButton = campaignLayout.GetComponentInChildren<CampaignPlayButton>();
+					campaignPlayButton.SetCampaign(activeorNextSeasonalCampaign);
 					SetButtonLayoutAlignment(ButtonLayoutVerticalAlignment.Top);
 					backgroundLayerController.ShowCampaignBackground(true);
 					backgroundLayerController.ShowMainMenuCampaignGradient(true);
@@ -242,8 +242,8 @@ public class MainMenuViewController : MonoBehaviour
 		// The rank list reads the active campaign, so it must be switched to main before Init.
 		DataHolder.Instance.ActiveCampaign = dataContainerMain;
 		rankDataSource.Init();
-		WBViewController component = rankDataSource.GetComponent<WBViewController>();
-		NavigationManager.Instance.Push(component);
+		WBViewController rankViewController = rankDataSource.GetComponent<WBViewController>();
+		NavigationManager.Instance.Push(rankViewController);
 		backgroundLayerController.ShowCampaignBackground(false);
 	}
 

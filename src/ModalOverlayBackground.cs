@@ -31,16 +31,15 @@ public class ModalOverlayBackground : MonoBehaviour
 
 		RectTransform myRectTransform = GetComponent<RectTransform> ();
 		Vector2 size = myRectTransform.GetRealSizeForRectTransform ();
-		Vector2 position = size * 0.5f;
 
 		// Each stripe is as long as the rect's full diagonal, so the rotated stack still covers
 		// every corner. Example: 1080x1920 gives a diagonal of about 2203, so sliceLength is about
 		// 2203 and each of 16 stripes is about 138 tall.
-		float diagonalLength = size.magnitude * 0.5f;
+		float halfDiagonal = size.magnitude * 0.5f;
 
-		sliceLength = diagonalLength * 2.0f;
+		sliceLength = halfDiagonal * 2.0f;
 
-		float sliceHeight = sliceLength / (float)nrOfSlices;
+		float sliceHeight = sliceLength / nrOfSlices;
 
 		for (int i = 0; i < nrOfSlices; i++) 
 		{
@@ -56,7 +55,7 @@ public class ModalOverlayBackground : MonoBehaviour
 
 			// The stack starts half a diagonal below the pivot, so the stripes span the diagonal
 			// centred on it.
-			sliceRect.localPosition = new Vector3(0.0f, -diagonalLength + sliceHeight * i, 0.0f);
+			sliceRect.localPosition = new Vector3(0.0f, -halfDiagonal + sliceHeight * i, 0.0f);
 
 			sliceRect.localScale = new Vector3 (1f, 1f, 1f);
 
@@ -72,9 +71,6 @@ public class ModalOverlayBackground : MonoBehaviour
 	public void AnimateIn()
 	{
 		SetSliceImagesColor ();
-
-		RectTransform myRectTransform = GetComponent<RectTransform> ();
-		Vector2 size = myRectTransform.GetRealSizeForRectTransform ();
 
 		for(int i = 0; i < sliceList.Count; i++)
 		{
@@ -98,9 +94,6 @@ public class ModalOverlayBackground : MonoBehaviour
 
 	public void AnimateOut()
 	{
-		RectTransform myRectTransform = GetComponent<RectTransform> ();
-		Vector2 size = myRectTransform.GetRealSizeForRectTransform ();
-
 		for(int i = 0; i < sliceList.Count; i++)
 		{
 			RectTransform slice = sliceList[i];

@@ -92,10 +92,10 @@ public class Notifier : Singleton<Notifier>
             return;
         }
 
-        ForceCampaignDataInChildren fcd = alertView.GetComponent<ForceCampaignDataInChildren>();
-        if (fcd != null)
+        ForceCampaignDataInChildren forceCampaignData = alertView.GetComponent<ForceCampaignDataInChildren>();
+        if (forceCampaignData != null)
         {
-            fcd.ForceDataInChildren(data);
+            forceCampaignData.ForceDataInChildren(data);
         }
     }
 
@@ -327,25 +327,25 @@ public class Notifier : Singleton<Notifier>
             return;
         }
 
-        NotificationData[] seq = Singleton<MasterCommanderBase>.Instance.LocalNotificationController.GetNotificationSequence();
+        NotificationData[] sequence = Singleton<MasterCommanderBase>.Instance.LocalNotificationController.GetNotificationSequence();
 
-        if (seq != null)
+        if (sequence != null)
         {
             // Only the first HintReward notification whose day lands on today shows the popup, so
             // one hint at most per call.
-            for (int i = 0; i < seq.Length; i++)
+            for (int i = 0; i < sequence.Length; i++)
             {
-                NotificationData curNotif = seq[i];
+                NotificationData curNotif = sequence[i];
 
-                if (curNotif != null && curNotif.type == (int) LocalNotificationController.NotificationType.HintReward)
+                if (curNotif != null && curNotif.type == LocalNotificationController.NotificationType.HintReward)
                 {
                     DateTime lastPlayDate = lastPlayed.Value;
-                    // Despite the name, the offset is the notification's own day value, e.g. last
-                    // played on the 3rd with day 2 matches on the 5th.
-                    DateTime after2Days = lastPlayDate.AddDays(curNotif.day);
+                    // The offset is the notification's own day value, e.g. last played on the 3rd
+                    // with day 2 matches on the 5th.
+                    DateTime rewardDate = lastPlayDate.AddDays(curNotif.day);
 
                     // Compared by calendar date in local time, so it matches any time of that day.
-                    if (after2Days.Date == DateTime.Now.Date)
+                    if (rewardDate.Date == DateTime.Now.Date)
                     {
                         var loc = Singleton<MasterCommanderBase>.Instance.Localization;
 
@@ -394,10 +394,10 @@ public class Notifier : Singleton<Notifier>
     {
         // Spawns 150 units above the target and is handed the target position to move towards.
         Vector3 spawn = new Vector3(toastTarget.localPosition.x, toastTarget.localPosition.y + 150, toastTarget.localPosition.z);
-        GameObject obj = Instantiate(toastPrefab, spawn, Quaternion.identity);
+        GameObject toast = Instantiate(toastPrefab, spawn, Quaternion.identity);
         // worldPositionStays false keeps the spawn position as a local offset within this object.
-        obj.transform.SetParent(this.transform, false);
-        var controller = obj.GetComponent<ToastController>();
+        toast.transform.SetParent(this.transform, false);
+        var controller = toast.GetComponent<ToastController>();
         controller.Show(message, toastTarget.localPosition);
     }
 }
