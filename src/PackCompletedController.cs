@@ -103,7 +103,7 @@ public class PackCompletedController : MonoBehaviour {
     /// </summary>
     void StartFlip() {
         float flippedScale = 0f;
-        var tween = icon.transform.DOScaleX(flippedScale, scaleDownDuration / 2).SetDelay(0).SetEase(Ease.InBack, 1.1f, 0.25f).OnComplete(ChangeImageAndFinishFlip);
+        icon.transform.DOScaleX(flippedScale, scaleDownDuration / 2).SetDelay(0).SetEase(Ease.InBack, 1.1f, 0.25f).OnComplete(ChangeImageAndFinishFlip);
     }
     void ChangeImageAndFinishFlip() {
         icon.sprite = tickSprite;

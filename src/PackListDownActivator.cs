@@ -38,17 +38,17 @@ public class PackListDownActivator : CustomActivator
 		List<RankCell> cells = GetActiveRankCells();
 		for (int i = 0; i < cells.Count; i++)
 		{
-			RankCell rankCell2 = cells[i];
+			RankCell rankCell = cells[i];
 			// Each cell starts half its animation length after the previous, so they overlap;
 			// delay starts at 0.3 s.
-			delay += rankCell2.AnimateTopIn(delay) * 0.5f;
+			delay += rankCell.AnimateTopIn(delay) * 0.5f;
 		}
 		// The 0.2 s margin lets the last animation finish before cells are unhidden and the
 		// callback runs.
 		yield return new WaitForSeconds(delay + 0.2f);
-		foreach (RankCell rankCell3 in allCells)
+		foreach (RankCell rankCell in allCells)
 		{
-			rankCell3.SetHidden(false);
+			rankCell.SetHidden(false);
 		}
 		isActive = true;
 		if (callback != null)
@@ -76,36 +76,36 @@ public class PackListDownActivator : CustomActivator
 
 	private List<RankCell> GetActiveRankCells()
 	{
-		List<RankCell> list = new List<RankCell>();
+		List<RankCell> cells = new List<RankCell>();
 		foreach (Transform transform in scrollRect.content)
 		{
 			// Padding and bottom spacer children are skipped by name.
 			if (transform.name != "TopPadding" && transform.name != "Bottom" && transform.gameObject.activeSelf)
 			{
-				RankCell component = transform.GetComponent<RankCell>();
-				if (component != null)
+				RankCell rankCell = transform.GetComponent<RankCell>();
+				if (rankCell != null)
 				{
-					list.Add(component);
+					cells.Add(rankCell);
 				}
 			}
 		}
-		return list;
+		return cells;
 	}
 
 	private List<RankCell> GetAllRankCells()
 	{
-		List<RankCell> list = new List<RankCell>();
+		List<RankCell> cells = new List<RankCell>();
 		foreach (Transform transform in scrollRect.content)
 		{
 			if (transform.name != "TopPadding" && transform.name != "Bottom")
 			{
-				RankCell component = transform.GetComponent<RankCell>();
-				if (component != null)
+				RankCell rankCell = transform.GetComponent<RankCell>();
+				if (rankCell != null)
 				{
-					list.Add(component);
+					cells.Add(rankCell);
 				}
 			}
 		}
-		return list;
+		return cells;
 	}
 }

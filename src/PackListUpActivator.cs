@@ -61,15 +61,15 @@ public class PackListUpActivator : CustomActivator
 		List<RankCell> cells = GetActiveRankCells();
 		for (int i = cells.Count - 1; i >= 0; i--)
 		{
-			RankCell rankCell2 = cells[i];
+			RankCell rankCell = cells[i];
 			// Staggered by half each cell's length; with three cells of 0.4 s, starts are 0.4,
 			// 0.6, 0.8 and the wait ends after 1.2 s.
-			delay += rankCell2.AnimateBottomIn(delay) * 0.5f;
+			delay += rankCell.AnimateBottomIn(delay) * 0.5f;
 		}
 		yield return new WaitForSeconds(delay + 0.2f);
-		foreach (RankCell rankCell3 in allCells)
+		foreach (RankCell rankCell in allCells)
 		{
-			rankCell3.SetHidden(false);
+			rankCell.SetHidden(false);
 		}
 		isActive = true;
 		if (callback != null)
@@ -80,35 +80,35 @@ public class PackListUpActivator : CustomActivator
 
 	private List<RankCell> GetActiveRankCells()
 	{
-		List<RankCell> list = new List<RankCell>();
+		List<RankCell> cells = new List<RankCell>();
 		foreach (Transform transform in scrollRect.content)
 		{
 			if (transform.name != "TopPadding" && transform.name != "Bottom" && transform.gameObject.activeSelf)
 			{
-				RankCell component = transform.GetComponent<RankCell>();
-				if (component != null)
+				RankCell rankCell = transform.GetComponent<RankCell>();
+				if (rankCell != null)
 				{
-					list.Add(component);
+					cells.Add(rankCell);
 				}
 			}
 		}
-		return list;
+		return cells;
 	}
 
 	private List<RankCell> GetAllRankCells()
 	{
-		List<RankCell> list = new List<RankCell>();
+		List<RankCell> cells = new List<RankCell>();
 		foreach (Transform transform in scrollRect.content)
 		{
 			if (transform.name != "TopPadding" && transform.name != "Bottom")
 			{
-				RankCell component = transform.GetComponent<RankCell>();
-				if (component != null)
+				RankCell rankCell = transform.GetComponent<RankCell>();
+				if (rankCell != null)
 				{
-					list.Add(component);
+					cells.Add(rankCell);
 				}
 			}
 		}
-		return list;
+		return cells;
 	}
 }

@@ -29,8 +29,8 @@ public class UsedHint
 		this.pack = pack;
 		this.level = level;
 		this.usedHints = usedHints;
-		ParsedUsedHints usedHintsFormated = new ParsedUsedHints(usedHints);
-		this.count = usedHintsFormated.TotalCount;
+		ParsedUsedHints parsedUsedHints = new ParsedUsedHints(usedHints);
+		this.count = parsedUsedHints.TotalCount;
 	}
 }
 
