@@ -161,15 +161,15 @@ public class ProgressManager
 	/// completed.
 	/// </summary>
 	public bool HasUserPlayedAPack(){
-		bool returnv = false;
+		bool playedAPack = false;
 		if (GetStateForPack(levelManager.GetPack(0)) == ProgressState.Completed){
-			returnv = true;
+			playedAPack = true;
 		}
 		if (GetStateForPack(levelManager.GetPack(1)) == ProgressState.Completed){
-			returnv = true;
+			playedAPack = true;
 		}
 
-		return returnv;
+		return playedAPack;
 	}
 	
 	public ProgressState GetStateForPack (Pack pack)
@@ -242,8 +242,8 @@ public class ProgressManager
 	public string GetNameForCurrentRank(int diff = 0) {
 		// Rank strings are one-based, so rank 0 maps to "rank_1"; diff picks a neighbouring rank,
 		// e.g. diff 1 with rank 2 gives "rank_4".
-		int cur = CurrentRank + 1 + diff;
-		return MasterCommanderBase.Instance.Localization.GetString ("rank_" + cur);
+		int rankNumber = CurrentRank + 1 + diff;
+		return MasterCommanderBase.Instance.Localization.GetString ("rank_" + rankNumber);
 	}
 	
 	/// <summary>
@@ -258,9 +258,9 @@ public class ProgressManager
 		} else if (CurrentRank > pack.chapterId) {
 			levelInPack = pack.LevelCount;
 		} else {
-			var _currentLevelsInPacks = CurrentLevelsInCurrentRank;
-			if (_currentLevelsInPacks.ContainsKey (pack.packInChapterId)) {
-				levelInPack = _currentLevelsInPacks [pack.packInChapterId];
+			var levelsInPacks = CurrentLevelsInCurrentRank;
+			if (levelsInPacks.ContainsKey (pack.packInChapterId)) {
+				levelInPack = levelsInPacks [pack.packInChapterId];
 			}
 		}
 		return levelInPack;
@@ -287,7 +287,7 @@ public class ProgressManager
 			int completedCount = NumCompletedLevels ();
 			// Percentage from 0 to 100; with no levels loaded the division is by zero and gives
 			// NaN rather than throwing.
-			return ((float) completedCount / (float) allLevelsCount) * 100;
+			return ((float) completedCount / allLevelsCount) * 100;
 		}
 	}
 

@@ -58,9 +58,9 @@ public class RandomBoardGenerator
             if (solutions.Count > 0)
             {
                 // Randomly pick one of the possible solutions
-                int randomSolution = random.Next() % solutions.Count;
+                int solutionIndex = random.Next() % solutions.Count;
 
-                List<int> wordSizes = solutions[randomSolution];
+                List<int> wordSizes = solutions[solutionIndex];
 
                 // Get all the words with a random word with the length 
                 foreach (int size in wordSizes)
@@ -82,15 +82,15 @@ public class RandomBoardGenerator
             // has been generated within the board constructor itself
             string generatedBoard = BoardGenerator.generate(boardSize, sourceWords.ToArray());
 
-            LevelData item = new LevelData();
-            item.board = generatedBoard;
+            LevelData levelData = new LevelData();
+            levelData.board = generatedBoard;
             // Words drawn here are removed from the map, so later boards in the same call never
             // reuse them.
-            item.words = sourceWords.ToArray();
-            item.completed = false;
-            item.locked = false;
+            levelData.words = sourceWords.ToArray();
+            levelData.completed = false;
+            levelData.locked = false;
 
-            boards.Add(item);
+            boards.Add(levelData);
         }
 
         return boards;
@@ -105,9 +105,9 @@ public class RandomBoardGenerator
 
         while (list.Count > 0)
         {
-            int r = random.Next() % list.Count;
-            randomizedList.Add(list[r]);
-            list.RemoveAt(r);
+            int index = random.Next() % list.Count;
+            randomizedList.Add(list[index]);
+            list.RemoveAt(index);
         }
 
         return randomizedList;
@@ -194,10 +194,10 @@ public class RandomBoardGenerator
             if (targetCharacterCount - i < 0)
                 continue;
 
-            int wordsAvailale = wordSizePool[i];
+            int wordsAvailable = wordSizePool[i];
 
             // Exit early if we do not have any words for the target size
-            if (wordsAvailale <= 0)
+            if (wordsAvailable <= 0)
                 continue;
 
             // Cmnpute new word pool and decrement the available words by one

@@ -62,7 +62,7 @@ public class RankCell : TableViewCell
         content.localScale = hidden ? Vector2.zero : Vector2.one;
     }
 
-    float animationDuration()
+    float GetAnimationDuration()
     {
         // Taller ranks animate longer, scaling with content height; 1000 units of height gives
         // 0.35 s.
@@ -75,7 +75,7 @@ public class RankCell : TableViewCell
         // tween.
         StopCoroutine("SetFullScaleSoon");
 
-        float animationDuration = this.animationDuration();
+        float animationDuration = GetAnimationDuration();
 
         // Pivot at the top makes the Y scale grow downward from the top edge.
         content.pivot = new Vector2(content.pivot.x, 1);
@@ -91,7 +91,7 @@ public class RankCell : TableViewCell
         StopCoroutine("SetFullScaleSoon");
 
         // Collapsing runs 1.4 times longer than expanding.
-        float animationDuration = this.animationDuration() * 1.4f;
+        float animationDuration = GetAnimationDuration() * 1.4f;
 
         content.pivot = new Vector2(content.pivot.x, 1);
         content.localScale = new Vector2(1, 1);
@@ -104,7 +104,7 @@ public class RankCell : TableViewCell
     {
         StopCoroutine("SetFullScaleSoon");
 
-        float animationDuration = this.animationDuration();
+        float animationDuration = GetAnimationDuration();
 
         // Pivot at the bottom makes the Y scale grow upward from the bottom edge.
         content.pivot = new Vector2(content.pivot.x, 0);
@@ -119,7 +119,7 @@ public class RankCell : TableViewCell
     {
         StopCoroutine("SetFullScaleSoon");
 
-        float animationDuration = this.animationDuration() * 1.4f;
+        float animationDuration = GetAnimationDuration() * 1.4f;
 
         content.pivot = new Vector2(content.pivot.x, 0);
         content.localScale = new Vector2(1, 1);
@@ -153,7 +153,7 @@ public class RankCell : TableViewCell
         {
             Pack pack = chapter.packs[i];
 
-            PackCell packCell = null;
+            PackCell packCell;
 
             // If the cell has already been created, we don't need to instantiate it again.
             if (packCells.ContainsKey(i))
@@ -222,7 +222,7 @@ public class RankCell : TableViewCell
         }
     }
 
-    private void OnPackClick(int row)
+    private void OnPackClick(int packIndex)
     {
         // Clicks are ignored while another view is on top or while an unlock animation is pending
         // reload.
@@ -233,29 +233,29 @@ public class RankCell : TableViewCell
         if (locked && Syreza.BuildEnvironment.Get_IsProduction())
             return;
 
-        if (chapter != null && row < chapter.PackCount)
+        if (chapter != null && packIndex < chapter.PackCount)
         {
-            var pack = chapter.packs[row];
+            var pack = chapter.packs[packIndex];
             rankDataSource.OpenLevelList(pack);
         }
     }
 
-    public void AnimatePackComplete(int packIndex)
+    public void AnimatePackComplete(int packId)
     {
-        StartCoroutine(AnimatePackComplete(packIndex, 0f));
+        StartCoroutine(AnimatePackComplete(packId, 0f));
     }
 
-    private IEnumerator AnimatePackComplete(int packIndex, float delay)
+    private IEnumerator AnimatePackComplete(int packId, float delay)
     {
         yield return new WaitForSeconds(delay);
 
-        Debug.Log("PACKINDEX:" + packIndex);
+        Debug.Log("PACKINDEX:" + packId);
         Chapter animatedChapter = chapter;
-        // packIndex is compared with packId rather than array position, so every pack with that id
+        // Packs are matched by packId rather than array position, so every pack with that id
         // animates.
         for (int i = 0; i < chapter.packs.Length; i++)
         {
-            if (chapter.packs[i].packId == packIndex)
+            if (chapter.packs[i].packId == packId)
             {
                 packCells[i].AnimateComplete();
             }
@@ -276,8 +276,6 @@ public class RankCell : TableViewCell
 
     private IEnumerator AnimateSwipe(float duration)
     {
-        RectTransform nameTransform = name.GetComponent<RectTransform>();
-
         GUIStyle style = new GUIStyle();
         style.wordWrap = false;
 
@@ -287,10 +285,10 @@ public class RankCell : TableViewCell
         style.fontStyle = name.fontStyle;
 
         // Set the content using the text defined in the UI.Text. 
-        GUIContent content = new GUIContent(name.text);
+        GUIContent nameContent = new GUIContent(name.text);
 
         // Calling CalcSize using our GUIContent will return a Vector2 containing the size of the unscaled text.
-        Vector2 size = style.CalcSize(content);
+        Vector2 size = style.CalcSize(nameContent);
         float screenWidth = GameObject.Find("UI").GetComponent<RectTransform>().sizeDelta.x;
 
         // Converts the text width into a fraction of the shader's range; the factor 2 maps 0..1

@@ -46,7 +46,7 @@ public class RankDataSource : MonoBehaviour, ITableViewDataSource, IPackComplete
         viewController.OnWillShow += OnWillShow;
 
         // Create the list footer cell from prefab.
-        var footer = Object.Instantiate(footerCellPrefab) as GameObject;
+        var footer = Object.Instantiate(footerCellPrefab);
         listFooterCell = footer.GetComponent(typeof(TableViewCell)) as TableViewCell;
     }
 
@@ -140,8 +140,8 @@ public class RankDataSource : MonoBehaviour, ITableViewDataSource, IPackComplete
             return listFooterCell;
         }
 
-        var gameObject = PoolManager.Pools["TableCells"].Spawn(rankCellPrefab.transform);
-        RankCell rankCell = gameObject.GetComponent<RankCell>();
+        var cellTransform = PoolManager.Pools["TableCells"].Spawn(rankCellPrefab.transform);
+        RankCell rankCell = cellTransform.GetComponent<RankCell>();
 
         // The name is what AnimatePackComplete and AnimateChapterUnlock look up, so it must stay
         // unique per visible row.
@@ -177,30 +177,30 @@ public class RankDataSource : MonoBehaviour, ITableViewDataSource, IPackComplete
         }
     }
 
-    public void AnimatePackComplete(int chapterIndex, int packIndex)
+    public void AnimatePackComplete(int chapterIndex, int packId)
     {
         // Does nothing when the row is scrolled out of view and has no live cell.
-        GameObject o = GameObject.Find("RankCell" + chapterIndex);
-        if (o != null)
+        GameObject cellObject = GameObject.Find("RankCell" + chapterIndex);
+        if (cellObject != null)
         {
-            RankCell rankCell = o.GetComponent<RankCell>();
-            rankCell.AnimatePackComplete(packIndex);
+            RankCell rankCell = cellObject.GetComponent<RankCell>();
+            rankCell.AnimatePackComplete(packId);
         }
     }
 
     /// <summary>The completed pack's icon flies to its chapter's row, as the campaign's flies to its counter.</summary>
     public Transform GetTickTransform()
     {
-        GameObject o = GameObject.Find("RankCell" + openedPack.chapterId);
-        return o != null ? o.transform : transform;
+        GameObject cellObject = GameObject.Find("RankCell" + openedPack.chapterId);
+        return cellObject != null ? cellObject.transform : transform;
     }
 
     public void AnimateChapterUnlock(int chapterIndex)
     {
-        GameObject o = GameObject.Find("RankCell" + chapterIndex);
-        if (o != null)
+        GameObject cellObject = GameObject.Find("RankCell" + chapterIndex);
+        if (cellObject != null)
         {
-            RankCell rankCell = o.GetComponent<RankCell>();
+            RankCell rankCell = cellObject.GetComponent<RankCell>();
             rankCell.AnimateChapterUnlock();
         }
     }
