@@ -58,23 +58,23 @@ public class RateUsController : MonoBehaviour
 			return true;
 		}
 			
-		int showEveryDay = Common.GetClientProperty ("RateUsPopupDaysBetween", 7);
-		int currentDOF = DateTime.Now.DayOfYear;
-		int lastDOF = DayOfYearShowed;
+		int daysBetweenShows = Common.GetClientProperty ("RateUsPopupDaysBetween", 7);
+		int currentDayOfYear = DateTime.Now.DayOfYear;
+		int lastDayOfYear = DayOfYearShowed;
 		// A stored day later than today means the year rolled over, so 365 is taken off; day 360
 		// then day 5 gives 10 days.
-		if (lastDOF > currentDOF) {
-			lastDOF -= 365;
+		if (lastDayOfYear > currentDayOfYear) {
+			lastDayOfYear -= 365;
 		}
 		// -1 means never shown, which forces the gap past the threshold.
-		int daysFromLastShow = DayOfYearShowed == -1 ? showEveryDay + 1 : currentDOF - lastDOF;
-		bool timePassForShow = daysFromLastShow >= showEveryDay;
+		int daysFromLastShow = DayOfYearShowed == -1 ? daysBetweenShows + 1 : currentDayOfYear - lastDayOfYear;
+		bool timePassForShow = daysFromLastShow >= daysBetweenShows;
 		bool wasNotShownTooManyTimes = RatePopupShown < Common.GetClientProperty ("RateUsPopups", 2);
 		// The pack id must be strictly greater than the remote minimum.
-		bool isPack8orHigher = level.packId > Common.GetClientProperty ("RateUsPopupMinPack", 7);
+		bool isPastMinPack = level.packId > Common.GetClientProperty ("RateUsPopupMinPack", 7);
 
-		Debug.Log((" + + + IsTimeToShow " + timePassForShow + ", " + wasNotShownTooManyTimes + ", " + isPack8orHigher));
-		if (wasNotShownTooManyTimes && isPack8orHigher && timePassForShow) {
+		Debug.Log((" + + + IsTimeToShow " + timePassForShow + ", " + wasNotShownTooManyTimes + ", " + isPastMinPack));
+		if (wasNotShownTooManyTimes && isPastMinPack && timePassForShow) {
 			shouldShow = true;
 		}
 

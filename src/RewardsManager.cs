@@ -46,11 +46,11 @@ public class RewardsManager : Singleton<RewardsManager>
     }
 
     /// <summary>
-    /// dateTicks are epoch milliseconds, not .NET ticks.
+    /// epochMilliseconds are milliseconds since the epoch, not .NET ticks.
     /// </summary>
-    void CheckNewDay(long dateTicks)
+    void CheckNewDay(long epochMilliseconds)
     {
-        DateTime serverDate = LocalFromEpoch(dateTicks);
+        DateTime serverDate = LocalFromEpoch(epochMilliseconds);
         RewardDailySpin(GetDayStringFromDate(serverDate));
     }
 
@@ -75,11 +75,11 @@ public class RewardsManager : Singleton<RewardsManager>
         PlayerPrefs.SetInt("SpinnerRewardedToday_" + day, 1);
     }
 
-    DateTime LocalFromEpoch(long EpochTicks)
+    DateTime LocalFromEpoch(long epochMilliseconds)
     {
         // Taken as milliseconds since the UTC epoch and turned to local time, so the day boundary
         // follows the device time zone.
-        return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(EpochTicks).ToLocalTime();
+        return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(epochMilliseconds).ToLocalTime();
     }
 
     public long ToUnixTime(DateTime date)

@@ -48,13 +48,13 @@ public class ScrollRectContentAdjuster : MonoBehaviour
 		}
 		for (int i = 0; i < pages.Count; i++)
 		{
-			ScrollRectContentAdjusterPage scrollRectContentAdjusterPage = pages[i];
-			float x = scrollRectContentAdjusterPage.transform.TransformPoint(Vector3.zero).x;
+			ScrollRectContentAdjusterPage page = pages[i];
+			float x = page.transform.TransformPoint(Vector3.zero).x;
 			// Example: a page at x 187.5 gives ratio 0.5 and scale 1 - 0.5 * 0.5 = 0.75.
-			float num = Mathf.Abs(x) / minPosX;
-			num = ((num <= 1f) ? num : 1f);
-			float num2 = 1f - num * minScale;
-			scrollRectContentAdjusterPage.content.transform.localScale = new Vector2(num2, num2);
+			float ratio = Mathf.Abs(x) / minPosX;
+			ratio = ((ratio <= 1f) ? ratio : 1f);
+			float scale = 1f - ratio * minScale;
+			page.content.transform.localScale = new Vector2(scale, scale);
 		}
 	}
 

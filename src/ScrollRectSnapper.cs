@@ -45,18 +45,18 @@ public class ScrollRectSnapper : MonoBehaviour, IBeginDragHandler, IEndDragHandl
 	{
 		if (Mathf.Abs(scrollRect.velocity.x) < snapVelocity && !isDragging && !isSnapping)
 		{
-			// Cast truncates toward zero: at x -900 with width 400, num is -2 and target -1000.
-			int num = (int)(scrollRect.content.transform.localPosition.x / snapWidth);
-			float num2 = num * snapWidth - snapWidth * 0.5f;
-			float num3 = num2 - scrollRect.content.transform.localPosition.x;
+			// Cast truncates toward zero: at x -900 with width 400, snapIndex is -2 and targetX -1000.
+			int snapIndex = (int)(scrollRect.content.transform.localPosition.x / snapWidth);
+			float targetX = snapIndex * snapWidth - snapWidth * 0.5f;
+			float distance = targetX - scrollRect.content.transform.localPosition.x;
 			// Within 2 units counts as snapped, so the tween's own value changes do not restart
 			// it.
-			if (Mathf.Abs(num3) > 2f)
+			if (Mathf.Abs(distance) > 2f)
 			{
 				scrollRect.velocity = Vector2.zero;
 				isSnapping = true;
 				Debug.Log("SNAP!");
-				scrollRect.content.transform.DOLocalMoveX(num2, snapDuration, false).SetEase(Ease.OutBack).OnComplete(delegate()
+				scrollRect.content.transform.DOLocalMoveX(targetX, snapDuration, false).SetEase(Ease.OutBack).OnComplete(delegate()
 				{
 					isSnapping = false;
 					scrollRect.velocity = Vector2.zero;
