@@ -38,9 +38,9 @@ public class ParsedUsedHints
 		get
 		{
 			int count = 0;
-			foreach (var homoObject in usedHints)
+			foreach (var wordHints in usedHints)
 			{
-				count += homoObject;
+				count += wordHints;
 			}
 			return count;
 		}

@@ -142,10 +142,10 @@ public class SkipLevelController : MonoBehaviour {
 
         long binaryDateLong = System.Convert.ToInt64(binaryDate);
 
-        DateTime lastSkippedDate = DateTime.FromBinary(binaryDateLong).AddMinutes(coolDownMinutes);
+        DateTime cooldownEndDate = DateTime.FromBinary(binaryDateLong).AddMinutes(coolDownMinutes);
         DateTime now = DateTime.Now;
         
-        double totalSeconds = (lastSkippedDate - now).TotalSeconds;
+        double totalSeconds = (cooldownEndDate - now).TotalSeconds;
 
         return (int)totalSeconds;
     }
@@ -189,12 +189,12 @@ public class SkipLevelController : MonoBehaviour {
     /// </summary>
     void AdjustPosition()
     {
-        int fontSizeDecrements = 38;
+        int widthMargin = 38;
         float timerWidth = this.GetTimerWidth();
         
         for (int i = this.timerText.fontSize; i > 0; i--)
         {
-            if (timerWidth > maxWidth-fontSizeDecrements)
+            if (timerWidth > maxWidth-widthMargin)
             {
                 this.timerText.fontSize--;
                 timerWidth = this.GetTimerWidth();
@@ -204,7 +204,7 @@ public class SkipLevelController : MonoBehaviour {
         }
 
         // With maxWidth 200 and a timer width of 100, x = 50 - 50 - 19 = -19.
-        Vector2 pos = new Vector2(((maxWidth - timerWidth) * 0.5f) - ( timerWidth * 0.5f) - (fontSizeDecrements*.5f)
+        Vector2 pos = new Vector2(((maxWidth - timerWidth) * 0.5f) - ( timerWidth * 0.5f) - (widthMargin*.5f)
             , this.timerText.transform.localPosition.y);
         this.timerText.gameObject.transform.localPosition = pos;
 

@@ -59,12 +59,12 @@ public class SliceController : MonoBehaviour
 	{
 		// Integer division: 360 over 7 slices gives 51, so slices fill slightly less than the
 		// circle.
-		float num = (float)(360 / numberOfSlices);
-		background.fillAmount = num / 360f;
+		float sliceAngle = 360 / numberOfSlices;
+		background.fillAmount = sliceAngle / 360f;
 		// Example with 4 slices, index 1: -90 + 45 = -45 degrees; divides by zero when
 		// numberOfSlices is 0.
-		num = -num * (float)position + num / 2f;
-		Vector3 endValue = new Vector3(0f, 0f, num);
+		float angle = -sliceAngle * position + sliceAngle / 2f;
+		Vector3 endValue = new Vector3(0f, 0f, angle);
 		background.transform.DORotate(endValue, 0f, RotateMode.Fast);
 		knobLocalPosition = knob.localPosition;
 		inited = true;

@@ -29,7 +29,7 @@ public class SolvedBy  {
 
     public static float GetPercentCompletedLevel(int levelNumber)
     {
-        float percent = 0;
+        float percent;
         
         if (levelNumber < linearLevel+1)
         {
@@ -69,12 +69,12 @@ public class SolvedBy  {
 
 	public static float GetPercentCompletedLevelByLinearApprox(int levelNumber)
 	{
-		float p2 = GetPercentCompletedLevelByLogFormula(linearLevel);
+		float linearLevelPercent = GetPercentCompletedLevelByLogFormula(linearLevel);
         float levelCount = Singleton<MasterCommanderBase>.Instance.LevelManagerMain.LevelCount();
 		// Line from the level-500 value down to zero at the last level; if the level count equals
 		// 500 this divides by zero.
-		float slope = p2/(levelCount - linearLevel);
-		float p = p2 - slope*(levelNumber - linearLevel);
+		float slope = linearLevelPercent/(levelCount - linearLevel);
+		float p = linearLevelPercent - slope*(levelNumber - linearLevel);
 		return p;
 	}
 

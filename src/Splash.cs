@@ -35,9 +35,9 @@ public class Splash : MonoBehaviour
         SceneManager.sceneLoaded -= SceneManager_sceneLoaded;
     }
 
-    private void SceneManager_sceneLoaded(Scene arg0, LoadSceneMode arg1)
+    private void SceneManager_sceneLoaded(Scene scene, LoadSceneMode mode)
     {
-        if (arg0.name == "Main")
+        if (scene.name == "Main")
         {
             // Called by its string name, so renaming RemoveSplash breaks this without a compile
             // error.
