@@ -274,11 +274,11 @@ public class Spinner : MonoBehaviour
 		spins = 99999;
 
 		// A right spin turns clockwise, so the target angle is negated.
-		float winAngle = spins * 360;
+		float targetAngle = spins * 360;
 
 		if (rightSpin)
 		{
-			winAngle *= -1;
+			targetAngle *= -1;
 		}
 
 		timePerSpin = 0.4f;
@@ -297,7 +297,7 @@ public class Spinner : MonoBehaviour
 			isAutoSpinning = true;
 			// Linear ease with a 0.15 s delay; the length is spins * timePerSpin, and
 			// SpinToWinningItem kills this tween when the player stops.
-			autoSpinTween = spinnerBackground.transform.DORotate(new Vector3(0, 0, winAngle), spins * timePerSpin, RotateMode.FastBeyond360).SetEase (Ease.Linear).SetDelay(0.15f);
+			autoSpinTween = spinnerBackground.transform.DORotate(new Vector3(0, 0, targetAngle), spins * timePerSpin, RotateMode.FastBeyond360).SetEase (Ease.Linear).SetDelay(0.15f);
 
             tickerController.OnSpinStart();
 		}
@@ -406,18 +406,18 @@ public class Spinner : MonoBehaviour
 				break;
 		}
 
-		var go = Instantiate(slicePrefab, Vector3.zero, Quaternion.identity);
-		var sliceController = go.GetComponent<SliceController>();
+		var sliceObject = Instantiate(slicePrefab, Vector3.zero, Quaternion.identity);
+		var sliceController = sliceObject.GetComponent<SliceController>();
 		sliceController.Init(position, spinnerItems.Length, spinnerItems[position].text, spinnerItems[position].type);
 
-		go.transform.SetParent(this.transform, false);
+		sliceObject.transform.SetParent(this.transform, false);
 
 		// Type 1 marks a hint slice; its icon is kept for the fly-up animation after a hint win.
 		if (spinnerItems[position].type == 1)
 		{
 			//Store hint slice visual item to animate after spin if user gets hint
 			hintIcon = sliceController.icon;
-			hintIconParent = go.transform;
+			hintIconParent = sliceObject.transform;
 		}
 	}
 }

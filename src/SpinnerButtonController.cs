@@ -56,7 +56,7 @@ public class SpinnerButtonController : MonoBehaviour
         PlayerPrefs.Save();
 
         SetState(State.FreeSpin);
-        // Invoked by name, so renaming PlayPlayAddFreeSpinParticleSystem's method silently stops
+        // Invoked by name, so renaming PlayAddFreeSpinParticleSystem silently stops
         // the effect.
         Invoke("PlayAddFreeSpinParticleSystem", particleSystemDelay);
     }
@@ -103,10 +103,10 @@ public class SpinnerButtonController : MonoBehaviour
         }
     }
 
-    void SetState(State methodState = State.NotAvailable)
+    void SetState(State requestedState = State.NotAvailable)
     {
         // Outside the main campaign the button is always hidden, whatever state was requested.
-        if (methodState == State.Hide || ShouldHideForCampaign())
+        if (requestedState == State.Hide || ShouldHideForCampaign())
         {
             this.state = State.Hide;
             this.spinnerButton.SetActive(false);
@@ -124,13 +124,13 @@ public class SpinnerButtonController : MonoBehaviour
 
         // Stored free spins override the requested state. With 2 stored, pressing leaves 1, and
         // the following SetState(NotAvailable) shows FreeSpin "x1".
-        if (GetFreeSpinAmount() > 0) { methodState = State.FreeSpin; }
+        if (GetFreeSpinAmount() > 0) { requestedState = State.FreeSpin; }
 
-        state = methodState;
+        state = requestedState;
 
         if (!spinnerButton.activeSelf) { spinnerButton.SetActive(true); }
 
-        switch (methodState)
+        switch (requestedState)
         {
             case State.NotAvailable:
                 SetSprite(notAvailableSprite);

@@ -131,8 +131,8 @@ public class SpinnerController : MonoBehaviour {
 	        {
 		        // For energy items text holds the amount as a number string, set in
 		        // CreateSpinnerItem.
-		        var hints = Convert.ToInt32(winItem.text);
-		        HintometerController.Instance.AddEnergy(hints, 0.8f);
+		        var energy = Convert.ToInt32(winItem.text);
+		        HintometerController.Instance.AddEnergy(energy, 0.8f);
 		        WBNavigationManager.Instance.Pop();
 		        Tracker.TrackSpinnerWin(winItem.text, this.dailySpin);
 	        }

@@ -17,18 +17,18 @@ public class SpinnerTickerController : MonoBehaviour
 
     public void Tick(bool rightSpin)
     {
-	    var winAngle = -45f;
+	    var kickAngle = -45f;
 
 		// The kick goes +45 for a right spin and -45 otherwise; the parameter is not used, the
 		// stored direction is.
 		if (right)
 		{
-			winAngle = Mathf.Abs(winAngle);
+			kickAngle = Mathf.Abs(kickAngle);
 		}
 
 		// Kills any running flap tween so rapid hits restart the kick instead of queuing.
 		transform.DOKill(false);
-		transform.DORotate(new Vector3(0, 0, winAngle), 0.2f).OnComplete(Fall); 
+		transform.DORotate(new Vector3(0, 0, kickAngle), 0.2f).OnComplete(Fall); 
 	    soundManager.SpinnerTick();
     }
 
@@ -47,26 +47,26 @@ public class SpinnerTickerController : MonoBehaviour
 
     private void SmallTick()
     {
-		var winAngle = -45f;
+		var kickAngle = -45f;
 
 		if (right)
 		{
-			winAngle = Mathf.Abs(winAngle);
+			kickAngle = Mathf.Abs(kickAngle);
 		}
 
-		transform.DORotate(new Vector3(0, 0, winAngle), 0.05f).OnComplete(SmallFall); 
+		transform.DORotate(new Vector3(0, 0, kickAngle), 0.05f).OnComplete(SmallFall); 
     }
 
     private void SmallFall()
     {
-		var winAngle = -30f;
+		var fallAngle = -30f;
 
 		if (right)
 		{
-			winAngle = Mathf.Abs(winAngle);
+			fallAngle = Mathf.Abs(fallAngle);
 		}
 
-		transform.DORotate(new Vector3(0, 0, winAngle), 0.05f).OnComplete(SmallTick);
+		transform.DORotate(new Vector3(0, 0, fallAngle), 0.05f).OnComplete(SmallTick);
     }
 
     public void OnSpinEnd()
