@@ -51,13 +51,13 @@ public class StarsAmountController : MonoBehaviour
         // skipped.
         if (text != null)
         {
-            int initialAmount = Singleton<ShareTheLoveManager>.Instance.HintsToCollect();
+            int hintsToCollect = Singleton<ShareTheLoveManager>.Instance.HintsToCollect();
             string textValue;
 
             // Zero or a negative amount shows the localized share label instead of a number.
-            if (initialAmount > 0)
+            if (hintsToCollect > 0)
             {
-                textValue = initialAmount.ToString();
+                textValue = hintsToCollect.ToString();
             }
             else
             {

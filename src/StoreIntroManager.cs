@@ -240,10 +240,10 @@ public class StoreIntroManager : MonoBehaviour {
         if (!GetTypePurchased(IntroType.DiscountedPack) && timeShown != null)
         {
             int minutes = GetStoreIntroConfig().discPackActiveMinutes;
-            DateTime nextShow = timeShown.Value.AddMinutes( minutes ) ;
+            DateTime windowEnd = timeShown.Value.AddMinutes( minutes ) ;
             // Uses local time, so changing the device clock shifts the window. With the defaults
             // of 30 minutes, a pack shown at 10:00 expires at 10:30.
-            int timeLeft = (int)(nextShow - DateTime.Now).TotalSeconds;
+            int timeLeft = (int)(windowEnd - DateTime.Now).TotalSeconds;
             return timeLeft;
         }
         return -1;
@@ -256,8 +256,8 @@ public class StoreIntroManager : MonoBehaviour {
         if (GetTypeIntroduced(IntroType.DiscountedPack) && timeShown != null)
         {
             int hours = GetStoreIntroConfig().hoursBeforeSales;
-            DateTime nextShow = timeShown.Value.AddHours( hours ) ;
-            if (DateTime.Now > nextShow) return true;
+            DateTime salesStart = timeShown.Value.AddHours( hours ) ;
+            if (DateTime.Now > salesStart) return true;
         }
         else if (GetTypeIntroduced(IntroType.DiscountedPack))
         {
@@ -306,8 +306,8 @@ public class StoreIntroManager : MonoBehaviour {
         
         // The string holds DateTime.ToBinary output, which keeps the DateTimeKind for the round
         // trip.
-        long tmp = Convert.ToInt64(PlayerPrefs.GetString(key));
-        DateTime dt = DateTime.FromBinary(tmp);
+        long dateBinary = Convert.ToInt64(PlayerPrefs.GetString(key));
+        DateTime dt = DateTime.FromBinary(dateBinary);
         return dt;
     }
 

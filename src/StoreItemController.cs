@@ -76,7 +76,6 @@ public class Store2ProductController : MonoBehaviour
         this.product = product;
         iABManager = Singleton<MasterCommanderBase>.Instance.IAPManager;
         localisation = Singleton<MasterCommanderBase>.Instance.Localization;
-        CommerceProduct cp = product.Product;
         // The configured price label, else the store's price for the product, so iABManager must
         // be set before this line.
         priceText.text = product.Config != null && product.Config.PriceLabel != null ? product.Config.PriceLabel : iABManager.GetPriceString(product.Product);
@@ -148,7 +147,7 @@ public class Store2ProductController : MonoBehaviour
     /// </summary>
     private void SetNumHints(int numHints)
     {
-        Sprite hintSprite = hintSpriteS;
+        Sprite hintSprite;
         if ( numHints > 180 )
         {
             hintsImage.transform.localScale = this.flare.transform.localScale = new Vector2( 1.0f, 1.0f);
@@ -188,21 +187,21 @@ public class Store2ProductController : MonoBehaviour
         // own copy.
         this.particlesGO = GameObject.Instantiate( this.particlesGO);
         particlesGO.transform.SetParent(this.transform, false);
-        RectTransform r = (RectTransform)this.transform;
+        RectTransform rectTransform = (RectTransform)this.transform;
         // Scale is the parent's real width over 750; for a 1500-wide parent it is 2. The box is
         // the card size times that scale plus 1%.
         float scale = ((RectTransform)this.transform.parent).GetRealSizeForRectTransform().x / 750;
         // Hack, This makes the particle system watch the area of the parent transform for particle containment 
         ParticleSystem ps = particlesGO.GetComponent<ParticleSystem>();
         ParticleSystem.ShapeModule shape = ps.shape;
-        shape.box = new Vector3(r.GetRealSizeForRectTransform().x * scale * 1.01f, r.GetRealSizeForRectTransform().y * scale * 1.01f, 1.0f);
+        shape.box = new Vector3(rectTransform.GetRealSizeForRectTransform().x * scale * 1.01f, rectTransform.GetRealSizeForRectTransform().y * scale * 1.01f, 1.0f);
     }
 
     private void AddSalesBadge(BadgeConfig badgeConfig)
     {
         // Positions are local offsets because SetParent keeps local values with worldPositionStays
         // false.
-        GameObject salesBadge = (GameObject)GameObject.Instantiate(this.salesBadgePrefab, new Vector3(62, 248, 0), Quaternion.identity);
+        GameObject salesBadge = GameObject.Instantiate(this.salesBadgePrefab, new Vector3(62, 248, 0), Quaternion.identity);
         salesBadge.transform.SetParent(this.transform, false);
         BadgeController bc = salesBadge.GetComponent<BadgeController>();
         bc.Init(badgeConfig);
@@ -210,7 +209,7 @@ public class Store2ProductController : MonoBehaviour
 
     private void AddNormalBadge(BadgeConfig badgeConfig)
     {
-        GameObject badge = (GameObject)GameObject.Instantiate(this.normalBadgePrefab, new Vector3(-7, 0, 0), Quaternion.identity);
+        GameObject badge = GameObject.Instantiate(this.normalBadgePrefab, new Vector3(-7, 0, 0), Quaternion.identity);
         badge.transform.SetParent(this.transform, false);
         BadgeController bc = badge.GetComponent<BadgeController>();
         bc.Init(badgeConfig);
@@ -230,8 +229,8 @@ public class Store2ProductController : MonoBehaviour
         {
             // Prefers the product name if the store knows it, else the foreign id; HintProducts
             // accepts either.
-            var fsku = iABManager.IsProductAvailableInStore(product.Product.name) ? product.Product.name : product.Product.foreignId;
-            return fsku;
+            var sku = iABManager.IsProductAvailableInStore(product.Product.name) ? product.Product.name : product.Product.foreignId;
+            return sku;
         }
         
     }

@@ -34,10 +34,9 @@ public class StoreProductController : MonoBehaviour
 		Localization localization = MasterCommander.Instance.Localization;
 
 		this.product = product;
-		TorroVel.CommerceProduct commerceProduct = product.CommerceProduct;
 		this.priceText.text = iapManager.GetPriceString (product.CommerceProduct);
 
-		this.headerText.text = ""+product.CommerceProduct.walletAmount.amount + " " + MasterCommander.Instance.Localization.GetString("main_stats_hints").ToUpper();	
+		this.headerText.text = ""+product.CommerceProduct.walletAmount.amount + " " + localization.GetString("main_stats_hints").ToUpper();	
 		SetNumHints((int)product.CommerceProduct.walletAmount.amount);
 	}
 
@@ -49,7 +48,7 @@ public class StoreProductController : MonoBehaviour
 		if(config != null 
 		   && !string.IsNullOrEmpty(config.BackgroundColor) 
 		   && ColorHelper.IsHexColorValid (config.BackgroundColor.Trim ())){
-			backgroundImage.color = (Color)ColorHelper.HexToColor (config.BackgroundColor.Trim ());
+			backgroundImage.color = ColorHelper.HexToColor (config.BackgroundColor.Trim ());
 		} else {
 			backgroundImage.color = backgroundColorDefault;
 		}
