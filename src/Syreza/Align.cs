@@ -67,8 +67,8 @@ namespace Syreza
 		{
 			SetAlignmentRelation(leftOf);
 
-			RectTransform rightOfRect = (RectTransform)leftOf.transform;
-			float newOffsetXPosition = rightOfRect.position.x;
+			RectTransform leftOfRect = (RectTransform)leftOf.transform;
+			float newOffsetXPosition = leftOfRect.position.x;
 			if(compensateCenterPivot)
 			{
 				// As in PlaceToRight, the half width is this element's own.

@@ -162,7 +162,7 @@ namespace Syreza
 			Input.multiTouchEnabled = false;
 
 			// Must run before anything reads GetInstallationVersion.
-			SaveInstallationdVersion();
+			SaveInstallationVersion();
 
 			if (this.abTestManager == null)
 			{
@@ -199,12 +199,12 @@ namespace Syreza
 			Fenlera.Singleton<Spitfire>.Instance.QueueExecutor.ListenToRequests(delegate(System.Type request, TorroVel.Response response)
 			{
 				string minVersionString = Common.GetClientProperty("MinimalVersion", "0.0");
-				string minVersion = AppUtils.GetVersion();
+				string appVersionString = AppUtils.GetVersion();
 				// System.Version throws on strings that are not dotted numbers.
-				System.Version minVersionType = new System.Version(minVersionString);
-				System.Version storeVersionType = new System.Version(minVersion);
+				System.Version minVersion = new System.Version(minVersionString);
+				System.Version appVersion = new System.Version(appVersionString);
 
-				int comp = minVersionType.CompareTo(storeVersionType);
+				int comp = minVersion.CompareTo(appVersion);
 				if (comp > 0)
 				{
 					this.OnForceUpgrade();
@@ -234,7 +234,7 @@ namespace Syreza
 		}
 
 
-		private void SaveInstallationdVersion()
+		private void SaveInstallationVersion()
 		{
 			string storedVersion=PlayerPrefs.GetString(this.installationVersionKey, "0.0.0");
 			// "0.0.0" is the sentinel for no stored version.
@@ -341,8 +341,8 @@ namespace Syreza
 		{
 			if(!PlayerPrefs.GetString("lastPlayedDate", string.Empty).Equals(string.Empty))
 			{
-				long temp = Convert.ToInt64(PlayerPrefs.GetString("lastPlayedDate"));
-				DateTime result = DateTime.FromBinary(temp);
+				long dateBinary = Convert.ToInt64(PlayerPrefs.GetString("lastPlayedDate"));
+				DateTime result = DateTime.FromBinary(dateBinary);
 
 				return result;
 			}

@@ -84,7 +84,7 @@ namespace Syreza
 
             // Curve runs from the last finished value, not the value on screen, so an interrupted
             // animation restarts from the old start.
-            var animationCurvle = AnimationCurve.EaseInOut(0, currentValue, animationDuration, targetValue);
+            var animationCurve = AnimationCurve.EaseInOut(0, currentValue, animationDuration, targetValue);
             var time = 0.0f;
 
             // The last step can evaluate past the duration; the curve clamps there, and the exact
@@ -93,7 +93,7 @@ namespace Syreza
             {
                 time += Time.deltaTime;
 
-                var value = animationCurvle.Evaluate(time);
+                var value = animationCurve.Evaluate(time);
 
                 UpdateChartWithCurrentValue(value);
                 

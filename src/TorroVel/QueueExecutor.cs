@@ -76,12 +76,12 @@ namespace TorroVel
 		{
 			foreach (Type requestType in requestTypes)
 			{
-				List<ResponseListener> list;
-				if (!listeners.TryGetValue(requestType, out list))
+				List<ResponseListener> typeListeners;
+				if (!listeners.TryGetValue(requestType, out typeListeners))
 				{
-					listeners[requestType] = list = new List<ResponseListener>();
+					listeners[requestType] = typeListeners = new List<ResponseListener>();
 				}
-				list.Add(listener);
+				typeListeners.Add(listener);
 			}
 		}
 
@@ -190,10 +190,10 @@ namespace TorroVel
 			{
 				Run(() => entry.callback(response, error));
 			}
-			List<ResponseListener> list;
-			if (error == null && listeners.TryGetValue(entry.requestType, out list))
+			List<ResponseListener> typeListeners;
+			if (error == null && listeners.TryGetValue(entry.requestType, out typeListeners))
 			{
-				foreach (ResponseListener listener in list.ToArray())
+				foreach (ResponseListener listener in typeListeners.ToArray())
 				{
 					Run(() => listener(entry.requestType, response));
 				}
