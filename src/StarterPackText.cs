@@ -6,8 +6,8 @@ public class StarterPackText : WBText
 {
     protected override void OnLocalizationChanged(Language newLanguage = null)
     {
-        string s = GetLocalization().GetString(key);
-        if (s == null)
+        string localized = GetLocalization().GetString(key);
+        if (localized == null)
         {
             Debug.LogError("String for key " + key + " is null. Did not update text.");
             return;
@@ -17,7 +17,7 @@ public class StarterPackText : WBText
         int extraSpins = StoreIntroManager.extraSpinsDiscountedPack;
         // The localized string takes {0} for hints and {1} for extra spins. A higher index throws
         // FormatException.
-        s = string.Format(s, hints, extraSpins);
-        text = FormatString(s);
+        localized = string.Format(localized, hints, extraSpins);
+        text = FormatString(localized);
     }
 }

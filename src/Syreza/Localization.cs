@@ -56,15 +56,15 @@ namespace Syreza{
 		private void LoadXml() {
 			string langFilePath = "lang/" + language.value + "/strings";
 			
-			TextAsset t = (TextAsset) Resources.Load(langFilePath, typeof(TextAsset));
-			if(t == null){
+			TextAsset stringsFile = (TextAsset) Resources.Load(langFilePath, typeof(TextAsset));
+			if(stringsFile == null){
 				Debug.LogError("Localization.LoadXml(): Could not load localisation file at path " + langFilePath);
 				return;
 			}
 			XmlDocument doc = new XmlDocument();
 			// No resolver is set, so external references in the XML are not fetched.
 			doc.XmlResolver = null;
-			doc.LoadXml(t.text); 
+			doc.LoadXml(stringsFile.text); 
 			XmlNode root = doc.DocumentElement;
 		
 			lookUp = new Dictionary<string, string>();

@@ -57,12 +57,12 @@ namespace Syreza
 			{
 				return;
 			}
-			string s = this.GetLocalization().GetString(key);
-			if (s == null)
+			string localized = this.GetLocalization().GetString(key);
+			if (localized == null)
 			{
 				return;
 			}
-			text = FormatString(s);
+			text = FormatString(localized);
 		}
 
 		protected virtual string FormatString(string localizedString)

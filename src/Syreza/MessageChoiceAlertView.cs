@@ -39,9 +39,9 @@ namespace Syreza
 
             // A null isDismissable keeps the value set on the view, only an explicit value
             // overrides it.
-            if ((data is MessageChoiceAlertData) && (((MessageChoiceAlertData)data).isDismissable.HasValue))
+            if (alertData != null && alertData.isDismissable.HasValue)
             {
-                isDismissable = ((MessageChoiceAlertData)data).isDismissable.Value;
+                isDismissable = alertData.isDismissable.Value;
             }
         }
     }

@@ -48,8 +48,8 @@ namespace Syreza
 		{
 			// Throws if no object carries the tag or it lacks this component.
 			GameObject uiCameraObj = GameObject.FindGameObjectWithTag(Tag);
-			MessageToast obj = uiCameraObj.GetComponent<MessageToast>();
-			obj.ShowMessage(message, type);
+			MessageToast toast = uiCameraObj.GetComponent<MessageToast>();
+			toast.ShowMessage(message, type);
 		}
 
 		void ShowMessage(string message)
@@ -68,11 +68,11 @@ namespace Syreza
 				offset = scalingFactor * Screen.height;
 			}
 
-			GameObject obj = Instantiate(toastPrefab);
-			RectTransform rect = obj.transform as RectTransform;
+			GameObject toastObject = Instantiate(toastPrefab);
+			RectTransform rect = toastObject.transform as RectTransform;
 			rect.position = new Vector3(0, offset);
 
-			MessageToastController toast = obj.GetComponent<MessageToastController>();
+			MessageToastController toast = toastObject.GetComponent<MessageToastController>();
 			toast.message.text = message;
 			switch (type)
 			{
@@ -104,12 +104,12 @@ namespace Syreza
 				toast.icon.enabled = false;
 			}
 
-			StartCoroutine(ShowAnimation(obj));
+			StartCoroutine(ShowAnimation(toastObject));
 		}
 
-		IEnumerator ShowAnimation(GameObject obj)
+		IEnumerator ShowAnimation(GameObject toastObject)
 		{
-			RectTransform toast = obj.GetComponent<RectTransform>();
+			RectTransform toast = toastObject.GetComponent<RectTransform>();
 
 			// Slides down by its own height over animateInDuration; the time steps may overshoot
 			// the curve end slightly.
@@ -136,7 +136,7 @@ namespace Syreza
 				yield return null;
 			}
 
-			Destroy(obj);
+			Destroy(toastObject);
 		}
 	}
 }
