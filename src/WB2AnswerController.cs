@@ -55,15 +55,15 @@ public class WB2AnswerController : MonoBehaviour
 
 	private List<int> ShuffledIndexes(string word)
 	{
-		var indexin = new List<int>();
+		var letterIndexes = new List<int>();
 		for (var i = 0; i < word.Length; i++)
 		{
-			indexin.Add (i);
+			letterIndexes.Add (i);
 		}
 		var shuffle = Common.GetClientProperty ("ShuffleHints", false);
 		// Seeding with the word's hash gives the same order every time the same word is shuffled
 		// in a run, so stored hint counts reveal the same letters again.
-		var indexes = shuffle ? Shuffle(indexin, new System.Random(word.GetHashCode())) : indexin;
+		var indexes = shuffle ? Shuffle(letterIndexes, new System.Random(word.GetHashCode())) : letterIndexes;
 		return indexes;
 	}
 
@@ -90,12 +90,12 @@ public class WB2AnswerController : MonoBehaviour
 
 		this.level = level;
 
-		string[] tmpWords = level.words;
+		string[] levelWords = level.words;
 
-		for (var i = 0; i < tmpWords.Length; i++) 
+		for (var i = 0; i < levelWords.Length; i++) 
 		{
 			// Lowercases the level's own array, so the Level object is changed as well.
-			tmpWords[i] = tmpWords[i].ToLower();
+			levelWords[i] = levelWords[i].ToLower();
 		}
 
 		int wordNumberPaddingUnits = 0;
@@ -108,33 +108,33 @@ public class WB2AnswerController : MonoBehaviour
 
 		float numberWidthInUnits = 0.65f;
 		// Extra width the numbers need across all words, e.g. 3 words give 3 * 0.65 = 1.95 units.
-		float wordNumberRowPadding = wordNumberPaddingUnits == 1? tmpWords.Length*numberWidthInUnits: 0;
+		float wordNumberRowPadding = wordNumberPaddingUnits == 1? levelWords.Length*numberWidthInUnits: 0;
 
-		shuffledWordIndexes = CreateShuffledWordIndexes(tmpWords);
+		shuffledWordIndexes = CreateShuffledWordIndexes(levelWords);
 
 		Vector2 areaSize = ((RectTransform)transform).GetRealSizeForRectTransform();
 		float areaWidth = areaSize.x;
 		float areaHeight = areaSize.y;
 
 		wordsCompleted = 0;
-		wordCompleted = new bool[tmpWords.Length];
-		wordHints = new int[tmpWords.Length];
+		wordCompleted = new bool[levelWords.Length];
+		wordHints = new int[levelWords.Length];
 
 		answerTilesList = new List<GameObject>();
 		numberTilesList = new List<GameObject>();
 		wordTransforms = new Dictionary<string, WB2AnswerWordData>();
-		words = new List<string>(tmpWords);
+		words = new List<string>(levelWords);
 
 		bool isEnglish = Singleton<MasterCommanderBase>.Instance.Localization.language.value != "el";
 
 		longestWordLength = 0;
-		for (int i = 0; i < tmpWords.Length; i++)
+		for (int i = 0; i < levelWords.Length; i++)
 		{
-			longestWordLength = Mathf.Max (longestWordLength, tmpWords[i].Length);
+			longestWordLength = Mathf.Max (longestWordLength, levelWords[i].Length);
 		}
 
 		int numRows = 1;
-		float widthPerLetterInUnits = areaWidth / 11.0f;
+		float widthPerLetterInUnits;
 		float letterWidth;
 
 		// Row width in letter units for 1 to 5 rows; the five entries are why the row count stops
@@ -157,18 +157,18 @@ public class WB2AnswerController : MonoBehaviour
 				wordsInRows[i] = new List<string>();
 			}
 
-			int[] wordWidthsIncSpaceForNumber = new int[tmpWords.Length];
-			for (int i = 0; i < tmpWords.Length; i++)
+			int[] wordWidthsIncSpaceForNumber = new int[levelWords.Length];
+			for (int i = 0; i < levelWords.Length; i++)
 			{
-				wordWidthsIncSpaceForNumber[i] = tmpWords[i].Length + wordNumberPaddingUnits;
-				maxWordLength = Mathf.Max(maxWordLength, tmpWords[i].Length + wordNumberPaddingUnits);
+				wordWidthsIncSpaceForNumber[i] = levelWords[i].Length + wordNumberPaddingUnits;
+				maxWordLength = Mathf.Max(maxWordLength, levelWords[i].Length + wordNumberPaddingUnits);
 			}
 
 			int currentRowIndex = 0;
 			int rowLength = 0;
 			int maxRowLengthInUnits = availableWidthsInUnits[numRows-1];
 
-			for (int i = 0; i < tmpWords.Length; i++)
+			for (int i = 0; i < levelWords.Length; i++)
 			{
 				// Only moves to a new row while one is left; the last row takes all overflow.
 				if (rowLength + wordWidthsIncSpaceForNumber[i] > maxRowLengthInUnits && currentRowIndex < numRows - 1)
@@ -176,18 +176,18 @@ public class WB2AnswerController : MonoBehaviour
 					currentRowIndex++;
 					rowLength = 0;
 				}
-				wordsInRows[currentRowIndex].Add(tmpWords[i]);
+				wordsInRows[currentRowIndex].Add(levelWords[i]);
 				rowLength += wordWidthsIncSpaceForNumber[i] + 1; // add one for the space char
 			}
 
 			// add space for numbering
 			bool expandGrid = false;
-			foreach (List<string> list in wordsInRows)
+			foreach (List<string> row in wordsInRows)
 			{
-				string str = String.Join(" ", list.ToArray());
+				string rowString = String.Join(" ", row.ToArray());
 				// Grows the grid if any row, joined with spaces plus number padding, is wider than
 				// allowed, e.g. "cat dog" is 7 + 1.3 against 11.
-				if (str.Length + wordNumberRowPadding > availableWidthsInUnits[numRows-1])
+				if (rowString.Length + wordNumberRowPadding > availableWidthsInUnits[numRows-1])
 				{
 					expandGrid = true;
 				}
@@ -222,24 +222,24 @@ public class WB2AnswerController : MonoBehaviour
 			{
 				if (wordNumberPaddingUnits == 1)
 				{
-					GameObject numbertile = (GameObject)Instantiate (wordNumberPrefab, Vector3.zero, Quaternion.identity);
+					GameObject numberObject = Instantiate (wordNumberPrefab, Vector3.zero, Quaternion.identity);
 					// The number sits just left of the word's first letter.
 					Vector3 newNumberPosition = new Vector3(currentX-letterWidth*0.9f,currentY,0);
-					WordNumberTile numberTile = numbertile.GetComponent<WordNumberTile>();
+					WordNumberTile numberTile = numberObject.GetComponent<WordNumberTile>();
 					numberTile.text.text = ""+ tileNumber;
 					tileNumber++;
 					numberTile.text.gameObject.SetActive(true);
-					numbertile.transform.SetParent(transform, false);
-					numbertile.transform.localPosition = newNumberPosition;
+					numberObject.transform.SetParent(transform, false);
+					numberObject.transform.localPosition = newNumberPosition;
 					RectTransform numberRectTransform = numberTile.transform as RectTransform;
 					numberRectTransform.sizeDelta = new Vector2(letterWidth*numberWidthInUnits,letterWidth*numberWidthInUnits);
-					numberTilesList.Add(numbertile);
+					numberTilesList.Add(numberObject);
 				}
 				WB2AnswerWordData wordData = new WB2AnswerWordData(isEnglish ? word.ToUpper() : word);
 				for (int i = 0; i < word.Length; i++)
 				{ 
 					Vector3 newTilePosition = new Vector3(currentX,currentY,0);
-					GameObject tileObject = (GameObject)Instantiate (answerTilePrefab, Vector3.zero, Quaternion.identity);
+					GameObject tileObject = Instantiate (answerTilePrefab, Vector3.zero, Quaternion.identity);
 					answerTilesList.Add(tileObject);
 					WB2AnswerTileController tileController = tileObject.GetComponent<WB2AnswerTileController>();
 					RectTransform rectTransform = tileObject.transform as RectTransform;
@@ -292,7 +292,6 @@ public class WB2AnswerController : MonoBehaviour
 			wordHints[i] = numUsedhintsForWordLeft;
 
 			string word = words[i];
-			WB2AnswerWordData wordData = wordTransforms[word];
 			for (int j = 0; j<word.Length; j++) 
 			{
 				WB2AnswerTileController tile = GetTile(i,shuffledWordIndexes[i][j]);
@@ -376,14 +375,14 @@ public class WB2AnswerController : MonoBehaviour
 	}
 	
 	
-	WB2AnswerTileController GetTile (int word, int letter) 
+	WB2AnswerTileController GetTile (int wordIndex, int letterIndex) 
 	{
 		WB2AnswerTileController tileController = null;
 		
-		System.Collections.ArrayList arr = wordTransforms[words[word]].GetTransforms();
-		if (arr != null && arr.Count >= letter-1) 
+		System.Collections.ArrayList transforms = wordTransforms[words[wordIndex]].GetTransforms();
+		if (transforms != null && transforms.Count >= letterIndex-1) 
 		{
-			RectTransform rectTransform = arr[letter] as RectTransform;
+			RectTransform rectTransform = transforms[letterIndex] as RectTransform;
 			if (rectTransform != null) 
 			{
 				WB2AnswerTileController answerTile = rectTransform.gameObject.GetComponent<WB2AnswerTileController>();
@@ -540,11 +539,11 @@ public class WB2AnswerController : MonoBehaviour
 	/// </summary>
 	public void BobTile (int swipedLetterCount)
 	{
-		System.Collections.ArrayList arr = wordTransforms[words[currentlyHighlightedWord]].GetTransforms();
-		if (arr != null && arr.Count >= swipedLetterCount) 
+		System.Collections.ArrayList transforms = wordTransforms[words[currentlyHighlightedWord]].GetTransforms();
+		if (transforms != null && transforms.Count >= swipedLetterCount) 
 		{
 			int i = 0;
-			foreach(Transform t in arr)
+			foreach(Transform t in transforms)
 			{	
 				WB2AnswerTileController ctrl = t.gameObject.GetComponent<WB2AnswerTileController>();
 				if (i == swipedLetterCount-1)
@@ -565,10 +564,10 @@ public class WB2AnswerController : MonoBehaviour
 			return;
 		}
 		
-		System.Collections.ArrayList arr = wordTransforms[words[wordIndex]].GetTransforms();
-		if (arr != null) 
+		System.Collections.ArrayList transforms = wordTransforms[words[wordIndex]].GetTransforms();
+		if (transforms != null) 
 		{
-			foreach(Transform t in arr)
+			foreach(Transform t in transforms)
 			{	
 				this.AnimateHint(true, (RectTransform)t);
 			}

@@ -152,15 +152,15 @@ public class WB2Board
 		// One position per letter; positions are indexes into the board string.
 		var positions = new int[level.words[0].Length];
 		string word = level.words[0];
-		string solution = level.board;
+		string board = level.board;
 		for (int i = 0; i < word.Length; i++) 
 		{
-			var position = solution.IndexOf(word.Substring(i,1));
+			var position = board.IndexOf(word.Substring(i,1));
 			for (int j = 0; j < 3; j++)
 			{
 				if (usedPositions.ContainsKey(position))
 				{
-					position = solution.IndexOf(word.Substring(i,1),position+1);
+					position = board.IndexOf(word.Substring(i,1),position+1);
 				}
 				else 
 				{
