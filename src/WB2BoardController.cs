@@ -184,7 +184,7 @@ public class WB2BoardController : MonoBehaviour
         tiles = new WB2TileController[tilesData.Length];
 
         // Any empty tile entry makes the board non-square.
-        bool dirty = false;
+        bool foundEmptyTile = false;
 
         for (int i = 0; i < tilesData.Length; i++)
 
@@ -206,11 +206,11 @@ public class WB2BoardController : MonoBehaviour
 
             {
 
-                dirty = true;
+                foundEmptyTile = true;
 
             }
 
-            isNonSquare = dirty;
+            isNonSquare = foundEmptyTile;
 
         }
 
@@ -398,11 +398,11 @@ public class WB2BoardController : MonoBehaviour
 
 
 
-            Color ac = tutorialSplashImage.color;
+            Color splashColor = tutorialSplashImage.color;
 
-            ac.a = 1f;
+            splashColor.a = 1f;
 
-            tutorialSplashImage.color = ac;
+            tutorialSplashImage.color = splashColor;
 
 
 
@@ -691,8 +691,6 @@ public class WB2BoardController : MonoBehaviour
         isTouching = true;
 
         
-
-        int index = selectedTiles.IndexOf(tile);
 
         // A tile that is already selected is ignored, so a swipe cannot go back over itself.
         if (tile.Selected)
@@ -1242,14 +1240,6 @@ public class WB2BoardController : MonoBehaviour
 
     {
 
-        float minDelay = 0.50f;
-
-        float maxDelay = 0.2f;
-
-        float diffDelay = maxDelay / tiles.Length;
-
-
-
         for (int i = 0; i < tiles.Length; i++)
 
         {
@@ -1259,8 +1249,6 @@ public class WB2BoardController : MonoBehaviour
             if (tile != null && tile.onBoard == true)
 
             {
-
-                float row = (i / board.boardWidth);
 
                 Tweener anim = tile.transform.DOScale(0f, 0.35f).SetEase(Ease.InBack);
 
@@ -1282,17 +1270,17 @@ public class WB2BoardController : MonoBehaviour
 
     {
 
-        WB2TileData[] tdArray = new WB2TileData[selectedTiles.Count];
+        WB2TileData[] tileDataArray = new WB2TileData[selectedTiles.Count];
 
-        for (int i = 0; i < tdArray.Length; i++)
+        for (int i = 0; i < tileDataArray.Length; i++)
 
         {
 
-            tdArray[i] = ((WB2TileController)selectedTiles[i]).tileData;
+            tileDataArray[i] = ((WB2TileController)selectedTiles[i]).tileData;
 
         }
 
-        return tdArray;
+        return tileDataArray;
 
     }
 
@@ -1318,7 +1306,7 @@ public class WB2BoardController : MonoBehaviour
 
     {
 
-        WB2TileController tile = (Instantiate(tilePrefab) as GameObject).GetComponent<WB2TileController>();
+        WB2TileController tile = Instantiate(tilePrefab).GetComponent<WB2TileController>();
 
         if (tile != null)
 
@@ -1498,11 +1486,11 @@ public class WB2BoardController : MonoBehaviour
 
             string posString = positionStrings[i];
 
-            string[] vec = posString.Split(","[0]);
+            string[] coordinates = posString.Split(","[0]);
 
-            int x = ConvertToInt(vec[0]);
+            int x = ConvertToInt(coordinates[0]);
 
-            int y = ConvertToInt(vec[1]);
+            int y = ConvertToInt(coordinates[1]);
 
 
 
