@@ -225,9 +225,9 @@ public class WB2GameController : MonoBehaviour
         var currentPack = level == null ? 0 : level.packId;
         var hintsToCollect = ShareTheLoveManager.Instance.HintsToCollect() > 0;
 
-        var shareButonWasShown = PlayerPrefs.GetInt(hasShareButtonBeenDisplayedKey, 0) == 1 ? true : false;
+        var shareButtonWasShown = PlayerPrefs.GetInt(hasShareButtonBeenDisplayedKey, 0) == 1 ? true : false;
         
-        if ( shareButonWasShown || currentPack >= shareButtonMinPack )
+        if ( shareButtonWasShown || currentPack >= shareButtonMinPack )
         {
             if ( shareTheLoveEnabled || hintsToCollect)
             {
@@ -411,11 +411,9 @@ public class WB2GameController : MonoBehaviour
 
     private string GetUnsolvableText(WB2Board.GuessResult guessResult)
     {
-        string rv = string.Empty;
         string stuckString = Singleton<Syreza.MasterCommanderBase>.Instance.Localization.GetString("unsolvable_state_stuck");
 
-        string text1LocalizationKey = string.Empty;
-        string text3LocalizationKey = string.Empty;
+        string detailLocalizationKey = string.Empty;
 
 
         switch (guessResult)
@@ -424,9 +422,9 @@ public class WB2GameController : MonoBehaviour
                 {
                     switch (stuckNextTextShownAmount)
                     {
-                        case 0: text3LocalizationKey = "unsolvable_state_next1"; break;
-                        case 1: text3LocalizationKey = "unsolvable_state_next2"; break;
-                        case 2: text3LocalizationKey = "unsolvable_state_solvable"; break;
+                        case 0: detailLocalizationKey = "unsolvable_state_next1"; break;
+                        case 1: detailLocalizationKey = "unsolvable_state_next2"; break;
+                        case 2: detailLocalizationKey = "unsolvable_state_solvable"; break;
                     }
 
                     stuckNextTextShownAmount++;
@@ -442,9 +440,9 @@ public class WB2GameController : MonoBehaviour
                 {
                     switch (stuckNotNextTextShownAmount)
                     {
-                        case 0: text3LocalizationKey = "unsolvable_state_not_next1"; break;
-                        case 1: text3LocalizationKey = "unsolvable_state_not_next2"; break;
-                        case 2: text3LocalizationKey = "unsolvable_state_solvable"; break;
+                        case 0: detailLocalizationKey = "unsolvable_state_not_next1"; break;
+                        case 1: detailLocalizationKey = "unsolvable_state_not_next2"; break;
+                        case 2: detailLocalizationKey = "unsolvable_state_solvable"; break;
                     }
 
                     stuckNotNextTextShownAmount++;
@@ -459,9 +457,9 @@ public class WB2GameController : MonoBehaviour
                 {
                     switch (stuckUnknownTextShownAmount)
                     {
-                        case 0: text3LocalizationKey = "unsolvable_state_unknown1"; break;
-                        case 1: text3LocalizationKey = "unsolvable_state_unknown2"; break;
-                        case 2: text3LocalizationKey = "unsolvable_state_solvable"; break;
+                        case 0: detailLocalizationKey = "unsolvable_state_unknown1"; break;
+                        case 1: detailLocalizationKey = "unsolvable_state_unknown2"; break;
+                        case 2: detailLocalizationKey = "unsolvable_state_solvable"; break;
                     }
 
                     stuckUnknownTextShownAmount++;
@@ -479,11 +477,11 @@ public class WB2GameController : MonoBehaviour
                 }
         }
         
-        rv = stuckString +
+        string unsolvableText = stuckString +
             Environment.NewLine +
-            Singleton<Syreza.MasterCommanderBase>.Instance.Localization.GetString(text3LocalizationKey);
+            Singleton<Syreza.MasterCommanderBase>.Instance.Localization.GetString(detailLocalizationKey);
 
-        return rv;
+        return unsolvableText;
     }
 
     public bool isShowingSolution = false;
@@ -638,9 +636,7 @@ public class WB2GameController : MonoBehaviour
 
     public void OnBackButtonPressed()
     {
-        bool completedAnimationRunningOrItsOver = isLevelCompletedAnimationRunning;
-
-        if (!completedAnimationRunningOrItsOver)
+        if (!isLevelCompletedAnimationRunning)
         {
             viewController.Pop(true);
         }

@@ -179,74 +179,74 @@ public class WB2TileController : MonoBehaviour
 
 	private Color GetTileDefaultColor()
 	{
-		Color tmpColor;
+		Color color;
 
-		DataContainer d = DataHolder.Instance.ActiveCampaign;
+		DataContainer campaign = DataHolder.Instance.ActiveCampaign;
 
 		// Only non-main campaigns supply their own tile colours; the main campaign uses the
 		// inspector colours.
-		if(d != null && !d.IsMain()) {
-			tmpColor = d.tileDefaultColor;
+		if(campaign != null && !campaign.IsMain()) {
+			color = campaign.tileDefaultColor;
 		} else {
-			tmpColor = defaultColor;
+			color = defaultColor;
 		}
 
 		// A fully transparent campaign colour counts as unset and falls back to the inspector
 		// colour.
-		if (tmpColor.a == 0) tmpColor = defaultColor;
+		if (color.a == 0) color = defaultColor;
 
-		return tmpColor;
+		return color;
 	}
 
 	private Color GetTileHighlightColor()
 	{
-		Color tmpColor;
+		Color color;
 
-		DataContainer d = DataHolder.Instance.ActiveCampaign;
+		DataContainer campaign = DataHolder.Instance.ActiveCampaign;
 
-		if(d != null && !d.IsMain()) {
-			tmpColor = d.tileHightlightColor;
+		if(campaign != null && !campaign.IsMain()) {
+			color = campaign.tileHightlightColor;
 		} else {
-			tmpColor = selectedColor;
+			color = selectedColor;
 		}
 
-		if (tmpColor.a == 0) tmpColor = selectedColor;
+		if (color.a == 0) color = selectedColor;
 
-		return tmpColor;
+		return color;
 	}
 
 	private Color GetTileTextDefaultColor()
 	{
-		Color rv;
+		Color color;
 
-		DataContainer d = DataHolder.Instance.ActiveCampaign;
+		DataContainer campaign = DataHolder.Instance.ActiveCampaign;
 
-		if(d != null && !d.IsMain()) {
-			rv = d.tileTextDefaultColor;
+		if(campaign != null && !campaign.IsMain()) {
+			color = campaign.tileTextDefaultColor;
 		} else {
-			rv = defaultLetterColor;
+			color = defaultLetterColor;
 		}
 
-		if (rv.a == 0) rv = defaultLetterColor;
+		if (color.a == 0) color = defaultLetterColor;
 
-		return rv;
+		return color;
 	}
 
 	private Color GetTileTextHighlightColor()
 	{
-		Color rv;
+		Color color;
 
-		DataContainer d = DataHolder.Instance.ActiveCampaign;
+		DataContainer campaign = DataHolder.Instance.ActiveCampaign;
 
-		if(d != null && !d.IsMain()) {
-			rv = d.tileTextHightlightColor;
+		if(campaign != null && !campaign.IsMain()) {
+			color = campaign.tileTextHightlightColor;
 		} else {
-			rv = selectedLetterColor;
+			color = selectedLetterColor;
 		}
 
-		if (rv.a == 0) rv = selectedLetterColor;
+		if (color.a == 0) color = selectedLetterColor;
 
-		return rv;
+		return color;
 	}
 
 	#endregion
