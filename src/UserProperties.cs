@@ -159,10 +159,10 @@ public class UserProperties : UserPropertiesBase<UserProperties>
 
 	public override bool Save()
 	{
-		bool tmp1 = dataPersistence.Put(settingsKey, settings);
-		bool tmp2 = dataPersistence.Put(playerProgressKey, playerProgress);
+		bool settingsSaved = dataPersistence.Put(settingsKey, settings);
+		bool progressSaved = dataPersistence.Put(playerProgressKey, playerProgress);
 		// Both Puts always run; the result is true only when both succeed.
-		return tmp1 && tmp2;
+		return settingsSaved && progressSaved;
 	}
 
 	public bool musicOnFromStart

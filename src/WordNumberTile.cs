@@ -61,9 +61,9 @@ public class WordNumberTile : MonoBehaviour
     void HighlightEnable()
     {
         image.sprite = circle;
-        Sequence mySequence = DOTween.Sequence();
+        Sequence pulseSequence = DOTween.Sequence();
         // Four 0.3 s steps make a 1.2 s pulse that ends on highlightedColor.
-        mySequence.Append(image.DOColor(Color.white, pulseDuration))
+        pulseSequence.Append(image.DOColor(Color.white, pulseDuration))
             .Append(image.DOColor(highlightedColor, pulseDuration))
             .Append(image.DOColor(Color.white, pulseDuration))
             .Append(image.DOColor(highlightedColor, pulseDuration));
