@@ -315,15 +315,15 @@ public class WB2AnswerController : MonoBehaviour
 		}
 
 		int totalNumLetters = 0;
-		int totalAvailableHints = 0;
+		int totalUsedHints = 0;
 		for (int i = 0; i< words.Count; i++) 
 		{
 			totalNumLetters += words[i].Length;
 			int numUsedhintsForWordLeft = hintsManager.GetNumHintsUsedForWord(level, i);
-			totalAvailableHints += wordHints[i];
+			totalUsedHints += wordHints[i];
 		}
 		// True only when the hints used cover every letter of every word.
-		return totalNumLetters <= totalAvailableHints;
+		return totalNumLetters <= totalUsedHints;
 	}
 
 	void AnimateHint (bool show, RectTransform tile) {
