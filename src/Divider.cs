@@ -19,7 +19,7 @@ public class Divider : MonoBehaviour
 	/// Counts calls; every twentieth resets the counter and starts the slide. The cap at 20 keeps
 	/// the counter from running past the trigger.
 	/// </summary>
-	public void FlushQueFlux()
+	public void CountAndSlide()
 	{
 		if(callCount < 20)
 		{

@@ -35,7 +35,7 @@ namespace Syreza
 
         public static readonly Language SPANISH = new Language("es");
 
-        public static readonly Language FINISH = new Language("fi");
+        public static readonly Language FINNISH = new Language("fi");
 
         public static readonly Language FRENCH = new Language("fr");
 

@@ -135,9 +135,9 @@ namespace Syreza{
 			{
 				language = Language.SPANISH;
 			}
-			else if (Language.FINISH.isLanguage(lang)) 
+			else if (Language.FINNISH.isLanguage(lang)) 
 			{
-				language = Language.FINISH;
+				language = Language.FINNISH;
 			}
 			else if (Language.FRENCH.isLanguage(lang)) 
 			{
