@@ -106,8 +106,6 @@ public class WB2TileController : MonoBehaviour
 	{
 		this.selected = selected;
 		SetImageState(selected, animate);
-		// This scale value is not applied; a selected tile only gets the push animation.
-		float scale = (selected) ? 0.95f : 1f;
 		
 		if( selected )
 		{
